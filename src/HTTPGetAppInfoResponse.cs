@@ -1,0 +1,7 @@
+public class HTTPGetAppInfoResponse
+{
+    public bool success;
+    public string app_name;
+    public string guid;
+    public string id;
+}

@@ -1,0 +1,7 @@
+public interface IAction
+{
+    /// <summary>
+    /// A parameterless callback run when an action fires.
+    /// </summary>
+    void perform();
+}

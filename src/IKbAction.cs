@@ -1,0 +1,7 @@
+public interface IKbAction
+{
+    /// <summary>
+    /// A callback that receives the text that was entered.
+    /// </summary>
+    void perform(string text);
+}

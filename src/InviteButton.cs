@@ -1,0 +1,26 @@
+using UnityEngine;
+
+/// <summary>
+/// Sends invites to the selected friends once the panel's friend list exists.
+/// </summary>
+public class InviteButton : MonoBehaviour {
+	public InviteFriendsPanel panel;
+
+	// Use this for initialization
+	void Start () {
+	}
+	
+	// Update is called once per frame
+	void Update () {
+		
+	}
+	
+	void OnClick(){
+		if(panel == null || panel.FriendList == null){
+			return;
+		}
+		
+		panel.InviteSelectedFriends();
+		
+	}
+}
