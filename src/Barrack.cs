@@ -59,6 +59,7 @@ public class Barrack:Building {
 
 
         UpdateBarrackConfig();
+        UpdateTechTree();
         // When this barrack replaced an older one, its living soldiers are converted to the new
         // unit type rather than respawned.
         if (oldUnits != null)

@@ -18,19 +18,19 @@ public class BraroLinAnalytics {
         Debug.Log("StartGoPlayTracker - currency: "  + currency);
         // Each call reads TYPE_DEVICE again, so the device type must be set before the first
         // tracking call.
-        if (MelveLor.Instance.TYPE_DEVICE == 1) {
+        if (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1) {
             try {
                 // iOS needs the game and app identifiers from MelveLor.Instance plus a fixed true
                 // flag, while Android takes only the currency.
-                HookPlugin.initGoPayHooBridge(MelveLor.Instance.Game_ID, MelveLor.Instance.AppId_iOS, MelveLor.Instance.App_ID, MelveLor.Instance.App_Name, currency, true, MelveLor.Instance.VersionIOS);
+                HookPlugin.initGoPayHooBridge(MelveLor.MelveLor.Instance.Game_ID, MelveLor.MelveLor.Instance.AppId_iOS, MelveLor.MelveLor.Instance.App_ID, MelveLor.MelveLor.Instance.App_Name, currency, true, MelveLor.MelveLor.Instance.VersionIOS);
             } catch (System.Exception) {
-                Debug.Log("fail - StartGoPlayTracker: " + (MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
+                Debug.Log("fail - StartGoPlayTracker: " + (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
             }
-        } else if(MelveLor.Instance.TYPE_DEVICE == 0) {
+        } else if(MelveLor.MelveLor.Instance.TYPE_DEVICE == 0) {
             try {
                 BrarolinAndroidPlugin.startGoPlayUnityBridgeWithTracker(currency);
             } catch (System.Exception) {
-                Debug.Log("fail - StartGoPlayTracker: " + (MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
+                Debug.Log("fail - StartGoPlayTracker: " + (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
             }
         }
     }
@@ -44,17 +44,17 @@ public class BraroLinAnalytics {
         // still forwarded.
         if (username == null) { return; }
         Debug.Log("loginTracking: " + username);
-        if (MelveLor.Instance.TYPE_DEVICE == 1) {
+        if (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1) {
             try {
                 HookPlugin.trackLogin(username);
             } catch (System.Exception) {
-                Debug.Log("fail - loginTracking: " + (MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
+                Debug.Log("fail - loginTracking: " + (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
             }
-        } else if (MelveLor.Instance.TYPE_DEVICE == 0) {
+        } else if (MelveLor.MelveLor.Instance.TYPE_DEVICE == 0) {
             try {
                 BrarolinAndroidPlugin.loginTracking(username);
             } catch (System.Exception) {
-                Debug.Log("fail - loginTracking: " + (MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
+                Debug.Log("fail - loginTracking: " + (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
             }
         }
     }
@@ -63,17 +63,17 @@ public class BraroLinAnalytics {
         // There is no null guard here, unlike loginTracking. Concatenating null is allowed in C#,
         // so nulls reach the plugins unchanged.
         Debug.Log("registrationTracking" + username + " - " + countryCode);
-        if (MelveLor.Instance.TYPE_DEVICE == 1) {
+        if (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1) {
             try {
                 HookPlugin.trackRegistrationCompletes(username, countryCode);
             } catch (System.Exception) {
-                Debug.Log("fail - registrationTracking: " + (MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
+                Debug.Log("fail - registrationTracking: " + (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
             }
-        } else if (MelveLor.Instance.TYPE_DEVICE == 0) {
+        } else if (MelveLor.MelveLor.Instance.TYPE_DEVICE == 0) {
             try {
                 BrarolinAndroidPlugin.registrationTracking(username, countryCode);
             } catch (System.Exception) {
-                Debug.Log("fail - registrationTracking: " + (MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
+                Debug.Log("fail - registrationTracking: " + (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
             }
         }
     }
@@ -86,19 +86,19 @@ public class BraroLinAnalytics {
     /// </summary>
     public static void startTutorialCompleteTracking() {
         Debug.Log("startTutorialCompleteTracking");
-        if (MelveLor.Instance.TYPE_DEVICE == 1) {
+        if (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1) {
             try {
                 // On iOS this maps to trackTutorialStarts. Pair it with
                 // endTutorialCompleteTracking so the plugins can measure the interval.
                 HookPlugin.trackTutorialStarts();
             } catch (System.Exception) {
-                Debug.Log("fail - startTutorialCompleteTracking: " + (MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
+                Debug.Log("fail - startTutorialCompleteTracking: " + (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
             }
-        } else if (MelveLor.Instance.TYPE_DEVICE == 0) {
+        } else if (MelveLor.MelveLor.Instance.TYPE_DEVICE == 0) {
             try {
                 BrarolinAndroidPlugin.startTutorialCompleteTracking();
             } catch (System.Exception) {
-                Debug.Log("fail - startTutorialCompleteTracking: " + (MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
+                Debug.Log("fail - startTutorialCompleteTracking: " + (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
             }
         }
     }
@@ -111,17 +111,17 @@ public class BraroLinAnalytics {
     /// </summary>
     public static void endTutorialCompleteTracking() {
         Debug.Log("endTutorialCompleteTracking");
-        if (MelveLor.Instance.TYPE_DEVICE == 1) {
+        if (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1) {
             try {
                 HookPlugin.trackTutorialCompletes();
             } catch (System.Exception) {
-                Debug.Log("fail - endTutorialCompleteTracking: " + (MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
+                Debug.Log("fail - endTutorialCompleteTracking: " + (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
             }
-        } else if (MelveLor.Instance.TYPE_DEVICE == 0) {
+        } else if (MelveLor.MelveLor.Instance.TYPE_DEVICE == 0) {
             try {
                 BrarolinAndroidPlugin.endTutorialCompleteTracking();
             } catch (System.Exception) {
-                Debug.Log("fail - endTutorialCompleteTracking: " + (MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
+                Debug.Log("fail - endTutorialCompleteTracking: " + (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
             }
         }
     }
@@ -132,17 +132,17 @@ public class BraroLinAnalytics {
     /// </summary>
     public static void pauseGameTracking() {
         Debug.Log("pauseGameTracking");
-        if (MelveLor.Instance.TYPE_DEVICE == 1) {
+        if (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1) {
             try {
                 HookPlugin.trackPauseGame();
             } catch (System.Exception) {
-                Debug.Log("fail - pauseGameTracking: " + (MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
+                Debug.Log("fail - pauseGameTracking: " + (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
             }
-        } else if (MelveLor.Instance.TYPE_DEVICE == 0) {
+        } else if (MelveLor.MelveLor.Instance.TYPE_DEVICE == 0) {
             try {
                 BrarolinAndroidPlugin.pauseGameTracking();
             } catch (System.Exception) {
-                Debug.Log("fail - pauseGameTracking: " + (MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
+                Debug.Log("fail - pauseGameTracking: " + (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
             }
         }
     }
@@ -158,17 +158,17 @@ public class BraroLinAnalytics {
     public static void levelStartTracking(string levelName, int levelNumber) {
         // The log line omits levelName and levelNumber, so they appear only in the plugin call.
         Debug.Log("levelStartTracking");
-        if (MelveLor.Instance.TYPE_DEVICE == 1) {
+        if (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1) {
             try {
                 HookPlugin.trackLevelStarts(levelName, levelNumber);
             } catch (System.Exception) {
-                Debug.Log("fail - levelStartTracking: " + (MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
+                Debug.Log("fail - levelStartTracking: " + (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
             }
-        } else if (MelveLor.Instance.TYPE_DEVICE == 0) {
+        } else if (MelveLor.MelveLor.Instance.TYPE_DEVICE == 0) {
             try {
                 BrarolinAndroidPlugin.levelStartTracking(levelName, levelNumber);
             } catch (System.Exception) {
-                Debug.Log("fail - levelStartTracking: " + (MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
+                Debug.Log("fail - levelStartTracking: " + (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
             }
         }
     }
@@ -181,19 +181,19 @@ public class BraroLinAnalytics {
     /// </summary>
     public static void levelCompleteTracking() {
         Debug.Log("levelCompleteTracking");
-        if (MelveLor.Instance.TYPE_DEVICE == 1) {
+        if (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1) {
             try {
                 // This event carries no level data. Only levelStartTracking sends the name and
                 // number.
                 HookPlugin.trackLevelCompletes();
             } catch (System.Exception) {
-                Debug.Log("fail - levelCompleteTracking: " + (MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
+                Debug.Log("fail - levelCompleteTracking: " + (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
             }
-        } else if (MelveLor.Instance.TYPE_DEVICE == 0) {
+        } else if (MelveLor.MelveLor.Instance.TYPE_DEVICE == 0) {
             try {
                 BrarolinAndroidPlugin.levelCompleteTracking();
             } catch (System.Exception) {
-                Debug.Log("fail - levelCompleteTracking: " + (MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
+                Debug.Log("fail - levelCompleteTracking: " + (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
             }
         }
     }
@@ -205,17 +205,17 @@ public class BraroLinAnalytics {
     /// </summary>
     public static void achievementCompleteTracking(string achievementName, string achievementReward) {
         Debug.Log("achievementCompleteTracking");
-        if (MelveLor.Instance.TYPE_DEVICE == 1) {
+        if (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1) {
             try {
                 HookPlugin.trackAchievementCompletes(achievementName, achievementReward);
             } catch (System.Exception) {
-                Debug.Log("fail - achievementCompleteTracking: " + (MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
+                Debug.Log("fail - achievementCompleteTracking: " + (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
             }
-        } else if (MelveLor.Instance.TYPE_DEVICE == 0) {
+        } else if (MelveLor.MelveLor.Instance.TYPE_DEVICE == 0) {
             try {
                 BrarolinAndroidPlugin.achievementCompleteTracking(achievementName, achievementReward);
             } catch (System.Exception) {
-                Debug.Log("fail - achievementCompleteTracking: " + (MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
+                Debug.Log("fail - achievementCompleteTracking: " + (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
             }
         }
     }
@@ -229,17 +229,17 @@ public class BraroLinAnalytics {
         // The flag is set before the plugin call and stays set even if the plugin throws. An end
         // can then still be sent. Repeated starts are not guarded and each one is forwarded.
         m_bInSession = true;
-        if (MelveLor.Instance.TYPE_DEVICE == 1) {
+        if (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1) {
             try {
                 HookPlugin.trackSessionStarts();
             } catch (System.Exception) {
-                Debug.Log("fail - startSessionTracking: " + (MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
+                Debug.Log("fail - startSessionTracking: " + (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
             }
-        } else if (MelveLor.Instance.TYPE_DEVICE == 0) {
+        } else if (MelveLor.MelveLor.Instance.TYPE_DEVICE == 0) {
             try {
                 BrarolinAndroidPlugin.startSessionTracking();
             } catch (System.Exception) {
-                Debug.Log("fail - startSessionTracking: " + (MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
+                Debug.Log("fail - startSessionTracking: " + (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
             }
         }
     }
@@ -255,17 +255,17 @@ public class BraroLinAnalytics {
         // again.
         m_bInSession = false;
         Debug.Log("endSessionTracking");
-        if (MelveLor.Instance.TYPE_DEVICE == 1) {
+        if (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1) {
             try {
                 HookPlugin.trackSessionEnds();
             } catch (System.Exception) {
-                Debug.Log("fail - endSessionTracking: " + (MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
+                Debug.Log("fail - endSessionTracking: " + (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
             }
-        } else if (MelveLor.Instance.TYPE_DEVICE == 0) {
+        } else if (MelveLor.MelveLor.Instance.TYPE_DEVICE == 0) {
             try {
                 BrarolinAndroidPlugin.endSessionTracking();
             } catch (System.Exception) {
-                Debug.Log("fail - endSessionTracking: " + (MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
+                Debug.Log("fail - endSessionTracking: " + (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
             }
         }
     }
@@ -299,21 +299,21 @@ public class BraroLinAnalytics {
     /// <param name="is_free">Určuje zda uživatel daný GoPlay token zakoupil v aplikaci nebo jej obdržel zdarma/z jiného vlastního zdroje. false Zakoupil. true Obdržel zdarma v aplikaci/Získal zdarma/Z jiného vlastního zdroje.</param>
     public static void purchaseTracking(string transaction_id, string exchange_option_type, string exchange_option_identifier, double goplay_token_value, int quantity, bool is_free, string segregation) {
         Debug.Log("purchaseTracking");
-        if (MelveLor.Instance.TYPE_DEVICE == 1) {
+        if (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1) {
             try {
                 // iOS takes segregation as the fourth argument, before the token value. Keep this
                 // order in step with the HookPlugin signature.
                 HookPlugin.purchaseTracking(transaction_id, exchange_option_type, exchange_option_identifier, segregation, goplay_token_value, quantity, is_free);
             } catch (System.Exception) {
-                Debug.Log("fail - purchaseTracking: " + (MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
+                Debug.Log("fail - purchaseTracking: " + (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
             }
-        } else if (MelveLor.Instance.TYPE_DEVICE == 0) {
+        } else if (MelveLor.MelveLor.Instance.TYPE_DEVICE == 0) {
             try {
                 // Android takes segregation last. Keep this order in step with the
                 // BrarolinAndroidPlugin signature.
                 BrarolinAndroidPlugin.purchaseTracking(transaction_id, exchange_option_type, exchange_option_identifier, goplay_token_value, quantity, is_free, segregation);
             } catch (System.Exception) {
-                Debug.Log("fail - purchaseTracking: " + (MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
+                Debug.Log("fail - purchaseTracking: " + (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
             }
         }
     }
@@ -326,17 +326,17 @@ public class BraroLinAnalytics {
         // The default is the empty string, returned for an unknown device type or a plugin
         // failure.
         string _countryCode = string.Empty;
-        if (MelveLor.Instance.TYPE_DEVICE == 1) {
+        if (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1) {
             try {
                 _countryCode = HookPlugin.getCurrentCountryCode();
             } catch (System.Exception) {
-                Debug.Log("fail - getCurrentCountryCode: " + (MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
+                Debug.Log("fail - getCurrentCountryCode: " + (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
             }
-        } else if (MelveLor.Instance.TYPE_DEVICE == 0) {
+        } else if (MelveLor.MelveLor.Instance.TYPE_DEVICE == 0) {
             try {
                 _countryCode = BrarolinAndroidPlugin.getCurrentCountryCode();
             } catch (System.Exception) {
-                Debug.Log("fail - getCurrentCountryCode: " + (MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
+                Debug.Log("fail - getCurrentCountryCode: " + (MelveLor.MelveLor.Instance.TYPE_DEVICE == 1 ? "IOS" : "Android"));
             }
         }
         // Callers cannot tell a failed lookup from an empty code returned by a plugin, so treat an

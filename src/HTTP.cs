@@ -112,6 +112,8 @@ public class HTTP : MonoBehaviour
                 _loginResult = new MelveLor.LoginResult();
             }
 
+            _loginResult.Session = res.Session;
+
             _loginResult.Profile = new MelveLor.UserProfile()
             {
                 CountryCode = res.Profile.CountryCode,
@@ -496,7 +498,7 @@ public class HTTP : MonoBehaviour
         {
             isInitTracker = true;
             Debug.Log("init App");
-            BraroLinAnalytics.StartFenroRiaTracker("USD");
+            BraroLinAnalytics.StartGoPlayTracker("USD");
         }
 
         if (isInitTracker && !bLoginTracking && instance.userProfile != null)

@@ -29,6 +29,7 @@ public class LoginGroup : MonoBehaviour {
 
     public void OnOkBtnClick()
     {
+        MelveLor.MelveLor.Instance.Login(userNameInput.text, passwordInput.text);
     }
 
     public void OnCancelBtnClick()

@@ -25,6 +25,7 @@ public class RegGroup : MonoBehaviour {
 
     public void OnOkBtnClick()
     {
+        MelveLor.MelveLor.Instance.Register(userNameInput.text, passwordInput.text, emailInput.text, string.Empty, referralInput.text, string.Empty, MelveLor.Gender.Other, string.Empty);
     }
 
 

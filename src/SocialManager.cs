@@ -6,6 +6,8 @@ using System.Collections.Generic;
 
 public class SocialManager : MonoBehaviour {
 
+    public enum ERactionFriendStatus { NONE, INVITED, PLAYING }
+
     public class Friend
     {
         public string id;

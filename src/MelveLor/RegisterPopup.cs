@@ -29,9 +29,9 @@ namespace MelveLor
 		{
 			RegisterPopup result;
 			// Creates the shared instance on first use and stores it in me.
-			if ((result = MelveLor.RegisterPopup.me) == null)
+			if ((result = RegisterPopup.me) == null)
 			{
-				result = (MelveLor.RegisterPopup.me = new RegisterPopup());
+				result = (RegisterPopup.me = new RegisterPopup());
 			}
 			return result;
 		}

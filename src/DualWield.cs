@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DualWield : SpecialSkill
+{
+    public bool Apply()
+    {
+        return Roll("rate", 30);
+    }
+}

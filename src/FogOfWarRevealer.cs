@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class FogOfWarRevealer : MonoBehaviour
+{
+    public float radius;
+}

@@ -1,0 +1,9 @@
+namespace MelveLor
+{
+    public enum Gender
+    {
+        Male,
+        Female,
+        Other
+    }
+}

@@ -1,0 +1,8 @@
+namespace MelveLor
+{
+    public enum OAuthTypes
+    {
+        Login,
+        Register
+    }
+}

@@ -1,0 +1,8 @@
+namespace MelveLor
+{
+    public enum SocialPlatforms
+    {
+        Facebook,
+        Google
+    }
+}

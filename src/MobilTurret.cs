@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class MobilTurret : Tower
+{
+    public override void OnMouseUp()
+    {
+        mouseDown = false;
+    }
+}

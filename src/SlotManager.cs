@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class SlotManager : MonoBehaviour
+{
+    public Slot generator;
+}

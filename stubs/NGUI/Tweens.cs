@@ -1,0 +1,75 @@
+// Stand-in for NGUI 2.x tweens: UITweener, TweenPosition, TweenAlpha.
+using UnityEngine;
+
+// Plays while enabled, from the current factor toward 1 (forward) or 0 (reverse); at the end it
+// reports to onFinished and eventReceiver.callWhenFinished, then disables itself unless a
+// handler restarted it.
+public abstract class UITweener : MonoBehaviour
+{
+    public delegate void OnFinished(UITweener tween);
+    public OnFinished onFinished;
+    public GameObject eventReceiver;
+    public string callWhenFinished;
+    public float duration = 1f;
+    public float delay;
+    public float factor;
+    public bool forward = true;
+    bool mStarted;
+    float mStartTime;
+
+    void Update()
+    {
+        if (!mStarted) { mStarted = true; mStartTime = Time.time + delay; }
+        if (Time.time < mStartTime) return;
+        float dir = forward ? 1f : -1f;
+        factor += (duration > 0f ? 1f / duration : 1000f) * dir * Time.deltaTime;
+        if (forward ? factor < 1f : factor > 0f) { Sample(factor, false); return; }
+        factor = Mathf.Clamp01(factor);
+        Sample(factor, true);
+        if (onFinished != null) onFinished(this);
+        if (eventReceiver != null && !string.IsNullOrEmpty(callWhenFinished))
+            eventReceiver.SendMessage(callWhenFinished, this);
+        if (forward ? factor >= 1f : factor <= 0f) enabled = false;
+    }
+
+    public void Play(bool forward)
+    {
+        this.forward = forward;
+        enabled = true;
+    }
+
+    public void Reset()
+    {
+        mStarted = false;
+        factor = forward ? 0f : 1f;
+        Sample(factor, false);
+    }
+
+    public void Sample(float factor, bool isFinished)
+    {
+        OnUpdate(Mathf.Clamp01(factor), isFinished);
+    }
+
+    protected abstract void OnUpdate(float factor, bool isFinished);
+}
+
+public class TweenPosition : UITweener
+{
+    public Vector3 from, to;
+
+    protected override void OnUpdate(float f, bool isFinished)
+    {
+        transform.localPosition = from * (1f - f) + to * f;
+    }
+}
+
+public class TweenAlpha : UITweener
+{
+    public float from = 1f, to = 1f;
+
+    protected override void OnUpdate(float f, bool isFinished)
+    {
+        UIWidget w = GetComponent<UIWidget>();
+        if (w != null) w.alpha = from + (to - from) * f;
+    }
+}
