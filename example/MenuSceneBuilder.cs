@@ -78,7 +78,7 @@ public static class MenuSceneBuilder
         return s;
     }
 
-    // The names of the labels a set of children share: one UILabel per name.
+    // One empty UILabel child per name.
     static void Labels(Transform parent, params string[] names)
     {
         foreach (string n in names) Label(parent, n, "");
@@ -91,20 +91,13 @@ public static class MenuSceneBuilder
         m.functionName = functionName;
     }
 
-    // An NGUI button: UIImageButton (or a UIToggleButton with its own on/off sprite), a click sound,
+    // An NGUI button: UIImageButton (or UIToggleButton), a click sound,
     // a UIButtonMessage to target.functionName and, with text, a "Label" child.
     static GameObject Button(Transform parent, string name, Component target, string functionName, string text = null, bool toggle = false)
     {
         GameObject g = Go(parent, name);
-        if (toggle)
-        {
-            g.AddComponent<UISprite>().spriteName = "on";
-            g.AddComponent<UIToggleButton>();
-        }
-        else
-        {
-            g.AddComponent<UIImageButton>();
-        }
+        if (toggle) g.AddComponent<UIToggleButton>();
+        else g.AddComponent<UIImageButton>();
         g.AddComponent<UIButtonSound>();
         if (functionName != null) Message(g, target, functionName);
         if (text != null) Label(g.transform, "Label", text);
@@ -318,7 +311,8 @@ public static class MenuSceneBuilder
         b.nameText = Label(t, "Name", "");
         b.desctiptionText = Label(t, "Description", "");
         b.miniMap = Sprite(t, "MiniMap", "map1");
-        b.showMoreText = ButtonLabel(Button(t, "ShowMore", b, "OnShowMoreClick", "Show more"));
+        b.showMoreText = Button(t, "ShowMore", b, "OnShowMoreClick").AddComponent<UILabel>();
+        b.showMoreText.text = "Show more";
         b.iconGroup = Go(t, "Icons");
         for (int i = 1; i <= 3; i++) Sprite(b.iconGroup.transform, "" + i, "mode_icon_" + i);
         b.fullDesGroup = Go(t, "FullDescription");

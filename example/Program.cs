@@ -143,7 +143,7 @@ public static class Host
     }
 
     // Same-named siblings: the first active match wins, else the first match.
-    static GameObject Find(string path)
+    public static GameObject Find(string path)
     {
         string[] parts = path.Split('/');
         GameObject best = null;

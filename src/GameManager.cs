@@ -127,11 +127,6 @@ public class GameManager : MonoBehaviour
         return map;
     }
 
-    public LevelConfig GetLevelConfig()
-    {
-        return levelConfig;
-    }
-
     // ---- gold, lives, waves ----
 
     public void AddGold(int amount)
@@ -513,6 +508,10 @@ public class GameManager : MonoBehaviour
         GameObject obj = PlaceBuilding(newName, old.transform.parent, old.transform.localPosition, old.GetCost() + cost, level);
         Building building = obj.GetComponent<Building>();
         building.OnUpgradeSelf(old);
+        if (old is Barrack && building is Barrack)
+        {
+            ((Barrack)building).SetSpawnPoint(((Barrack)old).GetSpawnPoint());
+        }
         Tower oldTower = old as Tower;
         Tower tower = building as Tower;
         if (oldTower != null && tower != null && oldTower.rotateJnt != null)

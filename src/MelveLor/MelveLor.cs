@@ -108,6 +108,10 @@ namespace MelveLor
                 }
                 else
                 {
+                    if (CanvasBraroLin.currentScreen == null)
+                    {
+                        LoginBrarolinScr.gI().Show();
+                    }
                     LoginBrarolinScr.gI().ShowMesseage(FailText(res));
                 }
                 if (OnLogin != null)
@@ -137,6 +141,10 @@ namespace MelveLor
                 }
                 else
                 {
+                    if (CanvasBraroLin.currentScreen == null)
+                    {
+                        RegisterBrarolinScr.gI().Show();
+                    }
                     RegisterBrarolinScr.gI().ShowMesseage(FailText(res));
                 }
                 if (OnRegister != null)

@@ -86,4 +86,21 @@ public class UIInput : MonoBehaviour
         get { return mText; }
         set { mText = value ?? ""; if (label != null) label.text = mText; }
     }
+
+    static UIInput selected;
+
+    void OnClick() { selected = this; }
+
+    void Update()
+    {
+        if (selected != this) return;
+        string t = mText;
+        foreach (char c in Input.inputString ?? "")
+        {
+            if (c == '\b') { if (t.Length > 0) t = t.Substring(0, t.Length - 1); }
+            else if (c >= ' ') t += c;
+        }
+        if (Input.GetKeyDown(KeyCode.Backspace) && t.Length > 0) t = t.Substring(0, t.Length - 1);
+        if (t != mText) text = t;
+    }
 }

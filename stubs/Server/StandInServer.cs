@@ -234,9 +234,8 @@ public sealed class StandInServer : IDisposable
                 r["saved_at"] = u.SavedAt;
                 return r;
             case "game/get-progress":
-                if (u.Data == null) return Fail("no saved progress");
                 r = Ok();
-                r["data"] = Get(f, "send_data", "true").ToLowerInvariant() == "false" ? "" : u.Data;
+                r["data"] = Get(f, "send_data", "true").ToLowerInvariant() == "false" ? "" : u.Data ?? "";
                 r["meta"] = u.Meta;
                 r["saved_at"] = u.SavedAt;
                 return r;

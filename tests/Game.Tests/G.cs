@@ -1,0 +1,67 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Starts the program as the host does, in this process: a fresh data folder, a fresh engine and the game's
+// statics back to a first start. With server: true the server stand-in runs on a free local port.
+public static class G
+{
+    public static string DataDir;
+    public static StandInServer Server;
+
+    public static void Start(bool server = false)
+    {
+        DataDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "td-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(DataDir);
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
+        if (Server != null) { Server.Dispose(); Server = null; }
+        if (server) Server = new StandInServer(0);
+        // Without a server every request is refused at once by a closed port on this machine.
+        Environment.SetEnvironmentVariable("BRAROLIN_URL", "http://127.0.0.1:" + (server ? Server.Port : 9) + "/api/1/");
+        Engine.Reset();
+        SetStatic(typeof(MenuScene), "loadedData", false);
+        Options.options = null;
+        MapSelect.gameData = null;
+        MapSelect.level = 0;
+        MapSelect.mode = 0;
+        HTTP._loginResult = null;
+        LoadingGroup.nextPanelId = 0;
+        GameLocalization.language = "English";
+        MelveLor.CanvasBraroLin.currentScreen = null;
+        Host.Setup();
+    }
+
+    public static void SetStatic(Type t, string field, object value)
+    {
+        t.GetField(field, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).SetValue(null, value);
+    }
+
+    public static string Run(params string[] commands)
+    {
+        StringBuilder sb = new StringBuilder();
+        foreach (string c in commands) sb.Append(Host.Execute(c));
+        return sb.ToString();
+    }
+
+    public static GameObject Find(string path)
+    {
+        return Host.Find(path);
+    }
+
+    public static T Get<T>(string path) where T : Component
+    {
+        GameObject g = Find(path);
+        Assert.True(g != null, path + " not found");
+        return g.GetComponent<T>();
+    }
+
+    public static string Label(string path)
+    {
+        return Get<UILabel>(path).text;
+    }
+}
