@@ -100,6 +100,20 @@ public class GameManager : MonoBehaviour
         }
     }
 
+    // Options toggled in the battle's menu are kept when the app pauses or quits here, as the menu scene does.
+    void OnApplicationPause(bool pause)
+    {
+        if (pause && Options.options != null)
+        {
+            MenuScene.SaveOptions();
+        }
+    }
+
+    void OnApplicationQuit()
+    {
+        OnApplicationPause(true);
+    }
+
     public static Object GetPrefabs(string name)
     {
         return Resources.Load(name);

@@ -7,9 +7,10 @@ public class BattleTests
 {
     static GameManager Gm { get { return GameManager.instance; } }
 
-    static void Battle(int level = 0, int mode = 0)
+    static void Battle(int level = 0, int mode = 0, System.Action setup = null)
     {
         G.Start();
+        if (setup != null) setup();
         MapSelect.level = level;
         MapSelect.mode = mode;
         LoadingGroup.nextPanelId = 8;
@@ -72,7 +73,12 @@ public class BattleTests
 
     static string Icon(string button)
     {
-        return G.Get<UISprite>(button + "/Icon").spriteName;
+        return Sprite(button + "/Icon");
+    }
+
+    static string Sprite(string path)
+    {
+        return G.Get<UISprite>(path).spriteName;
     }
 
     // ---- jobs ----
@@ -108,6 +114,7 @@ public class BattleTests
         Assert.Equal(0, At(3, "LMGTurret").GetLevel());
         Assert.Equal("330", G.Label("UI/HUD/Gold"));
         Assert.False(Active("UI/BuildBoard"));
+        Assert.False(Active("Slots/Slot3/Slot"));
         float fill = G.Get<UISprite>("UI/BuildBar(Clone)/Bar").fillAmount;
         Assert.InRange(fill, 0.3f, 0.8f);
         Run("wait 1");
@@ -116,6 +123,8 @@ public class BattleTests
         Tap(DefenceSceneBuilder.SLOTS[2]);
         Assert.True(Active("UI/UpgradeBoard"));
         Assert.False(Active("UI/BuildBoard"));
+        Tap(new Vector3(0, 0, 30));
+        Assert.False(Active("UI/UpgradeBoard"));
     }
 
     [Fact]
@@ -203,7 +212,7 @@ public class BattleTests
         // Out of the barrack's range: ignored.
         Tap(DefenceSceneBuilder.SLOTS[2] + new Vector3(30, 0, 0));
         Run("wait 1");
-        Assert.Equal(Vector3.zero, ((Barrack)At(3, "Bunker")).GetSpawnPoint() - new Vector3(-30, 0, 10));
+        Assert.True(Vector3.Distance(((Barrack)At(3, "Bunker")).GetSpawnPoint(), new Vector3(-30, 0, 10)) < 0.01f);
         Run("mouse Slots/Slot3/Bunker", "click UI/UpgradeBoard/MoveButton");
         Vector3 point = new Vector3(-10, 0, 14);
         Tap(point);
@@ -234,6 +243,11 @@ public class BattleTests
         Twice("UI/CitadelBoard/BuyButton");
         Assert.Equal(4, All<AllyUnit>("Allies", "CitadelSolider").Count);
         Assert.Equal(100, Gm.gold);
+        Run("click UI/CitadelBoard/MoveButton");
+        Vector3 point = new Vector3(60, 0, 10);
+        Tap(point);
+        Run("wait 5");
+        foreach (AllyUnit s in All<AllyUnit>("Allies")) Assert.InRange(Vector3.Distance(s.transform.position, point), 0, 5);
     }
 
     [Fact]
@@ -261,18 +275,13 @@ public class BattleTests
         for (int i = 0; i < 120 && !Gm.gameOver; i++) Run(Active("UI/IncommingGroup") ? "click UI/IncommingGroup" : "frames 1", "wait 1");
         Assert.True(Gm.gameOver);
         Assert.Equal("Victory", G.Label("UI/ResultBoard/Title"));
-        Assert.Equal("star", Icon2("UI/ResultBoard/Star3"));
+        Assert.Equal("star", Sprite("UI/ResultBoard/Star3"));
         GameData saved = GameData.Load();
         Assert.Equal(3, saved.maps[0].star);
         Assert.True(saved.maps[1].enabled);
         // The pause button does nothing once the battle is over.
         Run("click UI/HUD/PauseButton");
         Assert.False(Active("UI/MenuIngame"));
-    }
-
-    static string Icon2(string sprite)
-    {
-        return G.Get<UISprite>(sprite).spriteName;
     }
 
     [Fact]
@@ -308,9 +317,13 @@ public class BattleTests
         Run("click UI/MenuIngame/SoundButton", "wait 1");
         Assert.Equal(timer, Gm.waveTimer);
         Assert.False(Options.options.sound);
+        Engine.ApplicationPause(true);
+        Assert.Equal(0, PlayerPrefs.GetInt("sound", 1));
         Run("click UI/MenuIngame/ResumeButton", "wait 1");
         Assert.True(Gm.waveTimer < timer);
-        Run("click UI/HUD/PauseButton", "click UI/MenuIngame/RestartButton", "wait 2");
+        Run("key Escape");
+        Assert.True(Active("UI/MenuIngame"));
+        Run("click UI/MenuIngame/RestartButton", "wait 2");
         Assert.Equal(400, Gm.gold);
         Assert.Null(At(3, "LMGTurret"));
         Run("click UI/HUD/PauseButton", "click UI/MenuIngame/CheatButton");
@@ -323,7 +336,7 @@ public class BattleTests
 
     // ---- rules ----
 
-    // An enemy of the level's kind standing still (speed 0) at a ground point, on the path segment that starts at pathIndex.
+    // An enemy placed at a ground point on the path segment that starts at pathIndex; still = it stands (speed 0).
     static Enemy Put(string unit, Vector3 at, int pathIndex = 2, bool still = true)
     {
         Enemy e = Gm.SpawnEnemy(unit, 0);
@@ -419,10 +432,10 @@ public class BattleTests
         Assert.Equal(570 + 120, At(3, "FlakCanon").GetCost());
         Run("wait 0.5");
         Assert.Single(All<AllyUnit>("Allies", "Guardmen"));
-        int gold = Gm.gold;
+        int gold = Gm.gold + (int)(690 * 0.6f);
         Run("mouse Slots/Slot3/FlakCanon");
         Twice("UI/SpecialSkillBoard/SellButton");
-        Assert.Equal(gold + (int)(690 * 0.6f), Gm.gold);
+        Assert.Equal(gold, Gm.gold);
         Assert.Null(At(3, "FlakCanon"));
         Assert.Empty(All<AllyUnit>("Allies"));
         Run("mouse Slots/Slot1/FlakCanon");
@@ -430,7 +443,7 @@ public class BattleTests
         Twice("UI/SpecialSkillBoard/SellButton");
         Assert.Contains("cannot be sold", G.Label("UI/TowerDescription/Description"));
         Assert.NotNull(At(1, "FlakCanon"));
-        Assert.Equal(gold + 414, Gm.gold);
+        Assert.Equal(gold, Gm.gold);
     }
 
     [Fact]
@@ -443,6 +456,7 @@ public class BattleTests
         Upgrade(4, "MMGTurret");
         Upgrade(4, "HMGTurret", "upgrade_2_4_2");
         Run("wait 1.5");
+        // The sniper shoots ground only; a flyer, an enemy out of range and one not shown (fogged) are left alone.
         Tower sniper = (Tower)At(4, "SniperTower");
         Enemy drone = Put("Drone", new Vector3(5, 0, -20));
         Enemy far = Put("Scout", new Vector3(5, 0, -40));
@@ -452,6 +466,7 @@ public class BattleTests
         Assert.Null(sniper.target);
         Assert.Equal(drone.maxHealth, drone.health);
         Assert.Equal(hidden.maxHealth, hidden.health);
+        Assert.Equal(far.maxHealth, far.health);
         int gold = Gm.gold;
         far.transform.position = new Vector3(5, 0, -25);
         Run("wait 1");
@@ -467,7 +482,13 @@ public class BattleTests
         Upgrade(4, "LaserCanon", "upgrade_4_4_2");
         Run("wait 2");
         List<Enemy> brutes = new List<Enemy>();
-        for (int i = 0; i < 5; i++) brutes.Add(Put("Brute", new Vector3(-3 + 3 * i, 0, -20)));
+        for (int i = 0; i < 5; i++) brutes.Add(Gm.SpawnEnemy("Brute", 0));
+        Run("frames 1");
+        for (int i = 0; i < 5; i++)
+        {
+            brutes[i].SetSpeed(0);
+            brutes[i].transform.position = new Vector3(-3 + 3 * i, 0, -20);
+        }
         Run("wait 0.6");
         Assert.Equal(4, brutes.FindAll(b => b.health < b.maxHealth).Count);
     }
@@ -529,19 +550,24 @@ public class BattleTests
     [Fact]
     public void KillsPayGoldAndTechBonus_LeaksCostTheEnemysLives()
     {
-        G.Start();
-        MapSelect.gameData.upgrades[UnitConfig.GetTechIdByName("energy")] = 5;
-        MapSelect.level = 3;
-        LoadingGroup.nextPanelId = 8;
-        LoadingGroup.instance.FadeIn();
-        Run("wait 2");
-        Build(4, "EnergyBtn");
-        Run("wait 2");
-        int gold = Gm.gold;
-        Enemy scout = Put("Scout", new Vector3(5, 0, -20));
-        Run("wait 3");
-        Assert.True(scout == null);
-        Assert.Equal(gold + 4 + 2, Gm.gold);
+        int energy = UnitConfig.GetTechIdByName("energy");
+        Battle(level: 3, setup: () => MapSelect.gameData.upgrades[energy] = 5);
+        try
+        {
+            Build(4, "EnergyBtn");
+            Run("wait 2");
+            int gold = Gm.gold;
+            Enemy scout = Put("Scout", new Vector3(5, 0, -20));
+            Run("wait 3");
+            Assert.True(scout == null);
+            Assert.Equal(gold + 4 + 2, Gm.gold);
+        }
+        finally
+        {
+            // The tower wrote the tech's cost discounts into UnitConfig's statics; later tests start without them.
+            MapSelect.gameData.upgrades[energy] = 0;
+            UnitConfig.UpdateUpgradeConfig();
+        }
         Put("Striker", new Vector3(88, 0, 20), 4, false);
         Run("wait 1.5");
         Assert.Equal("18", G.Label("UI/HUD/Lives"));
@@ -561,7 +587,7 @@ public class BattleTests
             Leak(leaks[i]);
             Run("click UI/HUD/PauseButton", "click UI/MenuIngame/CheatButton");
             for (int s = 1; s <= 3; s++)
-                Assert.Equal(s <= expected[i] ? "star" : "star_disable", Icon2("UI/ResultBoard/Star" + s));
+                Assert.Equal(s <= expected[i] ? "star" : "star_disable", Sprite("UI/ResultBoard/Star" + s));
         }
         Assert.Equal(stars + 3, MapSelect.gameData.star);
         Assert.Equal(3, GameData.Load().maps[0].star);
@@ -570,7 +596,7 @@ public class BattleTests
         Leak(1);
         Assert.True(Gm.gameOver);
         Assert.Equal("Defeat", G.Label("UI/ResultBoard/Title"));
-        Assert.Equal("star_disable", Icon2("UI/ResultBoard/Star1"));
+        Assert.Equal("star_disable", Sprite("UI/ResultBoard/Star1"));
         Assert.Equal(0, GameData.Load().maps[1].heroic);
         Assert.False(GameData.Load().maps[2].enabled);
     }

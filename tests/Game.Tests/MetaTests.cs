@@ -43,6 +43,7 @@ public class MetaTests
     }
 
     static GameData Data { get { return MapSelect.gameData; } }
+
     // Host commands; the host reports a script's exception as "<Type>Exception: ...", which fails the test.
     static string Run(params string[] c)
     {
@@ -50,7 +51,6 @@ public class MetaTests
         Assert.DoesNotContain("Exception: ", s);
         return s;
     }
-
 
     static bool On(string path) { return G.Find(path).activeInHierarchy; }
     static bool Enabled(string path) { return G.Get<UIImageButton>(path).enabled; }
@@ -459,10 +459,11 @@ public class MetaTests
     public void Store_PaidPurchaseIsUploaded_UnpaidAndUnknownProductsChangeNothing()
     {
         Login();
+        string before = Json(Data);
         MyStoreKitGUIManager.instance.PurchaseProduct(MyStoreKitGUIManager.SKILL_2);
-        Assert.Null(Data.skills[3]);
         StandInStore.TestPaymentsAccepted = true;
         MyStoreKitGUIManager.instance.PurchaseProduct("com.example.unknown");
+        Assert.Equal(before, Json(Data));
         MyStoreKitGUIManager.instance.PurchaseProduct(MyStoreKitGUIManager.SKILL_2);
         Run("frames 2");
         Assert.Equal("Overcharge", Data.skills[3]);
