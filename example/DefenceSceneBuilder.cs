@@ -1,6 +1,7 @@
 // The "defence" (battle) scene and its prefabs: map, path, slots, citadel, cameras, NGUI boards; blank art.
 using System;
 using UnityEngine;
+using static SceneKit;
 
 public static class DefenceSceneBuilder
 {
@@ -40,28 +41,6 @@ public static class DefenceSceneBuilder
 
     // ---- helpers ----
 
-    static GameObject Go(Transform parent, string name, bool active = true)
-    {
-        GameObject g = new GameObject(name);
-        if (parent != null) g.transform.SetParent(parent, false);
-        if (!active) g.SetActive(false);
-        return g;
-    }
-
-    static UILabel Label(Transform parent, string name, string text = "")
-    {
-        UILabel l = Go(parent, name).AddComponent<UILabel>();
-        l.text = text;
-        return l;
-    }
-
-    static UISprite Sprite(Transform parent, string name, string spriteName)
-    {
-        UISprite s = Go(parent, name).AddComponent<UISprite>();
-        s.spriteName = spriteName;
-        return s;
-    }
-
     static ParticleSystem Particle(Transform parent, string name)
     {
         GameObject g = Go(parent, name);
@@ -83,9 +62,7 @@ public static class DefenceSceneBuilder
             g.AddComponent<UIImageButton>();
         }
         g.AddComponent<UIButtonSound>();
-        UIButtonMessage m = g.AddComponent<UIButtonMessage>();
-        m.target = target.gameObject;
-        m.functionName = functionName;
+        Message(g, target, functionName);
         if (cost) Sprite(g.transform, "Background", "button_bg");
         if (icon != null) Sprite(g.transform, "Icon", icon);
         if (cost)

@@ -2,6 +2,7 @@
 using System;
 using UnityEngine;
 using MelveLor;
+using static SceneKit;
 
 public static class MenuSceneBuilder
 {
@@ -56,39 +57,10 @@ public static class MenuSceneBuilder
 
     // ---- helpers ----
 
-    static GameObject Go(Transform parent, string name, bool active = true)
-    {
-        GameObject g = new GameObject(name);
-        if (parent != null) g.transform.SetParent(parent, false);
-        if (!active) g.SetActive(false);
-        return g;
-    }
-
-    static UILabel Label(Transform parent, string name, string text)
-    {
-        UILabel l = Go(parent, name).AddComponent<UILabel>();
-        l.text = text;
-        return l;
-    }
-
-    static UISprite Sprite(Transform parent, string name, string spriteName)
-    {
-        UISprite s = Go(parent, name).AddComponent<UISprite>();
-        s.spriteName = spriteName;
-        return s;
-    }
-
     // One empty UILabel child per name.
     static void Labels(Transform parent, params string[] names)
     {
         foreach (string n in names) Label(parent, n, "");
-    }
-
-    static void Message(GameObject button, Component target, string functionName)
-    {
-        UIButtonMessage m = button.AddComponent<UIButtonMessage>();
-        m.target = target.gameObject;
-        m.functionName = functionName;
     }
 
     // An NGUI button: UIImageButton (or UIToggleButton), a click sound,

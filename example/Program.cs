@@ -63,7 +63,12 @@ public static class Host
             case "frames": Frames((int)Num(a, 0) - 1); break;
             case "wait": Frames((int)Math.Round(Num(a, 0) * 30f) - 1); break;
             case "click": Send(arg, "OnClick"); break;
-            case "mouse": Send(arg, "OnMouseDown", "OnMouseUp"); break;
+            case "mouse":
+                GameObject hit = Find(arg);
+                Collider col = hit != null ? hit.GetComponent<Collider>() : null;
+                if (col == null || !col.enabled) Console.WriteLine(arg + ": no enabled collider");
+                else Send(arg, "OnMouseDown", "OnMouseUp");
+                break;
             case "tap":
                 Point(Num(a, 0), Num(a, 1));
                 Input.mouseHeld = true;

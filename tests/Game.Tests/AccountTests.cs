@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.Net.Http;
-using System.Text.Json;
 using UnityEngine;
 using Xunit;
 
@@ -11,55 +9,13 @@ public class AccountTests
         User = "tap 600 330", Pass = "tap 600 410", Confirm = "tap 600 490", SignUpBtn = "tap 640 655",
         Back = "tap 430 40", LangBox = "tap 790 30", Home = "click UI/MapSelect/Buttons/HomeButton";
 
-    static void StartGame()
-    {
-        G.Start(server: true);
-        ResetSdk();
-    }
+    static string Str(Dictionary<string, object> e, string key) { return e[key].ToString(); }
 
-    // The program started again on the same data folder and server.
-    static void Restart()
-    {
-        Engine.Reset();
-        G.SetStatic(typeof(MenuScene), "loadedData", false);
-        Options.options = null;
-        MapSelect.gameData = null;
-        HTTP._loginResult = null;
-        LoadingGroup.nextPanelId = 0;
-        GameLocalization.language = "English";
-        MelveLor.CanvasBraroLin.currentScreen = null;
-        ResetSdk();
-        Host.Setup();
-    }
+    static bool Ok(Dictionary<string, object> e) { return (bool)e["success"]; }
 
-    // The SDK's own statics (language, screens, analytics session) as at a first start.
-    static void ResetSdk()
-    {
-        if (MelveLor.MyLanguage.sLang != null) MelveLor.MyLanguage.currentLang = MelveLor.MyLanguage.sLang[0];
-        MelveLor.LoginBrarolinScr.me = null;
-        MelveLor.RegisterBrarolinScr.me = null;
-        G.SetStatic(typeof(MelveLor.SelectLanguagesPopup), "me", null);
-        G.SetStatic(typeof(BraroLinAnalytics), "m_bInSession", false);
-    }
+    static string Register(string user, string pw) { return Str(G.Post("account/register", "username", user, "password", pw), "session"); }
 
-    static JsonElement Post(string path, params string[] kv)
-    {
-        Dictionary<string, string> form = new Dictionary<string, string>();
-        for (int i = 0; i < kv.Length; i += 2) form[kv[i]] = kv[i + 1];
-        using (HttpClient c = new HttpClient())
-        {
-            string url = "http://127.0.0.1:" + G.Server.Port + "/api/1/" + path;
-            return JsonDocument.Parse(c.PostAsync(url, new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result).RootElement;
-        }
-    }
-
-    static string Str(JsonElement e, string key) { return e.GetProperty(key).ToString(); }
-
-    static bool Ok(JsonElement e) { return e.GetProperty("success").GetBoolean(); }
-
-    static string Register(string user, string pw) { return Str(Post("account/register", "username", user, "password", pw), "session"); }
-
-    static bool SessionValid(string session) { return Ok(Post("account/profile", "session", session)); }
+    static bool SessionValid(string session) { return Ok(G.Post("account/profile", "session", session)); }
 
     static string Progress(int star, int barrackLevel = 0)
     {
@@ -71,14 +27,14 @@ public class AccountTests
 
     static GameData ServerProgress(string user, string pw)
     {
-        string s = Str(Post("account/login", "username", user, "password", pw), "session");
-        return GameData.ParseGameData(Str(Post("game/get-progress", "session", s), "data"));
+        string s = Str(G.Post("account/login", "username", user, "password", pw), "session");
+        return GameData.ParseGameData(Str(G.Post("game/get-progress", "session", s), "data"));
     }
 
     static int Saved(string user, string pw, string data)
     {
-        string s = Str(Post("account/login", "username", user, "password", pw), "session");
-        return Post("game/save-progress", "session", s, "data", data).GetProperty("saved_at").GetInt32();
+        string s = Str(G.Post("account/login", "username", user, "password", pw), "session");
+        return (int)(long)G.Post("game/save-progress", "session", s, "data", data)["saved_at"];
     }
 
     static string SdkLogin(string user, string pw)
@@ -119,7 +75,7 @@ public class AccountTests
     [Fact]
     public void Job01_Start()
     {
-        StartGame();
+        G.Start(server: true);
         Assert.True(Active("UI/Menu/StartButton"));
         Assert.False(Active("UI/MapSelect"));
         Assert.Empty(Engine.GuiDrawn);
@@ -132,7 +88,7 @@ public class AccountTests
         PlayerPrefs.SetInt("music", 0);
         PlayerPrefs.SetString("Language", "Chinese");
         GameData.Save(new GameData { star = 4 });
-        Restart();
+        G.Restart();
         Assert.True(Active("UI/Menu/StartButton"));
         Assert.False(Options.options.music);
         Assert.True(Options.options.sound);
@@ -143,7 +99,7 @@ public class AccountTests
     [Fact]
     public void Job02_Login()
     {
-        StartGame();
+        G.Start(server: true);
         Register("alice", "secret1");
         G.Run(Open, User, "type al", Pass, "type secret1", LoginBtn);
         Assert.StartsWith("Username: 3-20", Drawn(455, 440));
@@ -159,23 +115,23 @@ public class AccountTests
     [Fact]
     public void Job03_Register()
     {
-        StartGame();
+        G.Start(server: true);
         G.Run(Open, SignUpLink, User, "type bob", Pass, "type pw1", Confirm, "type pw2", SignUpBtn);
         Assert.Equal("The passwords do not match", Drawn(460, 525));
-        Assert.False(Ok(Post("account/login", "username", "bob", "password", "pw1")));
+        Assert.False(Ok(G.Post("account/login", "username", "bob", "password", "pw1")));
 
         G.Run(Confirm, "key Backspace", "type 1", SignUpBtn, "wait 1");
         AtMapSelect("0/75");
         Assert.True(SessionValid(Session()));
-        Assert.True(Ok(Post("account/login", "username", "bob", "password", "pw1")));
+        Assert.True(Ok(G.Post("account/login", "username", "bob", "password", "pw1")));
     }
 
     [Fact]
     public void Job04_ResumeSession()
     {
-        StartGame();
-        Post("game/save-progress", "session", Register("alice", "secret1"), "data", Progress(3));
-        PlayerPrefs.SetString(HTTP.BRAROLIN, Str(Post("account/login", "username", "alice", "password", "secret1"), "session"));
+        G.Start(server: true);
+        G.Post("game/save-progress", "session", Register("alice", "secret1"), "data", Progress(3));
+        PlayerPrefs.SetString(HTTP.BRAROLIN, Str(G.Post("account/login", "username", "alice", "password", "secret1"), "session"));
         G.Run(Open, "wait 1");
         AtMapSelect("3/75");
         Assert.Empty(Engine.GuiDrawn);
@@ -196,7 +152,7 @@ public class AccountTests
     [Fact]
     public void Job05_SdkLanguage()
     {
-        StartGame();
+        G.Start(server: true);
         G.Run(Open, LangBox);
         Assert.True(Shown("中文") && Shown("English"));
         G.Run("tap 640 390");
@@ -215,7 +171,7 @@ public class AccountTests
     [Fact]
     public void Job06_Logout()
     {
-        StartGame();
+        G.Start(server: true);
         Register("alice", "secret1");
         SdkLogin("alice", "secret1");
         string session = Session();
@@ -234,8 +190,8 @@ public class AccountTests
     [Fact]
     public void Job07_CloudProgress()
     {
-        StartGame();
-        Post("game/save-progress", "session", Register("carol", "pw1"), "data", Progress(6));
+        G.Start(server: true);
+        G.Post("game/save-progress", "session", Register("carol", "pw1"), "data", Progress(6));
         GameData.Save(new GameData { star = 1 }, "carol");
         SdkLogin("carol", "pw1");
         AtMapSelect("6/75");
@@ -251,7 +207,7 @@ public class AccountTests
     [Fact]
     public void Job08_Settings()
     {
-        StartGame();
+        G.Start(server: true);
         Register("alice", "secret1");
         SdkLogin("alice", "secret1");
         G.Run("click UI/Settings/SoundButton", "click UI/Settings/MusicButton", "click UI/Settings/VibrateButton");
@@ -274,7 +230,7 @@ public class AccountTests
     [Fact]
     public void Job09_GameLanguage()
     {
-        StartGame();
+        G.Start(server: true);
         Register("alice", "secret1");
         SdkLogin("alice", "secret1");
         G.Run("click UI/Settings/LanguageButton", "click UI/MapSelect/Buttons/UpgradeButton", "click UI/TechTree/Techs/barrack/1");
@@ -291,7 +247,7 @@ public class AccountTests
     [Fact]
     public void Job20_Analytics()
     {
-        StartGame();
+        G.Start(server: true);
         string log = G.Run(Open, SignUpLink, User, "type bob", Pass, "type pw1", Confirm, "type pw1", SignUpBtn, "wait 1");
         Assert.Contains("BrarolinAndroidPlugin.registrationTracking(bob, )", log);
         Assert.Contains("BrarolinAndroidPlugin.loginTracking(bob)", log);
@@ -299,7 +255,7 @@ public class AccountTests
         Assert.Contains("BrarolinAndroidPlugin.endSessionTracking()", G.Run(Home, "wait 1"));
 
         Saved("bob", "pw1", Progress(10));
-        Post("test/add-exchange", "username", "bob", "exchange_option_identifier", MyStoreKitGUIManager.HERO_1, "transaction_id", "T9");
+        G.Post("test/add-exchange", "username", "bob", "exchange_option_identifier", MyStoreKitGUIManager.HERO_1, "transaction_id", "T9");
         log = SdkLogin("bob", "pw1");
         Assert.Contains("BrarolinAndroidPlugin.purchaseTracking(T9, item, " + MyStoreKitGUIManager.HERO_1 + ", 0, 1, False, )", log);
         log = G.Run("click UI/MapSelect/Buttons/UpgradeButton", "click UI/TechTree/Techs/barrack/1", "click UI/TechTree/UpgradeButton",
@@ -310,7 +266,7 @@ public class AccountTests
     [Fact]
     public void LoginScreen_RefusesBadInputLocally()
     {
-        StartGame();
+        G.Start(server: true);
         Register("alice", "secret1");
         string[][] cases =
         {
@@ -331,7 +287,7 @@ public class AccountTests
     [Fact]
     public void RegisterScreen_RefusesBadInputLocally()
     {
-        StartGame();
+        G.Start(server: true);
         string[][] cases =
         {
             new[] { "bo", "pw1", "pw1", "Username: 3-20" },
@@ -346,13 +302,13 @@ public class AccountTests
             Assert.Equal("", Session());
             G.Run(Back, Back);
         }
-        Assert.Equal("wrong username or password", Str(Post("account/login", "username", "bob", "password", "pw1"), "message"));
+        Assert.Equal("wrong username or password", Str(G.Post("account/login", "username", "bob", "password", "pw1"), "message"));
     }
 
     [Fact]
     public void ProgressTimestamp_NewerCopyWins()
     {
-        StartGame();
+        G.Start(server: true);
         Register("dan", "pw1");
         int t = Saved("dan", "pw1", Progress(5));
         GameData.Save(new GameData { star = 2 }, "dan");
@@ -384,7 +340,7 @@ public class AccountTests
     [Fact]
     public void ServerRefusals_ShowTheServersMessage()
     {
-        StartGame();
+        G.Start(server: true);
         Register("alice", "secret1");
         SdkLogin("alice", "wrong1");
         Assert.Equal("wrong username or password", Drawn(455, 440));
@@ -396,7 +352,7 @@ public class AccountTests
         Assert.Equal("", Session());
 
         PlayerPrefs.SetString(HTTP.BRAROLIN, "refused");
-        Restart();
+        G.Restart();
         G.Run(Open, "wait 1", "click UI/AccountBoard/LoginGroup/UserName", "type alice",
               "click UI/AccountBoard/LoginGroup/Password", "type nope1", "click UI/AccountBoard/LoginGroup/OkButton", "frames 2");
         Assert.Equal("wrong username or password", Drawn(455, 440));

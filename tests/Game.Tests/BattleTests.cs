@@ -15,32 +15,24 @@ public class BattleTests
         MapSelect.mode = mode;
         LoadingGroup.nextPanelId = 8;
         LoadingGroup.instance.FadeIn();
-        Run("wait 2");
+        G.Play("wait 2");
         Assert.NotNull(Gm);
-    }
-
-    static string Run(params string[] commands)
-    {
-        string s = G.Run(commands);
-        Assert.DoesNotContain("Exception", s);
-        Assert.DoesNotContain("not found or inactive", s);
-        return s;
     }
 
     static void Twice(string button)
     {
-        Run("click " + button, "click " + button);
+        G.Play("click " + button, "click " + button);
     }
 
     static void Build(int slot, string button)
     {
-        Run("mouse Slots/Slot" + slot);
+        G.Play("mouse Slots/Slot" + slot);
         Twice("UI/BuildBoard/" + button);
     }
 
     static void Upgrade(int slot, string building, string button = "upgrade_icon")
     {
-        Run("mouse Slots/Slot" + slot + "/" + building);
+        G.Play("mouse Slots/Slot" + slot + "/" + building);
         Twice("UI/UpgradeBoard/" + button);
     }
 
@@ -62,7 +54,7 @@ public class BattleTests
     static void Tap(Vector3 world)
     {
         Vector3 p = Camera.main.WorldToScreenPoint(world);
-        Run("tap " + (int)p.x + " " + (int)(Screen.height - p.y));
+        G.Play("tap " + (int)p.x + " " + (int)(Screen.height - p.y));
     }
 
     static bool Active(string path)
@@ -91,13 +83,13 @@ public class BattleTests
         Assert.Equal("415", G.Label("UI/HUD/Gold"));
         Assert.Equal("20", G.Label("UI/HUD/Lives"));
         Assert.Equal("Wave 0/3", G.Label("UI/HUD/Wave"));
-        Run("mouse Slots/Slot3");
+        G.Play("mouse Slots/Slot3");
         Assert.Equal("build_arttilery_icon", Icon("UI/BuildBoard/ArtilleryBtn"));
         Assert.Equal("lock_icon", Icon("UI/BuildBoard/EnergyBtn"));
         Twice("UI/BuildBoard/EnergyBtn");
         Assert.Equal("Locked", G.Label("UI/TowerDescription/Name"));
         Assert.Equal(415, Gm.gold);
-        Run("wait 6");
+        G.Play("wait 6");
         Assert.Equal("Wave 1/3", G.Label("UI/HUD/Wave"));
         Assert.Equal(3, All<Enemy>("Enemies", "Trooper").Count);
     }
@@ -106,18 +98,18 @@ public class BattleTests
     public void Job22_Build()
     {
         Battle();
-        Run("mouse Slots/Slot3", "click UI/BuildBoard/TowerBtn");
+        G.Play("mouse Slots/Slot3", "click UI/BuildBoard/TowerBtn");
         Assert.Equal("LMG Turret", G.Label("UI/TowerDescription/Name"));
         Assert.Equal("mark_selected", Icon("UI/BuildBoard/TowerBtn"));
         Assert.Null(At(3, "LMGTurret"));
-        Run("click UI/BuildBoard/TowerBtn", "wait 0.5");
+        G.Play("click UI/BuildBoard/TowerBtn", "wait 0.5");
         Assert.Equal(0, At(3, "LMGTurret").GetLevel());
         Assert.Equal("330", G.Label("UI/HUD/Gold"));
         Assert.False(Active("UI/BuildBoard"));
         Assert.False(Active("Slots/Slot3/Slot"));
         float fill = G.Get<UISprite>("UI/BuildBar(Clone)/Bar").fillAmount;
         Assert.InRange(fill, 0.3f, 0.8f);
-        Run("wait 1");
+        G.Play("wait 1");
         Assert.Null(G.Find("UI/BuildBar(Clone)"));
         // A tap on the built slot reaches the building, not a second build board.
         Tap(DefenceSceneBuilder.SLOTS[2]);
@@ -133,13 +125,13 @@ public class BattleTests
         Battle();
         Gm.AddGold(600);
         Build(3, "TowerBtn");
-        Run("mouse Slots/Slot3/LMGTurret", "click UI/UpgradeBoard/upgrade_icon");
+        G.Play("mouse Slots/Slot3/LMGTurret", "click UI/UpgradeBoard/upgrade_icon");
         Assert.Equal("MMG Turret", G.Label("UI/TowerDescription/Name"));
         Assert.NotNull(At(3, "LMGTurret"));
-        Run("click UI/UpgradeBoard/upgrade_icon");
+        G.Play("click UI/UpgradeBoard/upgrade_icon");
         Assert.Equal(1, At(3, "MMGTurret").GetLevel());
         Upgrade(3, "MMGTurret");
-        Run("mouse Slots/Slot3/HMGTurret");
+        G.Play("mouse Slots/Slot3/HMGTurret");
         Assert.False(Active("UI/UpgradeBoard/upgrade_icon"));
         Assert.True(Active("UI/UpgradeBoard/upgrade_2_4_1"));
         Twice("UI/UpgradeBoard/upgrade_2_4_2");
@@ -159,11 +151,11 @@ public class BattleTests
         Upgrade(3, "LMGTurret");
         Upgrade(3, "MMGTurret");
         Upgrade(3, "HMGTurret", "upgrade_2_4_1");
-        Run("mouse Slots/Slot3/FlakCanon", "click UI/SpecialSkillBoard/ic_special_2_1_1");
+        G.Play("mouse Slots/Slot3/FlakCanon", "click UI/SpecialSkillBoard/ic_special_2_1_1");
         Assert.Equal("Teleport", G.Label("UI/TowerDescription/Name"));
         SpecialSkill teleport = At(3, "FlakCanon").specialSkills[0];
         Assert.Equal(0, teleport.level);
-        Run("click UI/SpecialSkillBoard/ic_special_2_1_1");
+        G.Play("click UI/SpecialSkillBoard/ic_special_2_1_1");
         Assert.Equal(1, teleport.level);
         Assert.Equal(1400 - 570 - 150, Gm.gold);
         Assert.True(G.Get<UICheckbox>("UI/SpecialSkillBoard/ic_special_2_1_1/Checkbox1").isChecked);
@@ -182,19 +174,19 @@ public class BattleTests
     {
         Battle();
         Build(3, "BarrackBtn");
-        Run("wait 1.5");
+        G.Play("wait 1.5");
         Assert.Equal(3, All<AllyUnit>("Allies", "Guardmen").Count);
-        Run("mouse Slots/Slot3/Bunker", "click UI/UpgradeBoard/SellButton");
+        G.Play("mouse Slots/Slot3/Bunker", "click UI/UpgradeBoard/SellButton");
         Assert.Contains("36", G.Label("UI/TowerDescription/Description"));
         Assert.NotNull(At(3, "Bunker"));
-        Run("click UI/UpgradeBoard/SellButton");
+        G.Play("click UI/UpgradeBoard/SellButton");
         Assert.Equal(400 - 60 + 36, Gm.gold);
         Assert.Null(At(3, "Bunker"));
         Assert.Empty(All<AllyUnit>("Allies"));
         Assert.True(Active("Slots/Slot3/Slot"));
         // The root slot's building stays.
         Build(1, "TowerBtn");
-        Run("mouse Slots/Slot1/LMGTurret");
+        G.Play("mouse Slots/Slot1/LMGTurret");
         Assert.Equal("sell_icon_disable", Icon("UI/UpgradeBoard/SellButton"));
         Twice("UI/UpgradeBoard/SellButton");
         Assert.Contains("cannot be sold", G.Label("UI/TowerDescription/Description"));
@@ -207,16 +199,16 @@ public class BattleTests
     {
         Battle();
         Build(3, "BarrackBtn");
-        Run("wait 2", "mouse Slots/Slot3/Bunker", "click UI/UpgradeBoard/MoveButton");
+        G.Play("wait 2", "mouse Slots/Slot3/Bunker", "click UI/UpgradeBoard/MoveButton");
         Assert.Equal("Click a point on the map to move the soldiers.", G.Label("UI/TowerDescription/Description"));
         // Out of the barrack's range: ignored.
         Tap(DefenceSceneBuilder.SLOTS[2] + new Vector3(30, 0, 0));
-        Run("wait 1");
+        G.Play("wait 1");
         Assert.True(Vector3.Distance(((Barrack)At(3, "Bunker")).GetSpawnPoint(), new Vector3(-30, 0, 10)) < 0.01f);
-        Run("mouse Slots/Slot3/Bunker", "click UI/UpgradeBoard/MoveButton");
+        G.Play("mouse Slots/Slot3/Bunker", "click UI/UpgradeBoard/MoveButton");
         Vector3 point = new Vector3(-10, 0, 14);
         Tap(point);
-        Run("wait 5");
+        G.Play("wait 5");
         List<AllyUnit> soldiers = All<AllyUnit>("Allies", "Guardmen");
         Assert.Equal(3, soldiers.Count);
         foreach (AllyUnit s in soldiers) Assert.InRange(Vector3.Distance(s.transform.position, point), 0, 5);
@@ -226,13 +218,13 @@ public class BattleTests
     public void Job27_Citadel()
     {
         Battle();
-        Run("mouse Citadel");
+        G.Play("mouse Citadel");
         Assert.True(Active("UI/CitadelBoard/FixButton"));
         Assert.False(Active("UI/CitadelBoard/BuyButton"));
-        Run("click UI/CitadelBoard/FixButton");
+        G.Play("click UI/CitadelBoard/FixButton");
         Assert.Equal("Repair", G.Label("UI/TowerDescription/Name"));
         Assert.Equal(400, Gm.gold);
-        Run("click UI/CitadelBoard/FixButton");
+        G.Play("click UI/CitadelBoard/FixButton");
         Assert.Equal(300, Gm.gold);
         Assert.True(Active("UI/CitadelBoard/BuyButton"));
         Assert.Null(G.Find("Citadel/Fire"));
@@ -243,10 +235,10 @@ public class BattleTests
         Twice("UI/CitadelBoard/BuyButton");
         Assert.Equal(4, All<AllyUnit>("Allies", "CitadelSolider").Count);
         Assert.Equal(100, Gm.gold);
-        Run("click UI/CitadelBoard/MoveButton");
+        G.Play("click UI/CitadelBoard/MoveButton");
         Vector3 point = new Vector3(60, 0, 10);
         Tap(point);
-        Run("wait 5");
+        G.Play("wait 5");
         foreach (AllyUnit s in All<AllyUnit>("Allies")) Assert.InRange(Vector3.Distance(s.transform.position, point), 0, 5);
     }
 
@@ -256,7 +248,7 @@ public class BattleTests
         Battle();
         Build(3, "TowerBtn");
         Build(4, "TowerBtn");
-        Run("click UI/IncommingGroup", "wait 28");
+        G.Play("click UI/IncommingGroup", "wait 28");
         Assert.Equal(2, Gm.waveIndex);
         Assert.Empty(All<Enemy>("Enemies", "Scout"));
         Assert.Equal(20, Gm.lives);
@@ -272,7 +264,7 @@ public class BattleTests
         Build(4, "TowerBtn");
         Build(5, "TowerBtn");
         Build(6, "BarrackBtn");
-        for (int i = 0; i < 120 && !Gm.gameOver; i++) Run(Active("UI/IncommingGroup") ? "click UI/IncommingGroup" : "frames 1", "wait 1");
+        for (int i = 0; i < 120 && !Gm.gameOver; i++) G.Play(Active("UI/IncommingGroup") ? "click UI/IncommingGroup" : "frames 1", "wait 1");
         Assert.True(Gm.gameOver);
         Assert.Equal("Victory", G.Label("UI/ResultBoard/Title"));
         Assert.Equal("star", Sprite("UI/ResultBoard/Star3"));
@@ -280,7 +272,7 @@ public class BattleTests
         Assert.Equal(3, saved.maps[0].star);
         Assert.True(saved.maps[1].enabled);
         // The pause button does nothing once the battle is over.
-        Run("click UI/HUD/PauseButton");
+        G.Play("click UI/HUD/PauseButton");
         Assert.False(Active("UI/MenuIngame"));
     }
 
@@ -290,13 +282,13 @@ public class BattleTests
         Battle();
         Transform cam = Camera.main.transform;
         float top = cam.position.y;
-        Run("scroll 1");
+        G.Play("scroll 1");
         Assert.Equal(top - 20, cam.position.y, 2);
-        Run("scroll -5");
+        G.Play("scroll -5");
         Assert.Equal(top, cam.position.y, 2);
-        Run("mouse Slots/Slot3");
+        G.Play("mouse Slots/Slot3");
         Vector3 board = G.Find("UI/BuildBoard").transform.localPosition;
-        Run("drag 640 600 340 600");
+        G.Play("drag 640 600 340 600");
         Assert.True(cam.position.x > 5);
         Vector3 edge = Camera.main.ScreenPointToRay(new Vector3(Screen.width, Screen.height / 2, 0)).direction;
         Assert.InRange(cam.position.x - edge.x * cam.position.y / edge.y, 0, 100.5f);
@@ -310,26 +302,26 @@ public class BattleTests
     {
         Battle();
         Build(3, "TowerBtn");
-        Run("click UI/HUD/PauseButton");
+        G.Play("click UI/HUD/PauseButton");
         Assert.True(Active("UI/MenuIngame"));
         Assert.Equal(0f, Time.timeScale);
         float timer = Gm.waveTimer;
-        Run("click UI/MenuIngame/SoundButton", "wait 1");
+        G.Play("click UI/MenuIngame/SoundButton", "wait 1");
         Assert.Equal(timer, Gm.waveTimer);
         Assert.False(Options.options.sound);
         Engine.ApplicationPause(true);
         Assert.Equal(0, PlayerPrefs.GetInt("sound", 1));
-        Run("click UI/MenuIngame/ResumeButton", "wait 1");
+        G.Play("click UI/MenuIngame/ResumeButton", "wait 1");
         Assert.True(Gm.waveTimer < timer);
-        Run("key Escape");
+        G.Play("key Escape");
         Assert.True(Active("UI/MenuIngame"));
-        Run("click UI/MenuIngame/RestartButton", "wait 2");
+        G.Play("click UI/MenuIngame/RestartButton", "wait 2");
         Assert.Equal(400, Gm.gold);
         Assert.Null(At(3, "LMGTurret"));
-        Run("click UI/HUD/PauseButton", "click UI/MenuIngame/CheatButton");
+        G.Play("click UI/HUD/PauseButton", "click UI/MenuIngame/CheatButton");
         Assert.Equal("Victory", G.Label("UI/ResultBoard/Title"));
         Assert.Equal(1f, Time.timeScale);
-        Run("click UI/ResultBoard/MenuButton", "wait 2");
+        G.Play("click UI/ResultBoard/MenuButton", "wait 2");
         Assert.Null(Gm);
         Assert.True(Active("UI/MapSelect"));
     }
@@ -343,7 +335,7 @@ public class BattleTests
         e.transform.position = at;
         e.SetPathIndex(pathIndex);
         e.ApplyPathIndex();
-        Run("frames 1");
+        G.Play("frames 1");
         if (still) e.SetSpeed(0);
         return e;
     }
@@ -351,7 +343,7 @@ public class BattleTests
     static void Leak(int count)
     {
         for (int i = 0; i < count; i++) Put("Scout", new Vector3(88, 0, 20), 4, false);
-        Run("wait 1.5");
+        G.Play("wait 1.5");
     }
 
     [Fact]
@@ -359,7 +351,7 @@ public class BattleTests
     {
         Battle();
         Gm.AddGold(65 - 400);
-        Run("mouse Slots/Slot3");
+        G.Play("mouse Slots/Slot3");
         Assert.Equal("build_ranged_icon_disable", Icon("UI/BuildBoard/TowerBtn"));
         Assert.Equal("build_barrack_icon", Icon("UI/BuildBoard/BarrackBtn"));
         Twice("UI/BuildBoard/TowerBtn");
@@ -372,11 +364,11 @@ public class BattleTests
         Gm.AddGold(5);
         Assert.Equal("build_ranged_icon", Icon("UI/BuildBoard/TowerBtn"));
         // Marking another button takes the mark away: the next click only describes.
-        Run("click UI/BuildBoard/TowerBtn", "click UI/BuildBoard/BarrackBtn", "click UI/BuildBoard/TowerBtn");
+        G.Play("click UI/BuildBoard/TowerBtn", "click UI/BuildBoard/BarrackBtn", "click UI/BuildBoard/TowerBtn");
         Assert.Null(At(3, "LMGTurret"));
         Assert.Null(At(3, "Bunker"));
         Assert.Equal("build_barrack_icon", Icon("UI/BuildBoard/BarrackBtn"));
-        Run("click UI/BuildBoard/TowerBtn");
+        G.Play("click UI/BuildBoard/TowerBtn");
         Assert.NotNull(At(3, "LMGTurret"));
         Assert.Equal(0, Gm.gold);
     }
@@ -390,7 +382,7 @@ public class BattleTests
         Upgrade(3, "LMGTurret");
         Upgrade(3, "MMGTurret");
         Assert.Equal(3, At(3, "HMGTurret").GetMaxLevel());
-        Run("mouse Slots/Slot3/HMGTurret");
+        G.Play("mouse Slots/Slot3/HMGTurret");
         // Heroic allows four levels: the right branch (level 4) is locked.
         Assert.True(Active("UI/UpgradeBoard/upgrade_2_4_1"));
         Twice("UI/UpgradeBoard/lock_icon");
@@ -408,7 +400,7 @@ public class BattleTests
         // Iron allows one level: nothing above the first building.
         Battle(mode: MapSelect.IRON);
         Build(3, "TowerBtn");
-        Run("mouse Slots/Slot3/LMGTurret");
+        G.Play("mouse Slots/Slot3/LMGTurret");
         Assert.Equal("lock_icon", Icon("UI/UpgradeBoard/lock_icon"));
         Twice("UI/UpgradeBoard/lock_icon");
         Assert.NotNull(At(3, "LMGTurret"));
@@ -427,18 +419,18 @@ public class BattleTests
             Upgrade(slot, "MMGTurret");
             Upgrade(slot, "HMGTurret", "upgrade_2_4_1");
         }
-        Run("mouse Slots/Slot3/FlakCanon");
+        G.Play("mouse Slots/Slot3/FlakCanon");
         Twice("UI/SpecialSkillBoard/ic_special_2_1_2");
         Assert.Equal(570 + 120, At(3, "FlakCanon").GetCost());
-        Run("wait 0.5");
+        G.Play("wait 0.5");
         Assert.Single(All<AllyUnit>("Allies", "Guardmen"));
         int gold = Gm.gold + (int)(690 * 0.6f);
-        Run("mouse Slots/Slot3/FlakCanon");
+        G.Play("mouse Slots/Slot3/FlakCanon");
         Twice("UI/SpecialSkillBoard/SellButton");
         Assert.Equal(gold, Gm.gold);
         Assert.Null(At(3, "FlakCanon"));
         Assert.Empty(All<AllyUnit>("Allies"));
-        Run("mouse Slots/Slot1/FlakCanon");
+        G.Play("mouse Slots/Slot1/FlakCanon");
         Assert.Equal("sell_icon_disable", Icon("UI/SpecialSkillBoard/SellButton"));
         Twice("UI/SpecialSkillBoard/SellButton");
         Assert.Contains("cannot be sold", G.Label("UI/TowerDescription/Description"));
@@ -455,21 +447,21 @@ public class BattleTests
         Upgrade(4, "LMGTurret");
         Upgrade(4, "MMGTurret");
         Upgrade(4, "HMGTurret", "upgrade_2_4_2");
-        Run("wait 1.5");
+        G.Play("wait 1.5");
         // The sniper shoots ground only; a flyer, an enemy out of range and one not shown (fogged) are left alone.
         Tower sniper = (Tower)At(4, "SniperTower");
         Enemy drone = Put("Drone", new Vector3(5, 0, -20));
         Enemy far = Put("Scout", new Vector3(5, 0, -40));
         Enemy hidden = Put("Scout", new Vector3(12, 0, -20));
         typeof(Enemy).GetField("showed", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(hidden, false);
-        Run("wait 1");
+        G.Play("wait 1");
         Assert.Null(sniper.target);
         Assert.Equal(drone.maxHealth, drone.health);
         Assert.Equal(hidden.maxHealth, hidden.health);
         Assert.Equal(far.maxHealth, far.health);
         int gold = Gm.gold;
         far.transform.position = new Vector3(5, 0, -25);
-        Run("wait 1");
+        G.Play("wait 1");
         Assert.True(far == null);
         Assert.Equal(gold + 4, Gm.gold);
 
@@ -480,16 +472,16 @@ public class BattleTests
         Upgrade(4, "LaserTurret");
         Upgrade(4, "LaserTower");
         Upgrade(4, "LaserCanon", "upgrade_4_4_2");
-        Run("wait 2");
+        G.Play("wait 2");
         List<Enemy> brutes = new List<Enemy>();
         for (int i = 0; i < 5; i++) brutes.Add(Gm.SpawnEnemy("Brute", 0));
-        Run("frames 1");
+        G.Play("frames 1");
         for (int i = 0; i < 5; i++)
         {
             brutes[i].SetSpeed(0);
             brutes[i].transform.position = new Vector3(-3 + 3 * i, 0, -20);
         }
-        Run("wait 0.6");
+        G.Play("wait 0.6");
         Assert.Equal(4, brutes.FindAll(b => b.health < b.maxHealth).Count);
     }
 
@@ -502,15 +494,15 @@ public class BattleTests
         Upgrade(4, "LMGTurret");
         Upgrade(4, "MMGTurret");
         Upgrade(4, "HMGTurret", "upgrade_2_4_1");
-        Run("mouse Slots/Slot4/FlakCanon");
+        G.Play("mouse Slots/Slot4/FlakCanon");
         Twice("UI/SpecialSkillBoard/ic_special_2_1_1");
-        Run("wait 11.6");
+        G.Play("wait 11.6");
         Enemy walker = Put("Juggernaut", new Vector3(0, 0, -20), 2, false);
         Enemy boss = Put("Overlord", new Vector3(0, 0, -22), 2, false);
         float walkerBack = 0, bossBack = 0, lastW = walker.transform.position.x, lastB = boss.transform.position.x;
         for (int i = 0; i < 45; i++)
         {
-            Run("frames 1");
+            G.Play("frames 1");
             walkerBack = Mathf.Max(walkerBack, lastW - walker.transform.position.x);
             bossBack = Mathf.Max(bossBack, lastB - boss.transform.position.x);
             lastW = walker.transform.position.x;
@@ -527,22 +519,22 @@ public class BattleTests
     {
         Battle();
         Build(3, "BarrackBtn");
-        Run("wait 2");
+        G.Play("wait 2");
         Enemy scout = Put("Scout", new Vector3(-30, 0, 22), 1, false);
-        Run("wait 0.5");
+        G.Play("wait 0.5");
         Assert.IsType<AllyUnit>(scout.GetTarget());
-        Run("wait 6");
+        G.Play("wait 6");
         Assert.True(scout == null);
         Assert.Equal(340 + 4, Gm.gold);
         List<AllyUnit> soldiers = All<AllyUnit>("Allies", "Guardmen");
         Assert.Equal(3, soldiers.Count);
         soldiers[0].Damage(1000, 0, null);
-        Run("wait 9");
+        G.Play("wait 9");
         Assert.Equal(2, All<AllyUnit>("Allies", "Guardmen").Count);
-        Run("wait 1.5");
+        G.Play("wait 1.5");
         Assert.Equal(3, All<AllyUnit>("Allies", "Guardmen").Count);
         Upgrade(3, "Bunker");
-        Run("frames 2");
+        G.Play("frames 2");
         Assert.Empty(All<AllyUnit>("Allies", "Guardmen"));
         Assert.Equal(3, All<AllyUnit>("Allies", "Rifleman").Count);
     }
@@ -555,10 +547,10 @@ public class BattleTests
         try
         {
             Build(4, "EnergyBtn");
-            Run("wait 2");
+            G.Play("wait 2");
             int gold = Gm.gold;
             Enemy scout = Put("Scout", new Vector3(5, 0, -20));
-            Run("wait 3");
+            G.Play("wait 3");
             Assert.True(scout == null);
             Assert.Equal(gold + 4 + 2, Gm.gold);
         }
@@ -569,7 +561,7 @@ public class BattleTests
             UnitConfig.UpdateUpgradeConfig();
         }
         Put("Striker", new Vector3(88, 0, 20), 4, false);
-        Run("wait 1.5");
+        G.Play("wait 1.5");
         Assert.Equal("18", G.Label("UI/HUD/Lives"));
         Assert.False(Gm.gameOver);
     }
@@ -583,9 +575,9 @@ public class BattleTests
         int[] expected = { 3, 2, 1, 2 };
         for (int i = 0; i < leaks.Length; i++)
         {
-            if (i > 0) Run("click UI/ResultBoard/RestartButton", "wait 2");
+            if (i > 0) G.Play("click UI/ResultBoard/RestartButton", "wait 2");
             Leak(leaks[i]);
-            Run("click UI/HUD/PauseButton", "click UI/MenuIngame/CheatButton");
+            G.Play("click UI/HUD/PauseButton", "click UI/MenuIngame/CheatButton");
             for (int s = 1; s <= 3; s++)
                 Assert.Equal(s <= expected[i] ? "star" : "star_disable", Sprite("UI/ResultBoard/Star" + s));
         }

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Net.Http;
 using System.IO;
 using System.Reflection;
 using System.Text;
@@ -23,6 +25,12 @@ public static class G
         if (server) Server = new StandInServer(0);
         // Without a server every request is refused at once by a closed port on this machine.
         Environment.SetEnvironmentVariable("BRAROLIN_URL", "http://127.0.0.1:" + (server ? Server.Port : 9) + "/api/1/");
+        Restart();
+    }
+
+    // The program started again on the same data folder and server.
+    public static void Restart()
+    {
         Engine.Reset();
         SetStatic(typeof(MenuScene), "loadedData", false);
         Options.options = null;
@@ -32,7 +40,14 @@ public static class G
         HTTP._loginResult = null;
         LoadingGroup.nextPanelId = 0;
         GameLocalization.language = "English";
+        UnitConfig.buildCost.Clear();
+        UnitConfig.specialCost.Clear();
         MelveLor.CanvasBraroLin.currentScreen = null;
+        if (MelveLor.MyLanguage.sLang != null) MelveLor.MyLanguage.currentLang = MelveLor.MyLanguage.sLang[0];
+        MelveLor.LoginBrarolinScr.me = null;
+        MelveLor.RegisterBrarolinScr.me = null;
+        SetStatic(typeof(MelveLor.SelectLanguagesPopup), "me", null);
+        SetStatic(typeof(BraroLinAnalytics), "m_bInSession", false);
         Host.Setup();
     }
 
@@ -46,6 +61,28 @@ public static class G
         StringBuilder sb = new StringBuilder();
         foreach (string c in commands) sb.Append(Host.Execute(c));
         return sb.ToString();
+    }
+
+    // Host commands that must not end in a script's exception or a missing or inactive target.
+    public static string Play(params string[] commands)
+    {
+        string s = Run(commands);
+        Assert.DoesNotContain("Exception", s);
+        Assert.DoesNotContain("not found or inactive", s);
+        return s;
+    }
+
+    // A form POST to the server stand-in; the reply as MiniJSON reads it.
+    public static Dictionary<string, object> Post(string endpoint, params string[] kv)
+    {
+        Dictionary<string, string> form = new Dictionary<string, string>();
+        for (int i = 0; i < kv.Length; i += 2) form[kv[i]] = kv[i + 1];
+        using (HttpClient c = new HttpClient())
+        {
+            string text = c.PostAsync("http://127.0.0.1:" + Server.Port + "/api/1/" + endpoint,
+                new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
+            return MiniJSON.Json.Deserialize(text) as Dictionary<string, object>;
+        }
     }
 
     public static GameObject Find(string path)

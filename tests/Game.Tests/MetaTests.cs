@@ -11,27 +11,15 @@ public class MetaTests
 {
     static string session;
 
-    static Dictionary<string, object> Post(string endpoint, params string[] kv)
-    {
-        Dictionary<string, string> form = new Dictionary<string, string>();
-        for (int i = 0; i < kv.Length; i += 2) form[kv[i]] = kv[i + 1];
-        using (HttpClient c = new HttpClient())
-        {
-            string text = c.PostAsync("http://127.0.0.1:" + G.Server.Port + "/api/1/" + endpoint,
-                new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
-            return MiniJSON.Json.Deserialize(text) as Dictionary<string, object>;
-        }
-    }
-
     // A registered user with a stored session (and the saved progress given) resumes it from the
     // title menu's start button: map select opens.
     static void Login(GameData saved = null, string user = "alice")
     {
         G.Start(server: true);
-        session = (string)Post("account/register", "username", user, "password", "secret1")["session"];
+        session = (string)G.Post("account/register", "username", user, "password", "secret1")["session"];
         if (saved != null) GameData.Save(saved, user);
         PlayerPrefs.SetString("brarolin", session);
-        Run("click UI/Menu/StartButton", "wait 1");
+        G.Play("click UI/Menu/StartButton", "wait 1");
         Assert.True(On("UI/MapSelect"));
     }
 
@@ -44,21 +32,13 @@ public class MetaTests
 
     static GameData Data { get { return MapSelect.gameData; } }
 
-    // Host commands; the host reports a script's exception as "<Type>Exception: ...", which fails the test.
-    static string Run(params string[] c)
-    {
-        string s = G.Run(c);
-        Assert.DoesNotContain("Exception: ", s);
-        return s;
-    }
-
     static bool On(string path) { return G.Find(path).activeInHierarchy; }
     static bool Enabled(string path) { return G.Get<UIImageButton>(path).enabled; }
     static string Json(GameData g) { return MiniJSON.Json.Serialize(g.ToDictionary()); }
 
     static List<object> Exchanges()
     {
-        return Post("transaction/get-unfulfilled-exchanges", "session", session)["exchanges"] as List<object>;
+        return G.Post("transaction/get-unfulfilled-exchanges", "session", session)["exchanges"] as List<object>;
     }
 
     static SocialManager.PlayFriend Player(string name, int score, bool me = false)
@@ -81,7 +61,7 @@ public class MetaTests
         Assert.False(On("UI/MapSelect/Maps/3"));
         Assert.True(On("UI/MapSelect/Maps/1/Stars/4"));
         Assert.False(On("UI/MapSelect/Maps/1/Stars/5"));
-        Run("click UI/MapSelect/Maps/2");
+        G.Play("click UI/MapSelect/Maps/2");
         Assert.True(On("UI/BattleBoard"));
         Assert.False(On("UI/MapSelect"));
         Assert.Equal(1, MapSelect.level);
@@ -95,28 +75,28 @@ public class MetaTests
         g.maps[0].star = 3;
         g.maps[1].enabled = true;
         Login(g);
-        Run("click UI/MapSelect/Maps/2");
+        G.Play("click UI/MapSelect/Maps/2");
         string campaign = G.Label("UI/BattleBoard/Description");
-        Run("click UI/BattleBoard/Modes/Heroic");   // locked: the map has no star yet
+        G.Play("click UI/BattleBoard/Modes/Heroic");   // locked: the map has no star yet
         Assert.Equal(MapSelect.CAMPAIGN, MapSelect.mode);
         Assert.Equal(campaign, G.Label("UI/BattleBoard/Description"));
 
-        Run("click UI/BattleBoard/CloseButton", "click UI/MapSelect/Maps/1");
+        G.Play("click UI/BattleBoard/CloseButton", "click UI/MapSelect/Maps/1");
         Assert.EndsWith("...", G.Label("UI/BattleBoard/Description"));
-        Run("click UI/BattleBoard/ShowMore");
+        G.Play("click UI/BattleBoard/ShowMore");
         Assert.Equal(GameLocalization.Get("MAP_1_DESC"), G.Label("UI/BattleBoard/FullDescription/Description"));
         Assert.True(On("UI/BattleBoard/FullDescription"));
-        Run("click UI/BattleBoard/Modes/Heroic");
+        G.Play("click UI/BattleBoard/Modes/Heroic");
         Assert.Equal(MapSelect.HEROIC, MapSelect.mode);
         Assert.StartsWith("Elite waves attack.", G.Label("UI/BattleBoard/Description"));
 
         Assert.Equal("NORMAL", G.Label("UI/BattleBoard/DifficultButton/Label"));
-        Run("click UI/BattleBoard/DifficultButton");
+        G.Play("click UI/BattleBoard/DifficultButton");
         Assert.Equal("HARD", G.Label("UI/BattleBoard/DifficultButton/Label"));
-        Run("click UI/BattleBoard/DifficultButton");
+        G.Play("click UI/BattleBoard/DifficultButton");
         Assert.Equal("NORMAL", G.Label("UI/BattleBoard/DifficultButton/Label"));
 
-        Run("click UI/BattleBoard/BattleButton", "wait 1");
+        G.Play("click UI/BattleBoard/BattleButton", "wait 1");
         Assert.Equal("defence", Application.loadedLevelName);
         Assert.Equal(0, MapSelect.level);
     }
@@ -125,25 +105,25 @@ public class MetaTests
     public void Job12_TechTree()
     {
         Login(Progress(10));
-        Run("click UI/MapSelect/Buttons/UpgradeButton");
+        G.Play("click UI/MapSelect/Buttons/UpgradeButton");
         Assert.Equal("10", G.Label("UI/TechTree/Stars"));
-        Run("click UI/TechTree/Techs/energy/2", "click UI/TechTree/UpgradeButton");   // needs energy 1 first
+        G.Play("click UI/TechTree/Techs/energy/2", "click UI/TechTree/UpgradeButton");   // needs energy 1 first
         Assert.Equal("Capacitors", G.Label("UI/TechTree/Name"));
         Assert.False(Enabled("UI/TechTree/UpgradeButton"));
         Assert.Equal(0, Data.upgrades[3]);
 
-        Run("click UI/TechTree/Techs/ranged/1");
-        for (int i = 0; i < 4; i++) Run("click UI/TechTree/UpgradeButton");   // 1+2+3+4 stars
+        G.Play("click UI/TechTree/Techs/ranged/1");
+        for (int i = 0; i < 4; i++) G.Play("click UI/TechTree/UpgradeButton");   // 1+2+3+4 stars
         Assert.Equal(4, Data.upgrades[1]);
         Assert.Equal("0", G.Label("UI/TechTree/Stars"));
         Assert.Equal("Marksmanship", G.Label("UI/TechTree/Name"));   // level 5 selected: 5 stars, unaffordable
         Assert.False(Enabled("UI/TechTree/UpgradeButton"));
-        Run("click UI/TechTree/UpgradeButton");
+        G.Play("click UI/TechTree/UpgradeButton");
         Assert.Equal(4, Data.upgrades[1]);
         Assert.True(Data.achievement.completed[AchievementData.STARRY]);
         Assert.Equal("Starry", G.Label("UI/AchievementPopup/Name"));
 
-        Run("click UI/TechTree/ResetButton");
+        G.Play("click UI/TechTree/ResetButton");
         Assert.Equal("10", G.Label("UI/TechTree/Stars"));
         Assert.Equal(0, Data.upgrades[1]);
     }
@@ -152,22 +132,22 @@ public class MetaTests
     public void Job13_Heroes()
     {
         Login();
-        Run("click UI/MapSelect/Buttons/HeroButton");
+        G.Play("click UI/MapSelect/Buttons/HeroButton");
         Assert.Equal("Assault", G.Label("UI/HeroBoard/Name"));
         Assert.Equal("Deselect", G.Label("UI/HeroBoard/SelectButton/Text"));
-        Run("click UI/HeroBoard/SelectButton");
+        G.Play("click UI/HeroBoard/SelectButton");
         Assert.Equal(0, Data.hero);
         Assert.Equal("Select", G.Label("UI/HeroBoard/SelectButton/Text"));
-        Run("click UI/HeroBoard/SelectButton");
+        G.Play("click UI/HeroBoard/SelectButton");
         Assert.Equal(1, Data.hero);
 
-        string log = Run("click UI/HeroBoard/Heroes/Recon", "click UI/HeroBoard/SelectButton");   // locked, earned by play
+        string log = G.Play("click UI/HeroBoard/Heroes/Recon", "click UI/HeroBoard/SelectButton");   // locked, earned by play
         Assert.DoesNotContain("purchase", log);
         Assert.Equal("Recon", G.Label("UI/HeroBoard/Name"));
         Assert.False(Enabled("UI/HeroBoard/SelectButton"));
         Assert.Equal(1, Data.hero);
 
-        log = Run("click UI/HeroBoard/Heroes/Support", "click UI/HeroBoard/SelectButton");
+        log = G.Play("click UI/HeroBoard/Heroes/Support", "click UI/HeroBoard/SelectButton");
         Assert.Contains("PaymentDeclined", log);
         Assert.False(Data.enabledHeroes[3]);
         Assert.Equal(1, Data.hero);
@@ -179,21 +159,21 @@ public class MetaTests
         GameData g = Progress(0);
         g.achievement.completed[0] = true;
         Login(g);
-        Run("click UI/MapSelect/Buttons/AchievementButton");
+        G.Play("click UI/MapSelect/Buttons/AchievementButton");
         Transform items = G.Find("UI/AchievementsBoard/Items").transform;
         Assert.Equal("1/3", G.Label("UI/AchievementsBoard/Page"));
         Assert.Equal("First Victory", items.GetChild(0).Find("Name").GetComponent<UILabel>().text);
         Assert.Equal("1", items.GetChild(0).Find("Icon").GetComponent<UISprite>().spriteName);
         Assert.Equal("2_disable", items.GetChild(1).Find("Icon").GetComponent<UISprite>().spriteName);
 
-        Run("click UI/AchievementsBoard/PrevButton");
+        G.Play("click UI/AchievementsBoard/PrevButton");
         Assert.Equal("3/3", G.Label("UI/AchievementsBoard/Page"));
         int shown = 0;
         for (int i = 0; i < items.childCount; i++) if (items.GetChild(i).gameObject.activeSelf) shown++;
         Assert.Equal(3, shown);
-        Run("click UI/AchievementsBoard/NextButton");
+        G.Play("click UI/AchievementsBoard/NextButton");
         Assert.Equal("1/3", G.Label("UI/AchievementsBoard/Page"));
-        Run("click UI/AchievementsBoard/Pages/1");
+        G.Play("click UI/AchievementsBoard/Pages/1");
         Assert.Equal("2/3", G.Label("UI/AchievementsBoard/Page"));
         Assert.Equal("Army", items.GetChild(0).Find("Name").GetComponent<UILabel>().text);
     }
@@ -205,27 +185,27 @@ public class MetaTests
         g.encyclopedia.towers[1] = 2;
         g.encyclopedia.units[1] = true;
         Login(g);
-        Run("click UI/MapSelect/Buttons/EncyclopediaButton");
+        G.Play("click UI/MapSelect/Buttons/EncyclopediaButton");
         const string T = "UI/EncyclopediaBoard/TowersBoard/", E = "UI/EncyclopediaBoard/EnemiesBoard/";
         Assert.True(Enabled(T + "Grid/2/2"));
         Assert.False(Enabled(T + "Grid/2/3"));
         Assert.False(Enabled(T + "Grid/1/1"));
-        Run("click " + T + "Grid/2/2");
+        G.Play("click " + T + "Grid/2/2");
         Assert.Equal("MMG Turret", G.Label(T + "Info/Name"));
-        Run("click " + T + "Grid/1/1");   // locked
+        G.Play("click " + T + "Grid/1/1");   // locked
         Assert.Equal("MMG Turret", G.Label(T + "Info/Name"));
-        Run("click UI/EncyclopediaBoard/NextButton");
+        G.Play("click UI/EncyclopediaBoard/NextButton");
         Assert.Equal("2/2", G.Label(T + "Page"));
         Assert.True(On(T + "Grid/2/4"));
         Assert.False(On(T + "Grid/2/1"));
 
-        Run("click UI/EncyclopediaBoard/Buttons/EnemiesButton");
+        G.Play("click UI/EncyclopediaBoard/Buttons/EnemiesButton");
         Assert.True(On("UI/EncyclopediaBoard/EnemiesBoard"));
         Assert.Equal("1/4", G.Label(E + "Page"));
         Assert.False(Enabled(E + "Grid/3/1"));
-        Run("click " + E + "Grid/2/1");
+        G.Play("click " + E + "Grid/2/1");
         Assert.Equal("Trooper", G.Label(E + "Info/Name"));
-        Run("click UI/EncyclopediaBoard/PrevButton");
+        G.Play("click UI/EncyclopediaBoard/PrevButton");
         Assert.Equal("4/4", G.Label(E + "Page"));
         Assert.True(On(E + "Grid/1/2"));
         Assert.False(On(E + "Grid/2/2"));
@@ -235,14 +215,14 @@ public class MetaTests
     public void Job16_LocalProgress()
     {
         G.Start(server: true);
-        session = (string)Post("account/register", "username", "alice", "password", "secret1")["session"];
+        session = (string)G.Post("account/register", "username", "alice", "password", "secret1")["session"];
         PlayerPrefs.SetString("data_alice", "corrupt{");
         PlayerPrefs.SetString("brarolin", session);
-        Run("click UI/Menu/StartButton", "wait 1");
+        G.Play("click UI/Menu/StartButton", "wait 1");
         Assert.Equal("0/75", G.Label("UI/MapSelect/Stars"));
         Assert.False(On("UI/MapSelect/Maps/2"));
 
-        Run("click UI/MapSelect/Maps/1", "click UI/BattleBoard/DifficultButton");
+        G.Play("click UI/MapSelect/Maps/1", "click UI/BattleBoard/DifficultButton");
         Engine.ApplicationPause(true);
         string saved = PlayerPrefs.GetString("data_alice");
         Assert.DoesNotContain("difficult", saved);
@@ -253,13 +233,13 @@ public class MetaTests
     public void Job17_StoreAndRestore()
     {
         Login();
-        Post("test/add-exchange", "username", "alice", "exchange_option_identifier", MyStoreKitGUIManager.SKILL_1, "quantity", "1");
-        Run("click UI/MapSelect/Buttons/RestoreButton", "frames 3");
+        G.Post("test/add-exchange", "username", "alice", "exchange_option_identifier", MyStoreKitGUIManager.SKILL_1, "quantity", "1");
+        G.Play("click UI/MapSelect/Buttons/RestoreButton", "frames 3");
         Assert.Equal("MobilTurret", Data.skills[2]);
         Assert.Empty(Exchanges());
 
         StandInStore.TestPaymentsAccepted = true;
-        Run("click UI/MapSelect/Buttons/HeroButton", "click UI/HeroBoard/Heroes/Marksman", "click UI/HeroBoard/SelectButton");
+        G.Play("click UI/MapSelect/Buttons/HeroButton", "click UI/HeroBoard/Heroes/Marksman", "click UI/HeroBoard/SelectButton");
         Assert.True(Data.enabledHeroes[5]);
         Assert.True(Enabled("UI/HeroBoard/SelectButton"));
         Assert.Equal("Select", G.Label("UI/HeroBoard/SelectButton/Text"));
@@ -275,21 +255,21 @@ public class MetaTests
         sm.CheckFriendReward();
         Assert.Equal("3/78", G.Label("UI/MapSelect/Stars"));
 
-        Run("click UI/MapSelect/Maps/1");
+        G.Play("click UI/MapSelect/Maps/1");
         G.Get<SocialViewer>("UI/BattleBoard/Friends").RefreshFriendScore(MapSelect.level, MapSelect.mode);
-        Run("frames 1");
+        G.Play("frames 1");
         Assert.Equal("Bo", G.Label("UI/BattleBoard/Friends/List/0000_FriendDV/Name"));
         Assert.Equal("02", G.Label("UI/BattleBoard/Friends/List/0001_FriendDV/Rank"));
         Assert.Equal("me", G.Label("UI/BattleBoard/Friends/List/0001_FriendDV/Name"));
 
-        Run("click UI/BattleBoard/Friends/InviteButton");
+        G.Play("click UI/BattleBoard/Friends/InviteButton");
         Assert.Equal("3", G.Label("UI/InviteDialog/FriendCount"));
         Assert.True(On("UI/InviteDialog/Friend3Done"));
         Assert.False(On("UI/InviteDialog/Friend5Done"));
         int sent = FB.Requests.Count;
-        Run("click UI/InviteDialog/InviteButton");   // nobody selected
+        G.Play("click UI/InviteDialog/InviteButton");   // nobody selected
         Assert.Equal(sent, FB.Requests.Count);
-        Run("click UI/InviteDialog/Friends/Grid/f1", "click UI/InviteDialog/Friends/Grid/f3", "click UI/InviteDialog/InviteButton");
+        G.Play("click UI/InviteDialog/Friends/Grid/f1", "click UI/InviteDialog/Friends/Grid/f3", "click UI/InviteDialog/InviteButton");
         Assert.Equal(sent + 1, FB.Requests.Count);
         Assert.EndsWith("-> f1,f3", FB.Requests[sent]);
         Assert.False(G.Get<UICheckbox>("UI/InviteDialog/Friends/Grid/f1").isChecked);
@@ -299,16 +279,16 @@ public class MetaTests
     public void Job19_AchievementPopups()
     {
         Login(Progress(30));
-        Run("click UI/MapSelect/Buttons/UpgradeButton", "click UI/TechTree/Techs/ranged/1");
-        for (int i = 0; i < 5; i++) Run("click UI/TechTree/UpgradeButton");   // 15 stars: Starry at 10
-        Run("click UI/TechTree/Techs/barrack/1");
-        for (int i = 0; i < 5; i++) Run("click UI/TechTree/UpgradeButton");   // 30 stars: Star Spender
+        G.Play("click UI/MapSelect/Buttons/UpgradeButton", "click UI/TechTree/Techs/ranged/1");
+        for (int i = 0; i < 5; i++) G.Play("click UI/TechTree/UpgradeButton");   // 15 stars: Starry at 10
+        G.Play("click UI/TechTree/Techs/barrack/1");
+        for (int i = 0; i < 5; i++) G.Play("click UI/TechTree/UpgradeButton");   // 30 stars: Star Spender
         Assert.True(Data.achievement.completed[AchievementData.SUPPER_MARIO]);
         Assert.Equal("Starry", G.Label("UI/AchievementPopup/Name"));
-        Run("wait 2");
+        G.Play("wait 2");
         Assert.Equal("Star Spender", G.Label("UI/AchievementPopup/Name"));
         Assert.True(On("UI/AchievementPopup"));
-        Run("wait 2.5");
+        G.Play("wait 2.5");
         Assert.False(On("UI/AchievementPopup"));
     }
 
@@ -383,26 +363,26 @@ public class MetaTests
         GameData g = Progress(15);
         g.upgrades[1] = 2;   // ranged 1-2: 3 stars, 12 left
         Login(g);
-        Run("click UI/MapSelect/Buttons/UpgradeButton");
+        G.Play("click UI/MapSelect/Buttons/UpgradeButton");
         const string R = "UI/TechTree/Techs/ranged/";
         Assert.Equal("12", G.Label("UI/TechTree/Stars"));
         Assert.False(On(R + "2/Sprite"));
         Assert.False(On(R + "3/Lock"));
         Assert.True(On(R + "4/Lock"));
-        Run("click " + R + "2");
+        G.Play("click " + R + "2");
         Assert.False(Enabled("UI/TechTree/UpgradeButton"));   // bought already
-        Run("click " + R + "3", "click UI/TechTree/UpgradeButton", "click UI/TechTree/UpgradeButton");
+        G.Play("click " + R + "3", "click UI/TechTree/UpgradeButton", "click UI/TechTree/UpgradeButton");
         Assert.Equal(4, Data.upgrades[1]);
         Assert.Equal("5", G.Label("UI/TechTree/Stars"));
         Assert.True(Enabled("UI/TechTree/UpgradeButton"));   // level 5 costs exactly the 5 left
-        Run("click UI/TechTree/UpgradeButton", "click UI/TechTree/UpgradeButton");
+        G.Play("click UI/TechTree/UpgradeButton", "click UI/TechTree/UpgradeButton");
         Assert.Equal(5, Data.upgrades[1]);
         Assert.Equal("Marksmanship", G.Label("UI/TechTree/Name"));
         Assert.False(Enabled("UI/TechTree/UpgradeButton"));
 
         UnitConfig.UpdateUpgradeConfig();
         int discounted = UnitConfig.GetBuildingCost("LMGTurret");
-        Run("click UI/TechTree/ResetButton");
+        G.Play("click UI/TechTree/ResetButton");
         Assert.Equal("15", G.Label("UI/TechTree/Stars"));
         Assert.True(UnitConfig.GetBuildingCost("LMGTurret") > discounted);
         Assert.True(On(R + "2/Lock"));
@@ -442,14 +422,14 @@ public class MetaTests
         g.maps[1].enabled = true;
         Login(g);
         string full = GameLocalization.Get("MAP_1_DESC");
-        Run("click UI/MapSelect/Maps/1");
+        G.Play("click UI/MapSelect/Maps/1");
         Assert.Equal(full.Substring(0, full.LastIndexOf(' ', 80)) + "...", G.Label("UI/BattleBoard/Description"));
         Assert.True(On("UI/BattleBoard/ShowMore"));
-        Run("click UI/BattleBoard/CloseButton", "click UI/MapSelect/Maps/2");
+        G.Play("click UI/BattleBoard/CloseButton", "click UI/MapSelect/Maps/2");
         Assert.Equal(GameLocalization.Get("MAP_2_DESC"), G.Label("UI/BattleBoard/Description"));
         Assert.False(On("UI/BattleBoard/ShowMore"));
 
-        Run("click UI/BattleBoard/CloseButton", "click UI/Settings/LanguageButton", "click UI/MapSelect/Maps/1");
+        G.Play("click UI/BattleBoard/CloseButton", "click UI/Settings/LanguageButton", "click UI/MapSelect/Maps/1");
         full = GameLocalization.Get("MAP_1_DESC");
         Assert.Equal(full.Substring(0, full.LastIndexOfAny(new[] { '。', '，' }, 50)) + "...", G.Label("UI/BattleBoard/Description"));
         Assert.Equal("前哨 1", G.Label("UI/BattleBoard/Name"));
@@ -465,20 +445,20 @@ public class MetaTests
         MyStoreKitGUIManager.instance.PurchaseProduct("com.example.unknown");
         Assert.Equal(before, Json(Data));
         MyStoreKitGUIManager.instance.PurchaseProduct(MyStoreKitGUIManager.SKILL_2);
-        Run("frames 2");
+        G.Play("frames 2");
         Assert.Equal("Overcharge", Data.skills[3]);
-        Assert.Equal(Json(Data), Json(GameData.ParseGameData((string)Post("game/get-progress", "session", session)["data"])));
+        Assert.Equal(Json(Data), Json(GameData.ParseGameData((string)G.Post("game/get-progress", "session", session)["data"])));
     }
 
     [Fact]
     public void Restore_AtLoginFulfilsKnownExchanges_LeavesOthersOpen()
     {
         G.Start(server: true);
-        session = (string)Post("account/register", "username", "alice", "password", "secret1")["session"];
-        Post("test/add-exchange", "username", "alice", "exchange_option_identifier", MyStoreKitGUIManager.HERO_1);
-        Post("test/add-exchange", "username", "alice", "exchange_option_identifier", "coins");
+        session = (string)G.Post("account/register", "username", "alice", "password", "secret1")["session"];
+        G.Post("test/add-exchange", "username", "alice", "exchange_option_identifier", MyStoreKitGUIManager.HERO_1);
+        G.Post("test/add-exchange", "username", "alice", "exchange_option_identifier", "coins");
         PlayerPrefs.SetString("brarolin", session);
-        Run("click UI/Menu/StartButton", "wait 1");
+        G.Play("click UI/Menu/StartButton", "wait 1");
         Assert.True(Data.enabledHeroes[3]);
         List<object> open = Exchanges();
         Assert.Single(open);
