@@ -13,8 +13,6 @@ public partial class Texture : Object
 public partial class Texture2D : Texture
 {
     public Texture2D(int width, int height) { this.width = width; this.height = height; }
-    static Texture2D white;
-    public static Texture2D whiteTexture => white ??= new Texture2D(4, 4) { name = "white" };
 }
 public partial class TextAsset : Object
 {
@@ -70,7 +68,6 @@ public partial class Animation : Behaviour, IEnumerable
     public IEnumerator GetEnumerator() => states.ToArray().GetEnumerator();
     public bool Play() => states.Count > 0 && Play(states[0].name);
     public bool Play(string name) { if (this[name] == null) return false; current = name; return true; }
-    public bool IsPlaying(string name) => current == name;
     public bool isPlaying => current != null;
     public void Stop() => current = null;
 }
@@ -78,11 +75,9 @@ public partial class Animation : Behaviour, IEnumerable
 public partial class AudioSource : Behaviour
 {
     public AudioClip clip;
-    public float volume = 1f;
     public bool loop, mute;
     public bool isPlaying { get; private set; }
     public void Play() => isPlaying = clip != null;
-    public void PlayOneShot(AudioClip c) { }
     public void Stop() => isPlaying = false;
     public static void PlayClipAtPoint(AudioClip c, Vector3 position) { }
 }

@@ -27,7 +27,6 @@ public static partial class Engine
     internal class Routine { public IEnumerator e; public Coroutine co = new(); public object wait; public float until; public int frame; }
 
     public static void RegisterScene(string name, Action build) => scenes[name] = build;
-    public static void RegisterResource(string path, Object asset) => resources[path] = asset;
     public static GameObject CreatePrefab(string path, Func<GameObject> build)
     {
         assetDepth++;

@@ -24,7 +24,6 @@ public static partial class Screen
 {
     public static int width { get; set; } = 1280;
     public static int height { get; set; } = 720;
-    public static float dpi { get; set; } = 96f;
 }
 
 public enum DeviceType { Unknown, Handheld, Console, Desktop }
@@ -82,7 +81,6 @@ public static partial class Input
     static List<Touch> touches = new(), nextTouches = new();
 
     public static void PressKey(KeyCode key) => pending.Add(key);
-    public static void AddTouch(Touch t) => nextTouches.Add(t);
 
     internal static void BeginFrame()
     {
@@ -96,10 +94,7 @@ public static partial class Input
     public static bool GetMouseButton(int button) => button == 0 && mouseHeld;
     public static bool GetMouseButtonDown(int button) => button == 0 && down;
     public static bool GetMouseButtonUp(int button) => button == 0 && up;
-    public static bool GetKey(KeyCode key) => keysDown.Contains(key);
     public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
-    public static bool GetKeyUp(KeyCode key) => keysUp.Contains(key);
-    public static bool anyKeyDown => keysDown.Count > 0 || down;
     public static float GetAxis(string axis) => axis == "Mouse ScrollWheel" ? scrollWheel : 0f;
     public static int touchCount => touches.Count;
     public static Touch GetTouch(int index) => touches[index];
@@ -145,7 +140,6 @@ public static partial class PlayerPrefs
     public static float GetFloat(string key, float defaultValue = 0f) => D.f.TryGetValue(key, out var v) ? v : defaultValue;
     public static void SetFloat(string key, float value) { Remove(key); D.f[key] = value; Save(); }
     public static bool HasKey(string key) => D.s.ContainsKey(key) || D.i.ContainsKey(key) || D.f.ContainsKey(key);
-    public static void DeleteKey(string key) { Remove(key); Save(); }
     public static void DeleteAll() { data = new Store(); Save(); }
     public static void Save()
     {

@@ -88,7 +88,7 @@ public class MetaTests
         Assert.True(On("UI/BattleBoard/FullDescription"));
         G.Play("click UI/BattleBoard/Modes/Heroic");
         Assert.Equal(MapSelect.HEROIC, MapSelect.mode);
-        Assert.StartsWith("Elite waves attack.", G.Label("UI/BattleBoard/Description"));
+        Assert.StartsWith("Only one life.", G.Label("UI/BattleBoard/Description"));
 
         Assert.Equal("NORMAL", G.Label("UI/BattleBoard/DifficultButton/Label"));
         G.Play("click UI/BattleBoard/DifficultButton");
