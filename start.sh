@@ -28,30 +28,22 @@ trap 'exit 143' TERM
 # also stops if the script is killed outright.
 mkfifo "$RUN/in"
 exec 3<>"$RUN/in"
-answers() { (exec 4<>"/dev/tcp/127.0.0.1/$1") 2>/dev/null; }
-
-PORT=8420
-for attempt in 1 2 3 4 5 6 7 8 9 10; do
-    while answers "$PORT"; do PORT=$((PORT + 1)); done
-    dotnet "$SERVER_DLL" --port "$PORT" <"$RUN/in" >"$RUN/server.log" 2>&1 3>&- &
-    SERVER_PID=$!
-    for i in $(seq 100); do
-        if grep -q "listening on" "$RUN/server.log" && answers "$PORT"; then break 2; fi
-        kill -0 "$SERVER_PID" 2>/dev/null || break
-        sleep 0.1
-    done
-    kill "$SERVER_PID" 2>/dev/null || true
-    wait "$SERVER_PID" 2>/dev/null || true
-    SERVER_PID=
-    PORT=$((PORT + 1))
+# Port 0: the server takes a free port and prints its URL once it listens.
+dotnet "$SERVER_DLL" --port 0 <"$RUN/in" >"$RUN/server.log" 2>&1 3>&- &
+SERVER_PID=$!
+URL=
+for i in $(seq 100); do
+    URL=$(sed -n 's/^listening on //p' "$RUN/server.log")
+    if [ -n "$URL" ] || ! kill -0 "$SERVER_PID" 2>/dev/null; then break; fi
+    sleep 0.1
 done
-if [ -z "$SERVER_PID" ]; then
+if [ -z "$URL" ]; then
     echo "the server stand-in did not start:" >&2
     cat "$RUN/server.log" >&2
     exit 1
 fi
 
-export BRAROLIN_URL="http://127.0.0.1:$PORT/api/1/"
+export BRAROLIN_URL="$URL"
 export GAME_DATA_DIR="${GAME_DATA_DIR:-$HOME/.towerdefence}"
 mkdir -p "$GAME_DATA_DIR"
 echo "server stand-in: $BRAROLIN_URL   saved data: $GAME_DATA_DIR" >&2

@@ -1,5 +1,4 @@
 // The "defence" (battle) scene and its prefabs: map, path, slots, citadel, cameras, NGUI boards; blank art.
-using System;
 using UnityEngine;
 using static SceneKit;
 
@@ -31,11 +30,6 @@ public static class DefenceSceneBuilder
             bar.bar = Sprite(g.transform, "Bar", "build_bar");
             return g;
         });
-        foreach (string p in new[] { "SkillOvercharge", "MortarImp", "Teleport" })
-        {
-            string name = p;
-            Engine.CreatePrefab("Particles/" + name, () => Particle(null, name).gameObject);
-        }
         Engine.RegisterScene("defence", Build);
     }
 
@@ -143,7 +137,6 @@ public static class DefenceSceneBuilder
         gm.map = map.AddComponent<Map>();
         Path path = Go(map.transform, "Path0").AddComponent<Path>();
         path.points = PATH;
-        path.radian = 6;
         gm.map.paths = new[] { path };
 
         SlotManager slotMan = Go(null, "Slots").AddComponent<SlotManager>();

@@ -334,8 +334,6 @@ public static class MenuSceneBuilder
         return tree;
     }
 
-    static readonly string[] Heroes = { "Assault", "Recon", "Engineer", "Support", "HeavyGunner", "Marksman" };
-
     static HeroBoard BuildHeroBoard(Transform root, MapSelect mapSelect)
     {
         HeroBoard h = Panel<HeroBoard>(root, "HeroBoard");
@@ -344,11 +342,11 @@ public static class MenuSceneBuilder
         h.topBoard = Sprite(t, "TopBoard", "board").transform;
         h.bottomBoard = Sprite(t, "BottomBoard", "board").transform;
         h.heroList = Go(t, "Heroes").transform;
-        for (int i = 0; i < Heroes.Length; i++)
+        for (int i = 0; i < Hero.HERO_NAMES.Length; i++)
         {
-            GameObject b = Button(h.heroList, Heroes[i], h, "OnHeroButtonClick");
+            GameObject b = Button(h.heroList, Hero.HERO_NAMES[i], h, "OnHeroButtonClick");
             b.transform.localPosition = new Vector3(-400 + 120 * i, 200, 0);
-            Sprite(b.transform, "Icon", Heroes[i] + "_icon");
+            Sprite(b.transform, "Icon", Hero.HERO_NAMES[i] + "_icon");
             Sprite(b.transform, "LockIcon", "lock");
         }
         h.powerGroups = new Transform[GameData.TECH_COUNT / 2];

@@ -28,11 +28,8 @@ public class AccountBoard : MonoBehaviour
 
     void ShowGroup(bool login)
     {
-        if (loginGroup != null && regGroup != null)
-        {
-            loginGroup.gameObject.SetActive(login);
-            regGroup.gameObject.SetActive(!login);
-        }
+        loginGroup.gameObject.SetActive(login);
+        regGroup.gameObject.SetActive(!login);
     }
 
     /// <summary>Switches between the login and the register form.</summary>

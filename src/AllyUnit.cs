@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class AllyUnit : Unit
 {
-    public static int ENGAGE_RANGE = 15;
+    const int ENGAGE_RANGE = 15;
 
     public float bonusRof;
     public int bonusArmor;
@@ -18,7 +18,6 @@ public class AllyUnit : Unit
 
     void Start()
     {
-        Init();
         health = maxHealth = maxHealth + bonusHealth;
         armor += bonusArmor;
         rof *= 1 + bonusRof / 100f;
@@ -109,10 +108,6 @@ public class AllyUnit : Unit
 
     void FindEnemy()
     {
-        if (GameManager.instance == null)
-        {
-            return;
-        }
         Enemy best = null;
         float bestScore = float.MaxValue;
         foreach (Collider collider in Physics.OverlapSphere(spawnPosition, GetEngageRange(), GameManager.instance.enemyLayer.value))

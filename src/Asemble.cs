@@ -2,17 +2,10 @@ using UnityEngine;
 
 public class Asemble : SpecialSkill
 {
-    public bool movingFlag;
     protected AllyUnit[] units = new AllyUnit[0];
     protected float[] timers = new float[0];
     protected Vector3 spawnPoint;
-    protected Building building;
     private bool destroyed;
-
-    public override void Start()
-    {
-        building = GetComponent<Building>();
-    }
 
     protected override void UpdateLevel()
     {
@@ -27,7 +20,7 @@ public class Asemble : SpecialSkill
 
     public override void Update()
     {
-        if (level == 0 || destroyed || GameManager.instance == null)
+        if (level == 0 || destroyed)
         {
             return;
         }
@@ -45,7 +38,7 @@ public class Asemble : SpecialSkill
             timers[i] -= Time.deltaTime;
             if (timers[i] <= 0)
             {
-                string unitName = skillConfig != null && skillConfig.ContainsKey("unit") ? (string)skillConfig["unit"] : "Guardmen";
+                string unitName = (string)skillConfig["unit"];
                 GameObject obj = Instantiate(GameManager.GetPrefabs(unitName), transform.position, Quaternion.identity) as GameObject;
                 obj.name = unitName;
                 obj.transform.parent = GameManager.instance.allyGroup;
@@ -59,20 +52,6 @@ public class Asemble : SpecialSkill
     Vector3 Offset(int i)
     {
         return new Vector3((i % 2) * 2 - 1, 0, i / 2 * 2 - 1) * Barrack.DELTA_POS;
-    }
-
-    public int GetRange()
-    {
-        return building != null ? building.GetRange() : 0;
-    }
-
-    public void ShowMoveRange()
-    {
-        Transform ring = GameManager.instance.selectRing.transform;
-        ring.gameObject.SetActive(true);
-        ring.position = transform.position + new Vector3(0, 2, 0);
-        ring.localScale = new Vector3(GetRange() / Building.RANGE_RATE * 100, 1, GetRange() / Building.RANGE_RATE * 100);
-        movingFlag = true;
     }
 
     public void SetSpawnPoint(Vector3 point)

@@ -17,9 +17,9 @@ public class Enemy : Unit
     private int burnDamage;
     private float burnTick;
 
-    protected override void Init()
+    protected override void Awake()
     {
-        base.Init();
+        base.Awake();
         boss = Num(config, "boss", 0) > 0;
         gold = (int)Num(config, "gold", 0);
         live = (int)Num(config, "live", 1);
@@ -36,16 +36,8 @@ public class Enemy : Unit
 
     void Start()
     {
-        Init();
-        if (path == null && GameManager.instance != null)
-        {
-            SetPath(GameManager.instance.GetMap().paths[0]);
-        }
         showed = true;
-        if (GameManager.instance != null)
-        {
-            GameManager.instance.OnEnemyShowed(this);
-        }
+        GameManager.instance.OnEnemyShowed(this);
     }
 
     public bool IsShowed()
@@ -55,25 +47,21 @@ public class Enemy : Unit
 
     public bool IsBoss()
     {
-        Init();
         return boss;
     }
 
     public int GetGold()
     {
-        Init();
         return gold;
     }
 
     public int GetLive()
     {
-        Init();
         return live;
     }
 
     public int GetSpeed()
     {
-        Init();
         return speed;
     }
 
@@ -128,7 +116,7 @@ public class Enemy : Unit
 
     void Update()
     {
-        if (dead || path == null)
+        if (dead)
         {
             return;
         }
@@ -177,10 +165,7 @@ public class Enemy : Unit
             if (pathIndex >= path.points.Length - 1)
             {
                 dead = true;
-                if (GameManager.instance != null)
-                {
-                    GameManager.instance.OnEnemyLeak(this);
-                }
+                GameManager.instance.OnEnemyLeak(this);
                 Destroy(gameObject);
                 return;
             }
@@ -195,10 +180,7 @@ public class Enemy : Unit
         {
             target.SetTarget(null);
         }
-        if (GameManager.instance != null)
-        {
-            GameManager.instance.OnEnemyKilled(this, tower);
-        }
+        GameManager.instance.OnEnemyKilled(this, tower);
         Destroy(gameObject);
     }
 }

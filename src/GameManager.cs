@@ -4,6 +4,8 @@ using System.Collections.Generic;
 
 public class GameManager : MonoBehaviour
 {
+    const int FIX_COST = 100;
+
     public static GameManager instance;
 
     public GameObject selectRing;
@@ -36,10 +38,9 @@ public class GameManager : MonoBehaviour
     public bool gameOver;
 
     private LevelConfig levelConfig;
-    private List<object> waves = new List<object>();
+    private List<object> waves;
     private int startLives;
     private int spawning;
-    private List<Enemy> enemies = new List<Enemy>();
     private GameObject citadelMark;
     private Building movingBuilding;
     private int moveFrame;
@@ -49,10 +50,6 @@ public class GameManager : MonoBehaviour
     void Awake()
     {
         instance = this;
-        if (enemyLayer.value == 0)
-        {
-            enemyLayer = 1 << LayerMask.NameToLayer("Enemy");
-        }
     }
 
     void OnDestroy()
@@ -69,18 +66,12 @@ public class GameManager : MonoBehaviour
         levelConfig = UnitConfig.GetLevelConfig(MapSelect.level);
         gold = levelConfig.gold;
         lives = levelConfig.lives;
-        waves = levelConfig.waves ?? new List<object>();
+        waves = levelConfig.waves;
         int[] allowed = levelConfig.GetUpgradeLevels();
+        int maxLevels = MapSelect.mode == MapSelect.HEROIC ? 4 : MapSelect.mode == MapSelect.IRON ? 1 : 5;
         for (int i = 0; i < allowed.Length; i++)
         {
-            if (MapSelect.mode == MapSelect.HEROIC)
-            {
-                allowed[i] = Mathf.Min(allowed[i], 4);
-            }
-            else if (MapSelect.mode == MapSelect.IRON)
-            {
-                allowed[i] = Mathf.Min(allowed[i], 1);
-            }
+            allowed[i] = Mathf.Min(allowed[i], maxLevels);
         }
         if (MapSelect.mode == MapSelect.HEROIC)
         {
@@ -88,22 +79,15 @@ public class GameManager : MonoBehaviour
         }
         startLives = lives;
         waveTimer = WaveDelay(0);
-
-        HideBoards();
-        menuIngame.gameObject.SetActive(false);
-        resultBoard.SetActive(false);
         UpdateSkills();
         UpdateHud();
-        if (MelveLor.MelveLor.Instance != null)
-        {
-            BraroLinAnalytics.levelStartTracking("level_" + (MapSelect.level + 1), MapSelect.level + 1);
-        }
+        BraroLinAnalytics.levelStartTracking("level_" + (MapSelect.level + 1), MapSelect.level + 1);
     }
 
     // Options toggled in the battle's menu are kept when the app pauses or quits here, as the menu scene does.
     void OnApplicationPause(bool pause)
     {
-        if (pause && Options.options != null)
+        if (pause)
         {
             MenuScene.SaveOptions();
         }
@@ -174,16 +158,6 @@ public class GameManager : MonoBehaviour
         }
     }
 
-    bool Pay(int cost)
-    {
-        if (cost > gold)
-        {
-            return false;
-        }
-        AddGold(-cost);
-        return true;
-    }
-
     void UpdateHud()
     {
         goldText.text = "" + gold;
@@ -234,16 +208,11 @@ public class GameManager : MonoBehaviour
         obj.transform.parent = enemyGroup;
         Enemy enemy = obj.GetComponent<Enemy>();
         enemy.SetPath(map.paths[Mathf.Clamp(pathIndex, 0, map.paths.Length - 1)]);
-        enemies.Add(enemy);
         return enemy;
     }
 
     public void OnEnemyShowed(Enemy enemy)
     {
-        if (MapSelect.gameData == null)
-        {
-            return;
-        }
         bool[] seen = MapSelect.gameData.encyclopedia.units;
         for (int i = 0; i < seen.Length; i++)
         {
@@ -256,7 +225,6 @@ public class GameManager : MonoBehaviour
 
     public void OnEnemyKilled(Enemy enemy, Tower tower)
     {
-        enemies.Remove(enemy);
         AddGold(enemy.GetGold() + (tower != null ? tower.bonusGold : 0));
         AddAchievement("kills", 1);
         if (enemy.IsBoss())
@@ -271,7 +239,6 @@ public class GameManager : MonoBehaviour
 
     public void OnEnemyLeak(Enemy enemy)
     {
-        enemies.Remove(enemy);
         if (gameOver)
         {
             return;
@@ -334,8 +301,7 @@ public class GameManager : MonoBehaviour
             UpdateIncommingGroup();
         }
 
-        enemies.RemoveAll(e => e == null);
-        if (waveIndex >= waves.Count && spawning == 0 && enemies.Count == 0)
+        if (waveIndex >= waves.Count && spawning == 0 && enemyGroup.childCount == 0)
         {
             ShowResultBoard(true);
         }
@@ -365,6 +331,13 @@ public class GameManager : MonoBehaviour
         selectedObject = null;
     }
 
+    void Select(Component building)
+    {
+        HideBoards();
+        selectedObject = building.gameObject;
+        UpdateBoardPostion();
+    }
+
     public void OnBuildingClick(Building building)
     {
         selectedObject = building.gameObject;
@@ -372,13 +345,11 @@ public class GameManager : MonoBehaviour
         {
             selectRing.SetActive(false);
         }
-        UpdateBoardPostion();
     }
 
     public void ShowUpgradeBoard(Building building)
     {
-        HideBoards();
-        selectedObject = building.gameObject;
+        Select(building);
         if (building is EmptySlot)
         {
             buildBoard.Show(levelConfig, gold);
@@ -387,27 +358,16 @@ public class GameManager : MonoBehaviour
         {
             upgradeBoard.Show(building, levelConfig, gold);
         }
-        UpdateBoardPostion();
     }
 
     public void ShowSpecialSkillBoard(Building building)
     {
-        HideBoards();
-        selectedObject = building.gameObject;
-        if (building.specialSkills == null)
-        {
-            building.specialSkills = new SpecialSkill[0];
-        }
+        Select(building);
         specialSkillBoard.Show(building, gold);
-        UpdateBoardPostion();
     }
 
     public void ShowRangeRing(int range)
     {
-        if (selectedObject == null)
-        {
-            return;
-        }
         selectRing.SetActive(true);
         selectRing.transform.position = selectedObject.transform.position + new Vector3(0, 2, 0);
         selectRing.transform.localScale = new Vector3(range / Building.RANGE_RATE * 100, 1, range / Building.RANGE_RATE * 100);
@@ -435,24 +395,21 @@ public class GameManager : MonoBehaviour
 
     public void UpdateIncommingGroup()
     {
-        if (map != null && map.paths.Length > 0)
-        {
-            Vector3 pos = ToUI(map.paths[0].points[0]);
-            float width = root.manualHeight * 1f * Screen.width / Screen.height;
-            pos.x = Mathf.Clamp(pos.x, 40, width - 40);
-            pos.y = Mathf.Clamp(pos.y, 40, root.manualHeight - 40);
-            incommingGroup.transform.localPosition = pos;
-        }
+        Vector3 pos = ToUI(map.paths[0].points[0]);
+        float width = root.manualHeight * 1f * Screen.width / Screen.height;
+        pos.x = Mathf.Clamp(pos.x, 40, width - 40);
+        pos.y = Mathf.Clamp(pos.y, 40, root.manualHeight - 40);
+        incommingGroup.transform.localPosition = pos;
     }
 
     // ---- building ----
 
-    GameObject PlaceBuilding(string buildingName, Transform parent, Vector3 localPosition, int cost, int level)
+    GameObject PlaceBuilding(string buildingName, Transform slot, int cost, int level)
     {
         GameObject obj = Instantiate(GetPrefabs(buildingName)) as GameObject;
         obj.name = buildingName;
-        obj.transform.parent = parent;
-        obj.transform.localPosition = localPosition;
+        obj.transform.parent = slot;
+        obj.transform.localPosition = Vector3.zero;
         obj.transform.localRotation = Quaternion.identity;
         Building building = obj.GetComponent<Building>();
         int type = Building.GetBuildingType(buildingName);
@@ -461,11 +418,8 @@ public class GameManager : MonoBehaviour
         building.SetLevel(level);
         building.SetBuildingType(type);
         building.SetMaxLevel(levelConfig.GetUpgradeLevels()[type - 1] - 1);
-        if (MapSelect.gameData != null)
-        {
-            int[] towers = MapSelect.gameData.encyclopedia.towers;
-            towers[type - 1] = Mathf.Max(towers[type - 1], level + 1);
-        }
+        int[] towers = MapSelect.gameData.encyclopedia.towers;
+        towers[type - 1] = Mathf.Max(towers[type - 1], level + 1);
         return obj;
     }
 
@@ -478,7 +432,7 @@ public class GameManager : MonoBehaviour
             return;
         }
         Deselect();
-        GameObject obj = PlaceBuilding(buildingName, slot.transform, Vector3.zero, cost, 0);
+        GameObject obj = PlaceBuilding(buildingName, slot.transform, cost, 0);
         slot.SetEnable(false);
 
         GameObject bar = Instantiate(GetPrefabs("BuildBar")) as GameObject;
@@ -488,26 +442,18 @@ public class GameManager : MonoBehaviour
         buildBar.worldPos = obj.transform.position;
         buildBar.SetTime(Building.BUILD_TIME);
 
-        Pay(cost);
+        AddGold(-cost);
         AddAchievement("builds", 1);
     }
 
     public void UpgradeCurrentBuilding()
     {
-        Building building = SelectedBuilding();
-        if (building != null && building.GetLevel() >= 0 && building.GetLevel() < Building.SPECIAL_LEVEL)
-        {
-            ReplaceBuilding(building, building.GetLevel() + 1);
-        }
+        ReplaceBuilding(SelectedBuilding(), SelectedBuilding().GetLevel() + 1);
     }
 
     public void UpgradeSpecial(int branch)
     {
-        Building building = SelectedBuilding();
-        if (building != null && building.GetLevel() == Building.SPECIAL_LEVEL)
-        {
-            ReplaceBuilding(building, Building.SPECIAL_LEVEL + 1 + branch);
-        }
+        ReplaceBuilding(SelectedBuilding(), Building.SPECIAL_LEVEL + 1 + branch);
     }
 
     void ReplaceBuilding(Building old, int level)
@@ -519,39 +465,34 @@ public class GameManager : MonoBehaviour
             return;
         }
         Deselect();
-        GameObject obj = PlaceBuilding(newName, old.transform.parent, old.transform.localPosition, old.GetCost() + cost, level);
+        GameObject obj = PlaceBuilding(newName, old.transform.parent, old.GetCost() + cost, level);
         Building building = obj.GetComponent<Building>();
         building.OnUpgradeSelf(old);
-        if (old is Barrack && building is Barrack)
+        if (old is Barrack)
         {
             ((Barrack)building).SetSpawnPoint(((Barrack)old).GetSpawnPoint());
         }
-        Tower oldTower = old as Tower;
-        Tower tower = building as Tower;
-        if (oldTower != null && tower != null && oldTower.rotateJnt != null)
+        else
         {
-            tower.oldRotation = oldTower.rotateJnt.localRotation;
+            ((Tower)building).oldRotation = ((Tower)old).rotateJnt.localRotation;
         }
         Destroy(old.gameObject);
-        Pay(cost);
+        AddGold(-cost);
         AddAchievement("upgrades", 1);
     }
 
     public void UpgradeSpecialSkill(int index)
     {
         Building building = SelectedBuilding();
-        if (building == null || building.specialSkills == null || index >= building.specialSkills.Length)
-        {
-            return;
-        }
         SpecialSkill skill = building.specialSkills[index];
         int cost = UnitConfig.GetTowerSpecialCost(building.name, skill.skillName, skill.GetLevel() + 1);
-        if (skill.level >= UnitConfig.GetSpecialMaxLevel(building.name, skill.skillName) || !Pay(cost))
+        if (skill.level >= UnitConfig.GetSpecialMaxLevel(building.name, skill.skillName) || cost > gold)
         {
             return;
         }
         skill.Upgrade();
         building.SetCost(building.GetCost() + cost);
+        AddGold(-cost);
         specialSkillBoard.Show(building, gold);
         AddAchievement("skills", 1);
     }
@@ -559,11 +500,7 @@ public class GameManager : MonoBehaviour
     public void SellCurrentBuilding()
     {
         Building building = SelectedBuilding();
-        EmptySlot slot = building != null && building.transform.parent != null ? building.transform.parent.GetComponent<EmptySlot>() : null;
-        if (slot == null || building is EmptySlot || slot.slot.IsRoot())
-        {
-            return;
-        }
+        EmptySlot slot = building.transform.parent.GetComponent<EmptySlot>();
         Deselect();
         int refund = (int)(building.GetCost() * UnitConfig.GetSellRate());
         building.SellSelf();
@@ -577,7 +514,6 @@ public class GameManager : MonoBehaviour
     public void OnMoveBarrackClick()
     {
         Building building = SelectedBuilding();
-        Asemble asemble = building != null ? building.GetComponent<Asemble>() : null;
         if (building is Barrack)
         {
             ((Barrack)building).ShowMoveRange();
@@ -586,13 +522,9 @@ public class GameManager : MonoBehaviour
         {
             ((Citadel)building).ShowMoveRange();
         }
-        else if (asemble != null)
-        {
-            asemble.ShowMoveRange();
-        }
         else
         {
-            return;
+            ShowRangeRing(building.GetRange());
         }
         movingBuilding = building;
         moveFrame = Time.frameCount;
@@ -600,31 +532,15 @@ public class GameManager : MonoBehaviour
 
     void StopMoving()
     {
-        if (movingBuilding != null)
+        if (movingBuilding is Barrack)
         {
-            if (movingBuilding is Barrack)
-            {
-                ((Barrack)movingBuilding).movingFlag = false;
-            }
-            if (movingBuilding is Citadel)
-            {
-                ((Citadel)movingBuilding).movingFlag = false;
-            }
-            Asemble asemble = movingBuilding.GetComponent<Asemble>();
-            if (asemble != null)
-            {
-                asemble.movingFlag = false;
-            }
+            ((Barrack)movingBuilding).movingFlag = false;
+        }
+        if (movingBuilding is Citadel)
+        {
+            ((Citadel)movingBuilding).movingFlag = false;
         }
         movingBuilding = null;
-    }
-
-    bool IsMoving()
-    {
-        Asemble asemble = movingBuilding != null ? movingBuilding.GetComponent<Asemble>() : null;
-        return movingBuilding != null && ((movingBuilding is Barrack && ((Barrack)movingBuilding).movingFlag)
-            || (movingBuilding is Citadel && ((Citadel)movingBuilding).movingFlag)
-            || (asemble != null && asemble.movingFlag));
     }
 
     void OnMapTap()
@@ -632,7 +548,7 @@ public class GameManager : MonoBehaviour
         Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
         RaycastHit hit;
         bool onGround = Physics.Raycast(ray.origin, ray.direction, out hit, 1000) && hit.collider.GetComponent<CameraController>() != null;
-        if (IsMoving())
+        if (movingBuilding != null)
         {
             if (Time.frameCount <= moveFrame + 1 || ray.direction.y >= 0)
             {
@@ -642,9 +558,7 @@ public class GameManager : MonoBehaviour
             point.y = 0;
             Vector3 delta = point - movingBuilding.transform.position;
             delta.y = 0;
-            Asemble asemble = movingBuilding.GetComponent<Asemble>();
-            int range = asemble != null && !(movingBuilding is Barrack) ? asemble.GetRange() : movingBuilding.GetRange();
-            if (delta.magnitude <= range)
+            if (delta.magnitude <= movingBuilding.GetRange())
             {
                 if (movingBuilding is Barrack)
                 {
@@ -657,7 +571,7 @@ public class GameManager : MonoBehaviour
                 }
                 else
                 {
-                    asemble.SetSpawnPoint(point);
+                    movingBuilding.GetComponent<Asemble>().SetSpawnPoint(point);
                 }
             }
             Deselect();
@@ -672,22 +586,15 @@ public class GameManager : MonoBehaviour
 
     Citadel SelectedCitadel()
     {
-        return selectedObject != null ? selectedObject.GetComponent<Citadel>() : null;
-    }
-
-    int GetFixCost(Citadel citadel)
-    {
-        return (int)Unit.Num(citadel.GetConfig(), "fixcost", 100);
+        return selectedObject.GetComponent<Citadel>();
     }
 
     public void ShowCitadelBoard(Citadel citadel)
     {
-        HideBoards();
-        selectedObject = citadel.gameObject;
+        Select(citadel);
         citadelMark = null;
         citadelBoard.SetActive(true);
         UpdateCitadelBoard();
-        UpdateBoardPostion();
     }
 
     void SetCitadelButton(string buttonName, bool show, bool enabled, int cost, string icon)
@@ -705,16 +612,13 @@ public class GameManager : MonoBehaviour
     void UpdateCitadelBoard()
     {
         Citadel citadel = SelectedCitadel();
-        if (citadel == null)
-        {
-            return;
-        }
-        SetCitadelButton("FixButton", !citadel.fix, GetFixCost(citadel) <= gold, GetFixCost(citadel), "repair_icon");
+        SetCitadelButton("FixButton", !citadel.fix, FIX_COST <= gold, FIX_COST, "repair_icon");
         SetCitadelButton("BuyButton", citadel.fix, !citadel.IsMax() && citadel.unitCost <= gold, citadel.unitCost, "rent_icon");
         citadelBoard.transform.FindChild("MoveButton").gameObject.SetActive(citadel.fix);
     }
 
-    bool MarkCitadelButton(GameObject button)
+    // As on the other boards, a first click marks the button and describes it; a second click on it buys.
+    bool Confirm(GameObject button, bool fix)
     {
         if (!button.GetComponent<UIImageButton>().enabled)
         {
@@ -726,58 +630,39 @@ public class GameManager : MonoBehaviour
             towerDescription.gameObject.SetActive(false);
             return true;
         }
-        if (citadelMark != null)
-        {
-            citadelMark = null;
-            UpdateCitadelBoard();
-        }
+        citadelMark = null;
+        UpdateCitadelBoard();
         citadelMark = button;
         button.transform.FindChild("Icon").GetComponent<UISprite>().spriteName = "mark_selected";
+        if (fix)
+        {
+            towerDescription.ShowCitaldelFixDesctiption(citadelBoard.transform.localPosition);
+        }
+        else
+        {
+            towerDescription.ShowCitaldelBuyDesctiption(citadelBoard.transform.localPosition);
+        }
         return false;
     }
 
     public void OnCitadelFixClick(GameObject button)
     {
         Citadel citadel = SelectedCitadel();
-        if (citadel == null || citadel.fix)
-        {
-            return;
-        }
-        if (!MarkCitadelButton(button))
-        {
-            if (citadelMark == button)
-            {
-                towerDescription.ShowCitaldelFixDesctiption(citadelBoard.transform.localPosition);
-            }
-            return;
-        }
-        if (Pay(GetFixCost(citadel)))
+        if (Confirm(button, true) && FIX_COST <= gold)
         {
             citadel.SetFix();
-            UpdateCitadelBoard();
+            AddGold(-FIX_COST);
         }
     }
 
     public void OnCitadelBuyClick(GameObject button)
     {
         Citadel citadel = SelectedCitadel();
-        if (citadel == null || !citadel.fix)
-        {
-            return;
-        }
-        if (!MarkCitadelButton(button))
-        {
-            if (citadelMark == button)
-            {
-                towerDescription.ShowCitaldelBuyDesctiption(citadelBoard.transform.localPosition);
-            }
-            return;
-        }
-        if (!citadel.IsMax() && Pay(citadel.unitCost))
+        if (Confirm(button, false) && !citadel.IsMax() && citadel.unitCost <= gold)
         {
             citadel.SpawUnit();
             OnSpawnAllyUnit();
-            UpdateCitadelBoard();
+            AddGold(-citadel.unitCost);
         }
     }
 
@@ -798,10 +683,7 @@ public class GameManager : MonoBehaviour
         menuIngame.gameObject.SetActive(true);
         menuIngame.UpdateOptionsButtons();
         Time.timeScale = 0f;
-        if (MelveLor.MelveLor.Instance != null)
-        {
-            BraroLinAnalytics.pauseGameTracking();
-        }
+        BraroLinAnalytics.pauseGameTracking();
     }
 
     public void HideMenuIngame()
@@ -838,7 +720,7 @@ public class GameManager : MonoBehaviour
         }
 
         GameData data = MapSelect.gameData;
-        if (win && data != null)
+        if (win)
         {
             int level = MapSelect.level;
             MapData map = data.maps[level];
@@ -868,7 +750,7 @@ public class GameManager : MonoBehaviour
                 map.iron = Mathf.Max(map.iron, data.difficult);
                 AddAchievement("iron", 1);
             }
-            if (level + 1 < GameData.MAP_COUNT && data.maps[level + 1] != null)
+            if (level + 1 < GameData.MAP_COUNT)
             {
                 data.maps[level + 1].enabled = true;
             }
@@ -878,55 +760,26 @@ public class GameManager : MonoBehaviour
             {
                 AddAchievement("flawless", 1);
             }
-            if (MelveLor.MelveLor.Instance != null)
-            {
-                BraroLinAnalytics.levelCompleteTracking();
-            }
+            BraroLinAnalytics.levelCompleteTracking();
         }
-        if (data != null)
-        {
-            if (HTTP.instance != null)
-            {
-                MapSelect.SaveData();
-            }
-            else
-            {
-                GameData.Save(data);
-            }
-        }
+        MapSelect.SaveData();
     }
 
     // ---- skills, counters ----
 
     public void UpdateSkills()
     {
-        if (skillGroup == null)
-        {
-            return;
-        }
         foreach (Transform skill in skillGroup)
         {
-            bool owned = false;
-            if (MapSelect.gameData != null)
-            {
-                owned = System.Array.IndexOf(MapSelect.gameData.skills, skill.name) >= 0;
-            }
-            skill.gameObject.SetActive(owned);
+            skill.gameObject.SetActive(System.Array.IndexOf(MapSelect.gameData.skills, skill.name) >= 0);
         }
     }
 
     void AddAchievement(string counter, int amount)
     {
-        if (MapSelect.gameData == null)
-        {
-            return;
-        }
         foreach (int id in MapSelect.gameData.achievement.Add(counter, amount))
         {
-            if (achievement != null)
-            {
-                achievement.Show(id);
-            }
+            achievement.Show(id);
         }
     }
 
@@ -942,19 +795,15 @@ public class GameManager : MonoBehaviour
 
     public void PlaySound(string file, Vector3 pos)
     {
-        if (string.IsNullOrEmpty(file) || Options.options == null || !Options.options.sound)
+        if (string.IsNullOrEmpty(file) || !Options.options.sound)
         {
             return;
         }
         AudioClip clip;
-        if (!AudioManager.audioClips.TryGetValue(file, out clip) || clip == null)
+        if (!AudioManager.audioClips.TryGetValue(file, out clip))
         {
-            clip = Resources.Load<AudioClip>(file);
-            AudioManager.audioClips[file] = clip;
+            clip = AudioManager.audioClips[file] = Resources.Load<AudioClip>(file);
         }
         AudioSource.PlayClipAtPoint(clip, pos);
-        int played;
-        AudioManager.audioPlaying.TryGetValue(file, out played);
-        AudioManager.audioPlaying[file] = played + 1;
     }
 }

@@ -10,16 +10,11 @@ public class InviteFriendsPanel : MonoBehaviour
 {
     public GameObject friendItemPref;
     public Transform grid;
-    public string message = "Come and defend the citadel with me!";
 
     public List<FriendSelectItem> FriendList;
 
     void OnEnable()
     {
-        if (friendItemPref == null)
-        {
-            return;
-        }
         if (FriendList != null)
         {
             foreach (FriendSelectItem old in FriendList)
@@ -61,7 +56,7 @@ public class InviteFriendsPanel : MonoBehaviour
         }
         if (ids.Count > 0)
         {
-            FB.AppRequest(message, ids.ToArray());
+            FB.AppRequest("Come and defend the citadel with me!", ids.ToArray());
         }
     }
 }

@@ -11,7 +11,7 @@ public class LevelConfig
     public List<object> waves = new List<object>();
     private int[] upgradeLevels = new int[4];
 
-    public LevelConfig(Dictionary<string, object> data = null)
+    public LevelConfig(Dictionary<string, object> data)
     {
         if (data == null)
         {

@@ -2,8 +2,4 @@ using UnityEngine;
 
 public class MobilTurret : Tower
 {
-    public override void OnMouseUp()
-    {
-        mouseDown = false;
-    }
 }

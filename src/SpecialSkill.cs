@@ -43,7 +43,7 @@ public class SpecialSkill : MonoBehaviour
         skillConfig = levels[level - 1] as Dictionary<string, object>;
     }
 
-    public float GetValue(string key, float defaultValue)
+    protected float GetValue(string key, float defaultValue)
     {
         return Unit.Num(skillConfig, key, defaultValue);
     }

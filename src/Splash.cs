@@ -4,7 +4,7 @@ public class Splash : SpecialSkill
 {
     public void Apply(Unit attacker, Unit target, int damage)
     {
-        if (level == 0 || GameManager.instance == null)
+        if (level == 0)
         {
             return;
         }

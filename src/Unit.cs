@@ -18,7 +18,6 @@ public class Unit : MonoBehaviour
     protected bool dead;
     protected Dictionary<string, object> config;
     protected Dictionary<string, object> soundConfig;
-    private bool inited;
 
     public static float Num(Dictionary<string, object> dict, string key, float defaultValue)
     {
@@ -39,13 +38,8 @@ public class Unit : MonoBehaviour
         return name.Replace("(Clone)", "").Trim();
     }
 
-    protected virtual void Init()
+    protected virtual void Awake()
     {
-        if (inited)
-        {
-            return;
-        }
-        inited = true;
         config = UnitConfig.GetUnitConfig(GetUnitName());
         health = maxHealth = (int)Num(config, "health", 100);
         damageMin = (int)Num(config, "damageMin", 5);
@@ -79,7 +73,6 @@ public class Unit : MonoBehaviour
 
     public bool IsFly()
     {
-        Init();
         return fly;
     }
 
@@ -100,7 +93,6 @@ public class Unit : MonoBehaviour
         {
             return;
         }
-        Init();
         int damage = Random.Range(tower.GetDamageMin(), tower.GetDamageMax() + 1);
         damage += damage * tower.bonusDamage / 100;
         if (tower.GetDamageType() == 0)
@@ -110,7 +102,7 @@ public class Unit : MonoBehaviour
         armor = Mathf.Max(0, armor - tower.destroyArmor - tower.weaken);
         OnHitBy(tower);
         Damage(damage, tower.GetDamageType(), tower);
-        if (tower.GetAoe() > 0 && !fly && GameManager.instance != null)
+        if (tower.GetAoe() > 0 && !fly)
         {
             Collider[] colliders = Physics.OverlapSphere(transform.position, tower.GetAoe(), GameManager.instance.enemyLayer.value);
             foreach (Collider collider in colliders)
@@ -144,7 +136,6 @@ public class Unit : MonoBehaviour
         {
             return;
         }
-        Init();
         int defence = Mathf.Clamp(damageType == 0 ? armor : resist, 0, 90);
         health -= Mathf.Max(1, damage * (100 - defence) / 100);
         if (health <= 0)
@@ -194,8 +185,7 @@ public class Unit : MonoBehaviour
 
     public void PlaySound(string action)
     {
-        Init();
-        if (soundConfig == null || !soundConfig.ContainsKey(action) || GameManager.instance == null)
+        if (soundConfig == null || !soundConfig.ContainsKey(action))
         {
             return;
         }

@@ -181,18 +181,21 @@ public static class UnitConfig
         return names;
     }
 
+    static List<object> GetSpecialLevels(string buildingName, string skillName)
+    {
+        Dictionary<string, object> special = GetSpecial(buildingName);
+        return special != null && special.ContainsKey(skillName) ? special[skillName] as List<object> : null;
+    }
+
     /// <summary>Cost of a skill level (1-based) after the tech discount; 0 past the last level.</summary>
     public static int GetTowerSpecialCost(string buildingName, string skillName, int level)
     {
-        Dictionary<string, object> special = GetSpecial(buildingName);
-        List<object> levels = special != null && special.ContainsKey(skillName) ? special[skillName] as List<object> : null;
-        return Discount(specialCost, buildingName, Int(Item(levels, level - 1), "cost"));
+        return Discount(specialCost, buildingName, Int(Item(GetSpecialLevels(buildingName, skillName), level - 1), "cost"));
     }
 
     public static int GetSpecialMaxLevel(string buildingName, string skillName)
     {
-        Dictionary<string, object> special = GetSpecial(buildingName);
-        List<object> levels = special != null && special.ContainsKey(skillName) ? special[skillName] as List<object> : null;
+        List<object> levels = GetSpecialLevels(buildingName, skillName);
         return levels == null ? 0 : levels.Count;
     }
 

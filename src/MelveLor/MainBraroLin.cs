@@ -13,8 +13,6 @@ namespace MelveLor
 
         void Awake()
         {
-            CanvasBraroLin.w = 1280;
-            CanvasBraroLin.h = 720;
             g = new MyGraphics();
             ResGame.LoadImages();
             MyLanguage.Init();

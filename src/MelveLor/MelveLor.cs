@@ -100,25 +100,7 @@ namespace MelveLor
             form.AddField("username", userName);
             form.AddField("password", password);
             StartCoroutine(Post("account/login", form, www =>
-            {
-                LoginResult res = WWWParser.Parse<LoginResult>(www);
-                if (res.Succeeded)
-                {
-                    session = res.Session;
-                }
-                else
-                {
-                    if (CanvasBraroLin.currentScreen == null)
-                    {
-                        LoginBrarolinScr.gI().Show();
-                    }
-                    LoginBrarolinScr.gI().ShowMesseage(FailText(res));
-                }
-                if (OnLogin != null)
-                {
-                    OnLogin(res);
-                }
-            }));
+                Reply(WWWParser.Parse<LoginResult>(www), LoginBrarolinScr.gI(), LoginBrarolinScr.gI().ShowMesseage, OnLogin)));
         }
 
         public void Register(string userName, string password, string email, string nickName, string referralCode, string ipAddress, Gender gender, string countryCode)
@@ -133,25 +115,31 @@ namespace MelveLor
             form.AddField("gender", gender.ToString().ToLower());
             AddIfSet(form, "country_code", countryCode);
             StartCoroutine(Post("account/register", form, www =>
+                Reply(WWWParser.Parse<RegisterResult>(www), RegisterBrarolinScr.gI(), RegisterBrarolinScr.gI().ShowMesseage, OnRegister)));
+        }
+
+        /// <summary>
+        /// Keeps a success's session; a failure's message goes to the screen (shown first when
+        /// none is current). Then raises the event.
+        /// </summary>
+        private void Reply(IResult res, MyScreen screen, Action<string> showMessage, Action<IResult> handler)
+        {
+            if (res.Succeeded)
             {
-                RegisterResult res = WWWParser.Parse<RegisterResult>(www);
-                if (res.Succeeded)
+                session = res.Session;
+            }
+            else
+            {
+                if (CanvasBraroLin.currentScreen == null)
                 {
-                    session = res.Session;
+                    screen.Show();
                 }
-                else
-                {
-                    if (CanvasBraroLin.currentScreen == null)
-                    {
-                        RegisterBrarolinScr.gI().Show();
-                    }
-                    RegisterBrarolinScr.gI().ShowMesseage(FailText(res));
-                }
-                if (OnRegister != null)
-                {
-                    OnRegister(res);
-                }
-            }));
+                showMessage(string.IsNullOrEmpty(res.Message) ? "Request failed" : res.Message);
+            }
+            if (handler != null)
+            {
+                handler(res);
+            }
         }
 
         /// <summary>
@@ -193,11 +181,6 @@ namespace MelveLor
             {
                 form.AddField(key, value);
             }
-        }
-
-        private static string FailText(IResult res)
-        {
-            return string.IsNullOrEmpty(res.Message) ? "Request failed" : res.Message;
         }
 
         private IEnumerator Post(string path, WWWForm form, Action<WWW> done)

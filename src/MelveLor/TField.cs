@@ -39,14 +39,11 @@ namespace MelveLor
 
         private int maxLength = 500;
 
-        private IChatable parent;
-
         private IKbAction kbAction;
 
         public TField(string sDefault, IChatable parent, IKbAction kbAction = null)
         {
             sDefaust = sDefault ?? string.Empty;
-            this.parent = parent;
             this.kbAction = kbAction;
         }
 

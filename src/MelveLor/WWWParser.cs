@@ -64,14 +64,13 @@ namespace MelveLor
         internal static bool Bool(JsonData d, string key)
         {
             JsonData v = Get(d, key);
-            return v != null && (v.IsBoolean ? (bool)v : v.ToString() == "1" || v.ToString().ToLower() == "true");
+            return v != null && v.IsBoolean && (bool)v;
         }
 
         internal static double Num(JsonData d, string key)
         {
             double n;
             string s = Str(d, key);
-            if (s == "True" || s == "true") return 1;
             return s != null && double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out n) ? n : 0;
         }
     }

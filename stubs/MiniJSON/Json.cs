@@ -38,12 +38,8 @@ namespace MiniJSON
         static void Write(StringBuilder b, object o)
         {
             if (o == null) b.Append("null");
-            else if (o is string || o is char) Quote(b, o.ToString());
+            else if (o is string) Quote(b, (string)o);
             else if (o is bool) b.Append((bool)o ? "true" : "false");
-            else if (o is Enum) b.Append(Convert.ToInt64(o, Inv).ToString(Inv));
-            else if (o is float) b.Append(((float)o).ToString("R", Inv));
-            else if (o is double) b.Append(((double)o).ToString("R", Inv));
-            else if (o is decimal) b.Append(((decimal)o).ToString(Inv));
             else if (o is IDictionary)
             {
                 b.Append('{');
@@ -70,8 +66,7 @@ namespace MiniJSON
                 }
                 b.Append(']');
             }
-            else if (o is IConvertible) b.Append(Convert.ToString(o, Inv));
-            else Quote(b, o.ToString());
+            else b.Append(Convert.ToString(o, Inv));
         }
 
         static void Quote(StringBuilder b, string s)
@@ -79,20 +74,9 @@ namespace MiniJSON
             b.Append('"');
             foreach (char c in s)
             {
-                switch (c)
-                {
-                    case '"': b.Append("\\\""); break;
-                    case '\\': b.Append("\\\\"); break;
-                    case '\n': b.Append("\\n"); break;
-                    case '\r': b.Append("\\r"); break;
-                    case '\t': b.Append("\\t"); break;
-                    case '\b': b.Append("\\b"); break;
-                    case '\f': b.Append("\\f"); break;
-                    default:
-                        if (c < ' ') b.Append("\\u").Append(((int)c).ToString("x4"));
-                        else b.Append(c);
-                        break;
-                }
+                if (c == '"' || c == '\\') b.Append('\\').Append(c);
+                else if (c < ' ') b.Append("\\u").Append(((int)c).ToString("x4"));
+                else b.Append(c);
             }
             b.Append('"');
         }

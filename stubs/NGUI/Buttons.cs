@@ -8,22 +8,13 @@ public class UIButtonSound : MonoBehaviour { }
 // `enabled` is the clickable flag the game reads back in its click handlers.
 public class UIImageButton : MonoBehaviour
 {
-    public UISprite target;
-    public string normalSprite, hoverSprite, pressedSprite, disabledSprite;
-
-    public void SetEnabled(bool on)
-    {
-        enabled = on;
-        string s = on ? normalSprite : disabledSprite;
-        if (target != null && !string.IsNullOrEmpty(s)) target.spriteName = s;
-    }
+    public void SetEnabled(bool on) { enabled = on; }
 }
 
-// SetActive is the on/off look: the target sprite (else the sprite on this object) shows activeSprite or inactiveSprite.
+// SetActive is the on/off look: the target sprite (else the sprite on this object) shows "on" or "off".
 public class UIToggleButton : MonoBehaviour
 {
     public UISprite target;
-    public string activeSprite = "on", inactiveSprite = "off";
     public bool isActive;
 
     public void SetEnabled(bool on) { enabled = on; }
@@ -32,7 +23,7 @@ public class UIToggleButton : MonoBehaviour
     {
         isActive = on;
         UISprite s = target != null ? target : GetComponent<UISprite>();
-        if (s != null) s.spriteName = on ? activeSprite : inactiveSprite;
+        if (s != null) s.spriteName = on ? "on" : "off";
     }
 }
 
@@ -40,7 +31,7 @@ public class UICheckbox : MonoBehaviour
 {
     public delegate void OnStateChange(bool state);
     public OnStateChange onStateChange;
-    public bool checkedState;
+    bool checkedState;
 
     public bool isChecked
     {
@@ -61,11 +52,7 @@ public class UIButtonMessage : MonoBehaviour
     public GameObject target;
     public string functionName;
 
-    void OnClick()
-    {
-        if (!enabled || string.IsNullOrEmpty(functionName)) return;
-        (target != null ? target : gameObject).SendMessage(functionName, gameObject);
-    }
+    void OnClick() { if (enabled) target.SendMessage(functionName, gameObject); }
 }
 
 public static class NGUITools

@@ -11,24 +11,17 @@ public abstract class UITweener : MonoBehaviour
     public GameObject eventReceiver;
     public string callWhenFinished;
     public float duration = 1f;
-    public float delay;
-    public float factor;
-    public bool forward = true;
-    bool mStarted;
-    float mStartTime;
+    float factor;
+    bool forward = true;
 
     void Update()
     {
-        if (!mStarted) { mStarted = true; mStartTime = Time.time + delay; }
-        if (Time.time < mStartTime) return;
-        float dir = forward ? 1f : -1f;
-        factor += (duration > 0f ? 1f / duration : 1000f) * dir * Time.deltaTime;
-        if (forward ? factor < 1f : factor > 0f) { Sample(factor, false); return; }
+        factor += (duration > 0f ? 1f / duration : 1000f) * (forward ? 1f : -1f) * Time.deltaTime;
+        if (forward ? factor < 1f : factor > 0f) { OnUpdate(factor); return; }
         factor = Mathf.Clamp01(factor);
-        Sample(factor, true);
+        OnUpdate(factor);
         if (onFinished != null) onFinished(this);
-        if (eventReceiver != null && !string.IsNullOrEmpty(callWhenFinished))
-            eventReceiver.SendMessage(callWhenFinished, this);
+        if (eventReceiver != null) eventReceiver.SendMessage(callWhenFinished, this);
         if (forward ? factor >= 1f : factor <= 0f) enabled = false;
     }
 
@@ -40,24 +33,18 @@ public abstract class UITweener : MonoBehaviour
 
     public void Reset()
     {
-        mStarted = false;
         factor = forward ? 0f : 1f;
-        Sample(factor, false);
+        OnUpdate(factor);
     }
 
-    public void Sample(float factor, bool isFinished)
-    {
-        OnUpdate(Mathf.Clamp01(factor), isFinished);
-    }
-
-    protected abstract void OnUpdate(float factor, bool isFinished);
+    protected abstract void OnUpdate(float factor);
 }
 
 public class TweenPosition : UITweener
 {
     public Vector3 from, to;
 
-    protected override void OnUpdate(float f, bool isFinished)
+    protected override void OnUpdate(float f)
     {
         transform.localPosition = from * (1f - f) + to * f;
     }
@@ -67,9 +54,10 @@ public class TweenAlpha : UITweener
 {
     public float from = 1f, to = 1f;
 
-    protected override void OnUpdate(float f, bool isFinished)
+    protected override void OnUpdate(float f)
     {
         UIWidget w = GetComponent<UIWidget>();
         if (w != null) w.alpha = from + (to - from) * f;
     }
 }
+

@@ -8,12 +8,12 @@ public class UIWidget : MonoBehaviour
     public float alpha
     {
         get { return color.a; }
-        set { Color c = color; c.a = value; color = c; }
+        set { color.a = value; }
     }
 
-    public virtual void MakePixelPerfect() { }
+    public void MakePixelPerfect() { }
 
-    public virtual bool OnUpdate() { return false; }
+    public bool OnUpdate() { return false; }
 }
 
 public class UILabel : UIWidget
@@ -37,37 +37,15 @@ public class UITexture : UIWidget
 // A plain class here (a prefab component in NGUI); every label gets its own default font.
 public class UIFont
 {
-    public enum SymbolStyle { None, Uncolored, Colored }
+    public enum SymbolStyle { None }
 
-    public int size = 20;
-
-    // NGUI 2.x units: the size in pixels divided by the font size (a glyph is half the size wide).
+    // NGUI 2.x units (pixels over the font size): a glyph is half as wide as it is high.
     public Vector2 CalculatePrintedSize(string text, bool encoding, SymbolStyle style)
     {
-        string[] lines = StripColors(text ?? "").Split('\n');
+        string[] lines = (text ?? "").Split('\n');
         int widest = 0;
         foreach (string line in lines) widest = Mathf.Max(widest, line.Length);
-        float px = size * 0.5f * widest, py = size * lines.Length;
-        return new Vector2(px / size, py / size);
-    }
-
-    static string StripColors(string s)
-    {
-        var b = new System.Text.StringBuilder();
-        for (int i = 0; i < s.Length; i++)
-        {
-            if (s[i] == '[' && i + 2 < s.Length && s[i + 1] == '-' && s[i + 2] == ']') { i += 2; continue; }
-            if (s[i] == '[' && i + 7 < s.Length && s[i + 7] == ']' && IsHex(s, i + 1, 6)) { i += 7; continue; }
-            b.Append(s[i]);
-        }
-        return b.ToString();
-    }
-
-    static bool IsHex(string s, int start, int n)
-    {
-        for (int i = start; i < start + n; i++)
-            if (!System.Uri.IsHexDigit(s[i])) return false;
-        return true;
+        return new Vector2(0.5f * widest, lines.Length);
     }
 }
 

@@ -1,12 +1,8 @@
 // Stand-in for BrarolinAndroidPlugin, the Android tracking bridge: every call is logged.
-using UnityEngine;
 
 public static class BrarolinAndroidPlugin
 {
-    static void Log(string call, params object[] args)
-    {
-        Debug.Log("BrarolinAndroidPlugin." + call + "(" + string.Join(", ", System.Array.ConvertAll(args, a => System.Convert.ToString(a, System.Globalization.CultureInfo.InvariantCulture))) + ")");
-    }
+    static void Log(string call, params object[] args) => HookPlugin.Say("BrarolinAndroidPlugin." + call, args);
 
     public static void startGoPlayUnityBridgeWithTracker(string currency) { Log("startGoPlayUnityBridgeWithTracker", currency); }
     public static void loginTracking(string user) { Log("loginTracking", user); }

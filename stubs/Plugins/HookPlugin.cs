@@ -3,9 +3,11 @@ using UnityEngine;
 
 public static class HookPlugin
 {
-    static void Log(string call, params object[] args)
+    static void Log(string call, params object[] args) => Say("HookPlugin." + call, args);
+
+    internal static void Say(string call, object[] args)
     {
-        Debug.Log("HookPlugin." + call + "(" + string.Join(", ", System.Array.ConvertAll(args, a => System.Convert.ToString(a, System.Globalization.CultureInfo.InvariantCulture))) + ")");
+        Debug.Log(call + "(" + string.Join(", ", System.Array.ConvertAll(args, a => System.Convert.ToString(a, System.Globalization.CultureInfo.InvariantCulture))) + ")");
     }
 
     public static void initGoPayHooBridge(string gameId, string appIdIos, string appId, string appName, string currency, bool flag, string versionIos) { Log("initGoPayHooBridge", gameId, appIdIos, appId, appName, currency, flag, versionIos); }

@@ -16,16 +16,16 @@ public sealed class StandInServer : IDisposable
     sealed class User
     {
         public int Id;
-        public string Name, Password, Email, Nick, Gender, Country, Data, Meta;
+        public string Name, Password, Email, Nick, Gender, Country, Data;
         public long SavedAt;
     }
 
     sealed class Exchange
     {
         public User Owner;
-        public string Id, Type, Identifier, Segregation;
-        public double Value, Quantity;
-        public bool Free, Done;
+        public string Id, Identifier;
+        public double Quantity;
+        public bool Done;
     }
 
     readonly HttpListener listener = new HttpListener();
@@ -79,22 +79,13 @@ public sealed class StandInServer : IDisposable
     {
         try
         {
-            int status = 200;
-            Dictionary<string, object> reply;
             string path = ctx.Request.Url.AbsolutePath.Trim('/');
-            if (!path.StartsWith("api/1/")) { status = 404; reply = Fail("not found"); }
-            else
-            {
-                Dictionary<string, string> form = ReadForm(ctx.Request);
-                lock (gate) reply = Handle(path.Substring(6), form);
-                if (reply == null) { status = 404; reply = Fail("not found"); }
-            }
-            byte[] body = JsonSerializer.SerializeToUtf8Bytes(reply, Json);
-            ctx.Response.StatusCode = status;
+            Dictionary<string, string> form = ReadForm(ctx.Request);
+            Dictionary<string, object> reply;
+            lock (gate) reply = path.StartsWith("api/1/") ? Handle(path.Substring(6), form) : null;
+            ctx.Response.StatusCode = reply == null ? 404 : 200;
             ctx.Response.ContentType = "application/json; charset=utf-8";
-            ctx.Response.ContentLength64 = body.Length;
-            ctx.Response.OutputStream.Write(body, 0, body.Length);
-            ctx.Response.Close();
+            ctx.Response.Close(JsonSerializer.SerializeToUtf8Bytes(reply ?? Fail("not found"), Json), false);
         }
         catch (Exception) { try { ctx.Response.Abort(); } catch (Exception) { } }
     }
@@ -102,32 +93,19 @@ public sealed class StandInServer : IDisposable
     static Dictionary<string, string> ReadForm(HttpListenerRequest req)
     {
         Dictionary<string, string> form = new Dictionary<string, string>();
-        using (StreamReader reader = new StreamReader(req.InputStream, req.ContentEncoding ?? Encoding.UTF8))
-            AddPairs(form, reader.ReadToEnd());
-        AddPairs(form, req.Url.Query.TrimStart('?'));
-        return form;
-    }
-
-    static void AddPairs(Dictionary<string, string> form, string text)
-    {
-        foreach (string pair in text.Split('&', StringSplitOptions.RemoveEmptyEntries))
+        using StreamReader reader = new StreamReader(req.InputStream, Encoding.UTF8);
+        foreach (string pair in reader.ReadToEnd().Split('&', StringSplitOptions.RemoveEmptyEntries))
         {
             int eq = pair.IndexOf('=');
             string key = WebUtility.UrlDecode(eq < 0 ? pair : pair.Substring(0, eq));
-            if (!form.ContainsKey(key)) form[key] = eq < 0 ? "" : WebUtility.UrlDecode(pair.Substring(eq + 1));
+            form[key] = eq < 0 ? "" : WebUtility.UrlDecode(pair.Substring(eq + 1));
         }
+        return form;
     }
 
     static string Get(Dictionary<string, string> f, string key, string fallback = "")
     {
-        string v;
-        return f.TryGetValue(key, out v) && v != null ? v : fallback;
-    }
-
-    static double Number(Dictionary<string, string> f, string key, double fallback)
-    {
-        double d;
-        return double.TryParse(Get(f, key), NumberStyles.Float, CultureInfo.InvariantCulture, out d) ? d : fallback;
+        return f.TryGetValue(key, out string v) ? v : fallback;
     }
 
     static Dictionary<string, object> Fail(string message)
@@ -164,9 +142,9 @@ public sealed class StandInServer : IDisposable
     {
         return new Dictionary<string, object>
         {
-            ["transaction_id"] = x.Id, ["exchange_option_type"] = x.Type,
-            ["exchange_option_identifier"] = x.Identifier, ["brarolin_value"] = x.Value,
-            ["quantity"] = x.Quantity, ["is_free"] = x.Free, ["segregation"] = x.Segregation
+            ["transaction_id"] = x.Id, ["exchange_option_type"] = "item",
+            ["exchange_option_identifier"] = x.Identifier, ["brarolin_value"] = 0.0,
+            ["quantity"] = x.Quantity, ["is_free"] = false, ["segregation"] = ""
         };
     }
 
@@ -200,15 +178,11 @@ public sealed class StandInServer : IDisposable
                 return r;
             case "test/add-exchange":
                 if (!users.TryGetValue(Get(f, "username"), out u)) return Fail("unknown user");
-                if (Get(f, "exchange_option_identifier").Length == 0) return Fail("exchange_option_identifier is required");
                 Exchange added = new Exchange
                 {
                     Owner = u, Id = Get(f, "transaction_id", "T" + (++nextTransaction)),
-                    Type = Get(f, "exchange_option_type", "item"), Identifier = Get(f, "exchange_option_identifier"),
-                    Value = Number(f, "brarolin_value", 0), Quantity = Number(f, "quantity", 1),
-                    Free = Get(f, "is_free").ToLowerInvariant() == "true", Segregation = Get(f, "segregation")
+                    Identifier = Get(f, "exchange_option_identifier"), Quantity = double.Parse(Get(f, "quantity", "1"), CultureInfo.InvariantCulture)
                 };
-                if (exchanges.Exists(x => x.Id == added.Id)) return Fail("transaction_id is already used");
                 exchanges.Add(added);
                 r = Ok();
                 r["exchange"] = Describe(added);
@@ -228,7 +202,6 @@ public sealed class StandInServer : IDisposable
                 if (!f.ContainsKey("data")) return Fail("data is required");
                 lastSave = Math.Max(DateTimeOffset.UtcNow.ToUnixTimeSeconds(), lastSave + 1);
                 u.Data = Get(f, "data");
-                u.Meta = Get(f, "meta");
                 u.SavedAt = lastSave;
                 r = Ok();
                 r["saved_at"] = u.SavedAt;
@@ -236,7 +209,6 @@ public sealed class StandInServer : IDisposable
             case "game/get-progress":
                 r = Ok();
                 r["data"] = Get(f, "send_data", "true").ToLowerInvariant() == "false" ? "" : u.Data ?? "";
-                r["meta"] = u.Meta;
                 r["saved_at"] = u.SavedAt;
                 return r;
             case "transaction/get-unfulfilled-exchanges":

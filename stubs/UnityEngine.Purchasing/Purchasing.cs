@@ -1,13 +1,13 @@
-// Stand-in for Unity IAP (UnityEngine.Purchasing): a store that answers every purchase unpaid
+// Stand-in for Unity IAP (UnityEngine.Purchasing): a store that answers purchases unpaid unless a test sets TestPaymentsAccepted
 using System;
 using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine.Purchasing;
-public enum ProductType { Consumable, NonConsumable, Subscription }
-public enum PurchaseProcessingResult { Complete, Pending }
-public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
-public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+public enum ProductType { Consumable }
+public enum PurchaseProcessingResult { Complete }
+public enum PurchaseFailureReason { PaymentDeclined }
+public enum InitializationFailureReason { PurchasingUnavailable }
 
 public partial interface IPurchasingModule { }
 public partial interface IAppleExtensions { void RestoreTransactions(Action<bool> callback); }
@@ -86,11 +86,11 @@ public partial class StandInStore : IStoreController, IExtensionProvider, IApple
     public ProductCollection products { get; } = new();
     public void InitiatePurchase(Product product)
     {
-        if (product == null || !TestPaymentsAccepted) { listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined); return; }
+        if (!TestPaymentsAccepted) { listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined); return; }
         product.hasReceipt = true;
         product.transactionID = Guid.NewGuid().ToString();
         listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product });
     }
     public T GetExtension<T>() => this is T t ? t : default;
-    public void RestoreTransactions(Action<bool> callback) => callback?.Invoke(true);
+    public void RestoreTransactions(Action<bool> callback) => callback(true);
 }

@@ -8,9 +8,8 @@ namespace UnityEngine;
 public static partial class Engine
 {
     internal static List<GameObject> all = new();
-    internal static List<KeyValuePair<Object, float>> destroyQueue = new();
+    internal static List<KeyValuePair<GameObject, float>> destroyQueue = new();
     internal static int assetDepth;
-    internal static bool inGui;
     static string pendingLevel;
     static AsyncOperation pendingOp;
     static readonly Dictionary<string, Action> scenes = new();
@@ -22,9 +21,6 @@ public static partial class Engine
 
     public static List<string> GuiDrawn = new();
     public static bool QuitRequested;
-    public static List<Exception> Errors = new();
-
-    internal class Routine { public IEnumerator e; public Coroutine co = new(); public object wait; public float until; public int frame; }
 
     public static void RegisterScene(string name, Action build) => scenes[name] = build;
     public static GameObject CreatePrefab(string path, Func<GameObject> build)
@@ -47,46 +43,41 @@ public static partial class Engine
     public static void Step(float dt)
     {
         Time.frameCount++;
-        Time.unscaledDeltaTime = dt;
         Time.deltaTime = dt * Time.timeScale;
         Time.time += Time.deltaTime;
         Time.timeSinceLevelLoad += Time.deltaTime;
         Time.realtimeSinceStartup += dt;
         Input.BeginFrame();
         RunStarts();
-        Call("Update", b => b._started && b._live);
+        Call("Update", true);
         RunCoroutines();
         MouseEvents();
-        Call("LateUpdate", b => b._started && b._live);
         GuiDrawn = new();
-        inGui = true;
-        try { Call("OnGUI", b => b._live); }
-        finally { inGui = false; }
+        Call("OnGUI");
         EndOfFrame();
         Input.EndFrame();
     }
 
-    public static void ApplicationPause(bool paused) => Call("OnApplicationPause", b => b._live, paused);
-    public static void ApplicationQuit() => Call("OnApplicationQuit", b => b._live);
-    static void Call(string msg, Func<MonoBehaviour, bool> when, object arg = null) { foreach (var b in LiveBehaviours()) if (when(b) && !b._destroyed) Send(b, msg, arg, false); }
+    public static void ApplicationPause(bool paused) => Call("OnApplicationPause", false, paused);
+    public static void ApplicationQuit() => Call("OnApplicationQuit");
+    static void Call(string msg, bool needStart = false, object arg = null) { foreach (var b in Components<MonoBehaviour>()) if (b._live && (b._started || !needStart)) Send(b, msg, arg); }
 
     public static void Reset()
     {
         foreach (var go in all) { go._destroyed = true; foreach (var c in go._components) { c._destroyed = true; c._routines = null; } }
-        all.Clear(); destroyQueue.Clear(); toStart.Clear(); GuiDrawn = new(); Errors.Clear();
+        all.Clear(); destroyQueue.Clear(); toStart.Clear(); GuiDrawn = new();
         pendingLevel = null; pendingOp = null; mouseTarget = null; QuitRequested = false;
         Time.ResetAll(); Input.ResetAll(); Screen.width = 1280; Screen.height = 720;
         Purchasing.StandInStore.TestPaymentsAccepted = false;
         PlayerPrefs.Reload();
     }
 
-    static List<MonoBehaviour> LiveBehaviours() => Components<MonoBehaviour>(false);
-    internal static List<T> Components<T>(bool activeOnly)
+    internal static List<T> Components<T>()
     {
         var r = new List<T>();
         foreach (var go in all.ToArray())
-            if (!go._destroyed && (!activeOnly || go.activeInHierarchy))
-                foreach (var c in go._components) if (c is T t && !c._destroyed) r.Add(t);
+            if (!go._destroyed && go.activeInHierarchy)
+                foreach (var c in go._components) if (c is T t) r.Add(t);
         return r;
     }
 
@@ -97,7 +88,7 @@ public static partial class Engine
             var list = toStart.ToArray(); toStart.Clear();
             foreach (var b in list)
                 if (b._started || b._destroyed) continue;
-                else if (b._live) { b._started = true; Send((MonoBehaviour)b, "Start", null, false); }
+                else if (b._live) { b._started = true; Send((MonoBehaviour)b, "Start"); }
                 else b._queued = false;
         }
     }
@@ -117,7 +108,7 @@ public static partial class Engine
         if (active && !c._awoken)
         {
             c._awoken = true;
-            if (mb != null) Send(mb, "Awake", null, false);
+            if (mb != null) Send(mb, "Awake");
             if (c._destroyed) return;
         }
         var b = c as Behaviour;
@@ -127,7 +118,7 @@ public static partial class Engine
         if (live == b._live) return;
         b._live = live;
         if (live && mb != null && !b._started && !b._queued) { b._queued = true; toStart.Add(b); }
-        if (mb != null) Send(mb, live ? "OnEnable" : "OnDisable", null, false);
+        if (mb != null) Send(mb, live ? "OnEnable" : "OnDisable");
     }
 
     static MethodInfo[] FindMethods(Type t, string name)
@@ -140,76 +131,65 @@ public static partial class Engine
         return methodCache[(t, name)] = found;
     }
 
-    internal static void Send(MonoBehaviour target, string name, object arg, bool withArg)
+    internal static void Send(MonoBehaviour target, string name, object arg = null)
     {
         MethodInfo zero = null, one = null;
         foreach (var m in FindMethods(target.GetType(), name) ?? new MethodInfo[0])
-        {
-            var ps = m.GetParameters();
-            if (ps.Length == 0) zero = m;
-            else if (arg == null ? !ps[0].ParameterType.IsValueType : ps[0].ParameterType.IsInstanceOfType(arg)) one = m;
-        }
-        var pick = arg != null ? one ?? zero : zero ?? (withArg ? one : null);
-        try { pick?.Invoke(target, pick.GetParameters().Length == 1 ? new[] { arg } : null); }
-        catch (TargetInvocationException e) { Report(e.InnerException); }
+            if (m.GetParameters().Length == 0) zero = m;
+            else if (m.GetParameters()[0].ParameterType.IsInstanceOfType(arg)) one = m;
+        try { if (one != null) one.Invoke(target, new[] { arg }); else zero?.Invoke(target, null); }
+        catch (TargetInvocationException e) { Debug.LogError(e.InnerException); }
     }
 
-    internal static void Report(Exception e) { Errors.Add(e); Debug.LogError(e.ToString()); }
-
-    internal static void Advance(Routine r)
+    internal static void Advance(Coroutine r)
     {
         bool more = false;
-        try { more = r.e.MoveNext(); } catch (Exception e) { Report(e); }
-        r.wait = more ? r.e.Current : null; r.co.done = !more; r.frame = Time.frameCount;
+        try { more = r.e.MoveNext(); } catch (Exception e) { Debug.LogError(e); }
+        r.wait = more ? r.e.Current : null; r.done = !more; r.frame = Time.frameCount;
         if (r.wait is WaitForSeconds w) r.until = Time.time + w.seconds;
     }
 
     static void RunCoroutines()
     {
-        foreach (var mb in LiveBehaviours())
+        foreach (var mb in Components<MonoBehaviour>())
         {
             if (mb._routines == null) continue;
             foreach (var r in mb._routines.ToArray())
             {
-                if (r.co.done || mb._destroyed || mb._routines == null) continue;
-                bool ready = r.wait is WaitForSeconds ? Time.time >= r.until
-                    : r.wait is AsyncOperation op ? op.isDone
-                    : r.wait is Coroutine c ? c.done
-                    : Time.frameCount > r.frame;
-                if (ready) Advance(r);
+                if (r.done || mb._destroyed || mb._routines == null) continue;
+                if (r.wait is WaitForSeconds ? Time.time >= r.until : Time.frameCount > r.frame) Advance(r);
             }
-            if (mb._routines != null) mb._routines.RemoveAll(x => x.co.done);
+            if (mb._routines != null) mb._routines.RemoveAll(x => x.done);
         }
     }
 
     static void MouseEvents()
     {
-        var cam = Camera.main;
+        var ray = Camera.main?.ScreenPointToRay(Input.mousePosition);
         GameObject under = null;
-        if (cam != null && Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out var hit)) under = hit.collider.gameObject;
+        if (ray != null && Physics.Raycast(ray.Value.origin, ray.Value.direction, out var hit)) under = hit.collider.gameObject;
         if (Input.GetMouseButtonDown(0))
         {
-            mouseTarget = under; mouseOver = under != null;
-            if (under != null) Broadcast(under, "OnMouseDown");
+            mouseTarget = under; mouseOver = true;
+            Broadcast(under, "OnMouseDown");
         }
         else if (Input.mouseHeld && mouseTarget != null)
         {
             if (mouseOver && under != mouseTarget) { mouseOver = false; Broadcast(mouseTarget, "OnMouseExit"); }
-            else if (!mouseOver && under == mouseTarget) { mouseOver = true; Broadcast(mouseTarget, "OnMouseEnter"); }
+            else if (under == mouseTarget) mouseOver = true;
             Broadcast(mouseTarget, "OnMouseDrag");
         }
         else if (Input.GetMouseButtonUp(0) && mouseTarget != null)
         {
             var t = mouseTarget; mouseTarget = null;
             Broadcast(t, "OnMouseUp");
-            if (under == t) Broadcast(t, "OnMouseUpAsButton");
         }
     }
 
     static void Broadcast(GameObject go, string msg)
     {
         if (go == null || !go.activeInHierarchy) return;
-        foreach (var c in go._components.ToArray()) if (c is MonoBehaviour mb && mb._live) Send(mb, msg, null, false);
+        foreach (var c in go._components.ToArray()) if (c is MonoBehaviour mb && mb._live) Send(mb, msg);
     }
 
     static void EndOfFrame()
@@ -226,39 +206,28 @@ public static partial class Engine
         }
     }
 
-    internal static void DestroyNow(Object obj)
+    static void DestroyNow(GameObject go)
     {
-        if ((object)obj == null || obj._destroyed) return;
-        if (obj is GameObject go)
+        if (go._destroyed) return;
+        foreach (var ch in go._transform._children.ToArray()) DestroyNow(ch._go);
+        foreach (var c in go._components.ToArray())
         {
-            foreach (var ch in go._transform._children.ToArray()) DestroyNow(ch._go);
-            foreach (var c in go._components.ToArray()) Kill(c);
-            go._destroyed = true;
-            if (go._transform._parent != null) go._transform._parent._children.Remove(go._transform);
-            all.Remove(go);
-            return;
+            if (c is MonoBehaviour mb)
+            {
+                if (mb._live) { mb._live = false; Send(mb, "OnDisable"); }
+                if (mb._awoken) Send(mb, "OnDestroy");
+            }
+            c._destroyed = true;
+            c._routines = null;
         }
-        if (obj is Transform) return;
-        if (obj is Component comp) { Kill(comp); comp._go._components.Remove(comp); }
-        obj._destroyed = true;
-    }
-
-    static void Kill(Component c)
-    {
-        if (c is MonoBehaviour mb)
-        {
-            if (mb._live) { mb._live = false; Send(mb, "OnDisable", null, false); }
-            if (mb._awoken) Send(mb, "OnDestroy", null, false);
-        }
-        c._destroyed = true;
-        c._routines = null;
+        go._destroyed = true;
+        go._transform._parent?._children.Remove(go._transform);
+        all.Remove(go);
     }
 
     internal static Object Clone(Object original, Vector3? pos, Quaternion? rot)
     {
-        if ((object)original == null) throw new ArgumentException("The Object you want to instantiate is null.");
-        var srcGo = original as GameObject ?? (original as Component)?._go;
-        if (srcGo == null) return original.CloneAsset();
+        if (!(original is GameObject srcGo)) throw new ArgumentException("The Object you want to instantiate is null.");
         var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
         var copy = CloneTree(srcGo, map);
         copy._name = srcGo._name + "(Clone)";
@@ -268,7 +237,7 @@ public static partial class Engine
         foreach (var kv in map)
             if (kv.Key is Component sc && !(sc is Transform)) CopyFields(sc, (Component)kv.Value, map);
         if (!copy._asset) RefreshTree(copy);
-        return (Object)map[original];
+        return copy;
     }
 
     static GameObject CloneTree(GameObject src, Dictionary<object, object> map)
@@ -301,13 +270,6 @@ public static partial class Engine
     static object Remap(object v, Dictionary<object, object> map)
     {
         if (v == null) return null;
-        if (v is Delegate dl)
-        {
-            Delegate res = null;
-            foreach (var one in dl.GetInvocationList())
-                res = Delegate.Combine(res, one.Target != null && map.TryGetValue(one.Target, out var m) ? Delegate.CreateDelegate(one.GetType(), m, one.Method) : one);
-            return res;
-        }
         if ((v is GameObject || v is Component) && map.TryGetValue(v, out var o)) return o;
         if (v is Array a)
         {
@@ -328,19 +290,13 @@ public static partial class Engine
     internal static void RequestLevel(string name, AsyncOperation op) { pendingLevel = name; pendingOp = op; }
 }
 
-public partial class Object
-{
-    internal Object CloneAsset() { var o = (Object)MemberwiseClone(); o._name = _name + "(Clone)"; return o; }
-}
-
-public partial class Coroutine : YieldInstruction { internal bool done; }
-public partial class YieldInstruction { }
-public partial class WaitForSeconds : YieldInstruction
+public partial class Coroutine { internal IEnumerator e; internal object wait; internal float until; internal int frame; internal bool done; }
+public partial class WaitForSeconds
 {
     internal float seconds;
     public WaitForSeconds(float seconds) => this.seconds = seconds;
 }
-public partial class AsyncOperation : YieldInstruction
+public partial class AsyncOperation
 {
     public bool isDone { get; internal set; }
     public float progress { get; internal set; }

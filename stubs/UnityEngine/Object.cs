@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine;
 public partial class Object
@@ -11,10 +10,9 @@ public partial class Object
     internal bool _destroyed;
     public string name
     {
-        get { var c = this as Component; return c != null ? (c._go == null ? "" : c._go._name) : _name; }
-        set { var c = this as Component; if (c != null) { if (c._go != null) c._go._name = value; } else _name = value; }
+        get => this is Component c ? c._go._name : _name;
+        set { if (this is Component c) c._go._name = value; else _name = value; }
     }
-    public override string ToString() => name + " (" + GetType().Name + ")";
     public override bool Equals(object o) => o is Object ob ? this == ob : (o == null && _destroyed);
     public override int GetHashCode() => base.GetHashCode();
     static bool IsNull(Object o) => (object)o == null || o._destroyed;
@@ -24,13 +22,8 @@ public partial class Object
 
     public static Object Instantiate(Object original) => Engine.Clone(original, null, null);
     public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Engine.Clone(original, position, rotation);
-    public static void Destroy(Object obj, float t = 0) { if ((object)obj != null) Engine.destroyQueue.Add(new(obj, Time.time + t)); }
-    public static void DontDestroyOnLoad(Object obj)
-    {
-        var go = obj as GameObject ?? (obj as Component)?._go;
-        if (go != null) go.transform.root.gameObject._keep = true;
-    }
-    public static T FindObjectOfType<T>() where T : Object { var r = Engine.Components<T>(true); return r.Count > 0 ? r[0] : null; }
+    public static void Destroy(Object obj, float t = 0) { if ((object)obj != null) Engine.destroyQueue.Add(new((GameObject)obj, Time.time + t)); }
+    public static void DontDestroyOnLoad(Object obj) => ((GameObject)obj).transform.root.gameObject._keep = true;
 }
 
 public partial class GameObject : Object
@@ -41,7 +34,6 @@ public partial class GameObject : Object
     public int layer;
     public string tag = "Untagged";
 
-    public GameObject() : this("New Game Object") { }
     public GameObject(string name)
     {
         _name = name;
@@ -62,7 +54,6 @@ public partial class GameObject : Object
     public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
     public Component AddComponent(Type type)
     {
-        if (type == null) throw new ArgumentNullException("type");
         var c = (Component)Activator.CreateInstance(type, true);
         c._go = this;
         _components.Add(c);
@@ -70,9 +61,7 @@ public partial class GameObject : Object
         return c;
     }
 
-    public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-    public Component GetComponent(Type type) => _components.Find(type.IsInstanceOfType);
-    public T GetComponentInChildren<T>() { var r = GetComponentsInChildren<T>(false); return r.Length > 0 ? r[0] : default(T); }
+    public T GetComponent<T>() { foreach (var c in _components) if (c is T t) return t; return default; }
     public T[] GetComponentsInChildren<T>(bool includeInactive = false)
     {
         var r = new List<T>();
@@ -86,25 +75,13 @@ public partial class GameObject : Object
         foreach (var ch in g._transform._children) Collect(ch._go, inactive, r);
     }
 
-    public static GameObject Find(string name)
-    {
-        if (name == null) return null;
-        var parts = name.Trim('/').Split('/');
-        foreach (var go in Engine.all)
-        {
-            if (go._destroyed || go._name != parts[0] || (name.StartsWith("/") && go._transform._parent != null)) continue;
-            var t = go._transform;
-            for (int i = 1; i < parts.Length && t != null; i++) t = t.FindChild(parts[i]);
-            if (t != null && t._go.activeInHierarchy) return t._go;
-        }
-        return null;
-    }
+    public static GameObject Find(string name) => Engine.all.Find(go => !go._destroyed && go._name == name && go.activeInHierarchy);
 
     public void SendMessage(string methodName, object value = null)
     {
         if (_destroyed || !activeInHierarchy) return;
         foreach (var c in _components.ToArray())
-            if (c is MonoBehaviour mb && !c._destroyed) Engine.Send(mb, methodName, value, true);
+            if (c is MonoBehaviour mb) Engine.Send(mb, methodName, value);
     }
 }
 
@@ -112,15 +89,12 @@ public partial class Component : Object
 {
     internal GameObject _go;
     internal bool _awoken, _started, _live, _queued;
-    internal List<Engine.Routine> _routines;
+    internal List<Coroutine> _routines;
     public GameObject gameObject => _go;
-    public Transform transform => _go == null ? null : _go._transform;
-    public string tag { get => _go.tag; set => _go.tag = value; }
+    public Transform transform => _go._transform;
     public T GetComponent<T>() => _go.GetComponent<T>();
-    public Component GetComponent(Type type) => _go.GetComponent(type);
-    public T GetComponentInChildren<T>() => _go.GetComponentInChildren<T>();
+    public T GetComponentInChildren<T>() { var r = GetComponentsInChildren<T>(); return r.Length > 0 ? r[0] : default; }
     public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _go.GetComponentsInChildren<T>(includeInactive);
-    public void SendMessage(string methodName, object value = null) => _go.SendMessage(methodName, value);
 }
 
 public partial class Behaviour : Component
@@ -137,16 +111,15 @@ public partial class MonoBehaviour : Behaviour
 {
     public Coroutine StartCoroutine(IEnumerator routine)
     {
-        if (routine == null) return null;
-        if (_destroyed || _go == null || !_go.activeInHierarchy || _go._asset)
+        if (_destroyed || !_go.activeInHierarchy || _go._asset)
         {
-            Debug.LogWarning("Coroutine couldn't be started: '" + name + "' is inactive");
+            Debug.Log("Warning: Coroutine couldn't be started: '" + name + "' is inactive");
             return null;
         }
-        var r = new Engine.Routine { e = routine };
+        var r = new Coroutine { e = routine };
         (_routines ??= new()).Add(r);
         Engine.Advance(r);
-        return r.co;
+        return r;
     }
-    public void StopAllCoroutines() { if (_routines != null) foreach (var r in _routines) r.co.done = true; _routines = null; }
+    public void StopAllCoroutines() { if (_routines != null) foreach (var r in _routines) r.done = true; _routines = null; }
 }

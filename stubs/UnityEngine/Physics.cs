@@ -6,14 +6,13 @@ namespace UnityEngine;
 public partial class Collider : Component
 {
     public bool enabled = true;
-    internal virtual bool Box(out Vector3 min, out Vector3 max) { min = max = Vector3.zero; return false; }
 }
 
 public partial class BoxCollider : Collider
 {
     public Vector3 center;
     public Vector3 size = Vector3.one;
-    internal override bool Box(out Vector3 min, out Vector3 max)
+    internal void Box(out Vector3 min, out Vector3 max)
     {
         var t = transform;
         var c = t.TransformPoint(center);
@@ -23,7 +22,6 @@ public partial class BoxCollider : Collider
         for (int i = 0; i < 3; i++)
             h[i] = Math.Abs(ax[i] * e.x) + Math.Abs(ay[i] * e.y) + Math.Abs(az[i] * e.z);
         min = c - h; max = c + h;
-        return true;
     }
 }
 
@@ -31,15 +29,14 @@ public static partial class Physics
 {
     public const int DefaultRaycastLayers = ~4, AllLayers = -1;
 
-    static List<Collider> Live(int mask) => Engine.Components<Collider>(true).FindAll(c => c.enabled && (mask & (1 << c._go.layer)) != 0);
+    static List<BoxCollider> Live(int mask) => Engine.Components<BoxCollider>().FindAll(c => c.enabled && (mask & (1 << c._go.layer)) != 0);
 
     public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
     {
         var r = new List<Collider>();
         foreach (var c in Live(layerMask))
         {
-            Vector3 min, max;
-            if (!c.Box(out min, out max)) continue;
+            c.Box(out var min, out var max);
             float d = 0;
             for (int i = 0; i < 3; i++) { float v = Mathf.Clamp(position[i], min[i], max[i]) - position[i]; d += v * v; }
             if (d <= radius * radius) r.Add(c);
@@ -47,7 +44,6 @@ public static partial class Physics
         return r.ToArray();
     }
 
-    public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) => Raycast(ray.origin, ray.direction, out hit, maxDistance, layerMask);
     public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
     {
         hit = new RaycastHit();
@@ -56,8 +52,7 @@ public static partial class Physics
         bool found = false;
         foreach (var c in Live(layerMask))
         {
-            Vector3 min, max;
-            if (!c.Box(out min, out max)) continue;
+            c.Box(out var min, out var max);
             float t0 = 0, t1 = float.PositiveInfinity;
             int axis = -1;
             bool miss = false;
@@ -72,8 +67,7 @@ public static partial class Physics
             }
             if (miss || axis < 0 || t0 > best) continue;
             best = t0; found = true;
-            var n = Vector3.zero; n[axis] = dir[axis] > 0 ? -1 : 1;
-            hit = new RaycastHit { point = origin + dir * t0, distance = t0, collider = c, normal = n };
+            hit = new RaycastHit { point = origin + dir * t0, collider = c };
         }
         return found;
     }
@@ -81,11 +75,11 @@ public static partial class Physics
 
 public partial class Camera : Behaviour
 {
-    public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, orthographicSize = 5f;
+    public float fieldOfView = 60f, orthographicSize = 5f;
     public bool orthographic;
     public Rect rect = new Rect(0, 0, 1, 1);
 
-    static List<Camera> Enabled() => Engine.Components<Camera>(true).FindAll(c => c.enabled);
+    static List<Camera> Enabled() => Engine.Components<Camera>().FindAll(c => c.enabled);
     public static Camera main => Enabled().Find(c => c._go.tag == "MainCamera");
     public static Camera[] allCameras => Enabled().ToArray();
     public Rect pixelRect => new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height);
@@ -113,7 +107,7 @@ public partial class Camera : Behaviour
     }
     public Ray ScreenPointToRay(Vector3 s)
     {
-        s.z = nearClipPlane;
+        s.z = 0.3f;
         var o = ScreenToWorldPoint(s);
         return new Ray(o, orthographic ? transform.forward : o - transform.position);
     }

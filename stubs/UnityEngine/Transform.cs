@@ -34,13 +34,7 @@ public partial class Transform : Component, IEnumerable
     public int childCount => _children.Count;
     public Transform GetChild(int index) => _children[index];
     public Transform FindChild(string n) => Find(n);
-    public Transform Find(string n)
-    {
-        var t = this;
-        foreach (var part in n.Split('/'))
-            if ((t = t._children.Find(c => c._go._name == part && !c._destroyed)) == null) return null;
-        return t;
-    }
+    public Transform Find(string n) => _children.Find(c => c._go._name == n);
     public IEnumerator GetEnumerator() => _children.ToArray().GetEnumerator();
 
     public Vector3 position
@@ -53,11 +47,8 @@ public partial class Transform : Component, IEnumerable
         get => _parent == null ? localRotation : _parent.rotation * localRotation;
         set => localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value;
     }
-    public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
     public Vector3 lossyScale => _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale);
     public Vector3 forward => rotation * Vector3.forward;
-    public Vector3 right => rotation * Vector3.right;
-    public Vector3 up => rotation * Vector3.up;
 
     public Vector3 TransformPoint(Vector3 p)
     {
