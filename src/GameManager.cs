@@ -5,6 +5,7 @@ using System.Collections.Generic;
 public class GameManager : MonoBehaviour
 {
     const int FIX_COST = 100;
+    int fixCost;
 
     public static GameManager instance;
 
@@ -60,11 +61,24 @@ public class GameManager : MonoBehaviour
         }
     }
 
+    // The sum of an effect over the levels of a tech tree the player has bought.
+    static int TechSum(string tree, string key)
+    {
+        int sum = 0;
+        List<object> levels = UnitConfig.GetUpgradeConfig(tree);
+        for (int i = 0; i < MapSelect.gameData.upgrades[UnitConfig.GetTechIdByName(tree)]; i++)
+        {
+            sum += (int)Unit.Num(levels[i] as Dictionary<string, object>, key, 0);
+        }
+        return sum;
+    }
+
     void Start()
     {
         Time.timeScale = 1f;
         levelConfig = UnitConfig.GetLevelConfig(MapSelect.level);
-        gold = levelConfig.gold;
+        gold = levelConfig.gold + TechSum(TechTree.GOLD, "gold");
+        fixCost = FIX_COST - TechSum("citadel", "fixcost");
         lives = levelConfig.lives;
         waves = levelConfig.waves;
         int[] allowed = levelConfig.GetUpgradeLevels();
@@ -612,7 +626,7 @@ public class GameManager : MonoBehaviour
     void UpdateCitadelBoard()
     {
         Citadel citadel = SelectedCitadel();
-        SetCitadelButton("FixButton", !citadel.fix, FIX_COST <= gold, FIX_COST, "repair_icon");
+        SetCitadelButton("FixButton", !citadel.fix, fixCost <= gold, fixCost, "repair_icon");
         SetCitadelButton("BuyButton", citadel.fix, !citadel.IsMax() && citadel.unitCost <= gold, citadel.unitCost, "rent_icon");
         citadelBoard.transform.FindChild("MoveButton").gameObject.SetActive(citadel.fix);
     }
@@ -648,10 +662,10 @@ public class GameManager : MonoBehaviour
     public void OnCitadelFixClick(GameObject button)
     {
         Citadel citadel = SelectedCitadel();
-        if (Confirm(button, true) && FIX_COST <= gold)
+        if (Confirm(button, true) && fixCost <= gold)
         {
             citadel.SetFix();
-            AddGold(-FIX_COST);
+            AddGold(-fixCost);
         }
     }
 

@@ -540,12 +540,20 @@ public class BattleTests
     }
 
     [Fact]
-    public void KillsPayGoldAndTechBonus_LeaksCostTheEnemysLives()
+    public void TechBonuses_KillsPayGold_LeaksCostTheEnemysLives()
     {
         int energy = UnitConfig.GetTechIdByName("energy");
-        Battle(level: 3, setup: () => MapSelect.gameData.upgrades[energy] = 5);
+        Battle(level: 3, setup: () =>
+        {
+            MapSelect.gameData.upgrades[energy] = 5;
+            MapSelect.gameData.upgrades[UnitConfig.GetTechIdByName("gold")] = 2;
+            MapSelect.gameData.upgrades[UnitConfig.GetTechIdByName("citadel")] = 1;
+        });
         try
         {
+            Assert.Equal(UnitConfig.GetLevelConfig(3).gold + 40, Gm.gold);
+            G.Play("mouse Citadel");
+            Assert.Equal("90", G.Label("UI/CitadelBoard/FixButton/cost"));
             Build(4, "EnergyBtn");
             G.Play("wait 2");
             int gold = Gm.gold;
