@@ -22,6 +22,11 @@ public static class DefenceSceneBuilder
             string name = UnitConfig.GetUnitNameById(i);
             Engine.CreatePrefab(name, () => UnitPrefab<Enemy>(name, 4, LayerMask.NameToLayer("Enemy")));
         }
+        foreach (string p in new[] { "SkillOvercharge", "MortarImp", "Teleport" })
+        {
+            string name = p;
+            Engine.CreatePrefab("Particles/" + name, () => Particle(null, name).gameObject);
+        }
         Engine.CreatePrefab("BlobPlane", () => new GameObject("BlobPlane"));
         Engine.CreatePrefab("BuildBar", () =>
         {
@@ -65,6 +70,14 @@ public static class DefenceSceneBuilder
             Label(g.transform, "cost");
         }
         return g;
+    }
+
+    // A settings toggle: the option flips, then a second message redraws the toggles (as in the menu scene).
+    static UIToggleButton Toggle(MenuIngame menu, string name, string functionName)
+    {
+        GameObject b = Button(menu.transform, name, menu, functionName, null, false, true);
+        Message(b, menu, "UpdateOptionsButtons");
+        return b.GetComponent<UIToggleButton>();
     }
 
     static GameObject BuildingPrefab(string name)
@@ -251,9 +264,9 @@ public static class DefenceSceneBuilder
         Button(menu.transform, "RestartButton", menu, "OnRestartButtonClick");
         Button(menu.transform, "MenuButton", menu, "OnMenuButtonClick");
         Button(menu.transform, "CheatButton", menu, "OnCheatButtonClick");
-        menu.soundButton = Button(menu.transform, "SoundButton", menu, "OnSoundButtonClick", null, false, true).GetComponent<UIToggleButton>();
-        menu.musicButton = Button(menu.transform, "MusicButton", menu, "OnMusicButtonClick", null, false, true).GetComponent<UIToggleButton>();
-        menu.vibrateButton = Button(menu.transform, "VibrateButton", menu, "OnVibrateButtonClick", null, false, true).GetComponent<UIToggleButton>();
+        menu.soundButton = Toggle(menu, "SoundButton", "OnSoundButtonClick");
+        menu.musicButton = Toggle(menu, "MusicButton", "OnMusicButtonClick");
+        menu.vibrateButton = Toggle(menu, "VibrateButton", "OnVibrateButtonClick");
         gm.menuIngame = menu;
 
         GameObject popup = Go(ui, "Achievement", false);

@@ -46,7 +46,6 @@ public class GameManager : MonoBehaviour
     private Building movingBuilding;
     private int moveFrame;
     private Vector3 mouseDownPos;
-    private static GameObject particlePlaceholder;
 
     void Awake()
     {
@@ -119,19 +118,7 @@ public class GameManager : MonoBehaviour
 
     public static Object GetParticlePrefabs(string name)
     {
-        Object prefab = Resources.Load("Particles/" + name);
-        if (prefab != null)
-        {
-            return prefab;
-        }
-        if (particlePlaceholder == null)
-        {
-            particlePlaceholder = new GameObject("Particle");
-            particlePlaceholder.AddComponent<ParticleSystem>();
-            particlePlaceholder.AddComponent<ParticleSystemRenderer>();
-            particlePlaceholder.SetActive(false);
-        }
-        return particlePlaceholder;
+        return Resources.Load("Particles/" + name);
     }
 
     public Map GetMap()

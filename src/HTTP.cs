@@ -363,6 +363,7 @@ public class HTTP : MonoBehaviour
 
     private IEnumerator WaitForSaveGameProgress(WWW www)
     {
+        string userName = userProfile.UserName;
         yield return www;
 
         if (www.error == null)
@@ -374,7 +375,7 @@ public class HTTP : MonoBehaviour
             }
             else
             {
-                PlayerPrefs.SetString(TIME_STAMP + "_" + userProfile.UserName, "" + response.saved_at);
+                PlayerPrefs.SetString(TIME_STAMP + "_" + userName, "" + response.saved_at);
                 Debug.Log("success: " + response.saved_at);
             }
         }

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 public class SocialManager : MonoBehaviour {
 
-    public enum ERactionFriendStatus { NONE, INVITED, PLAYING }
+    public enum ERactionFriendStatus { }
 
     public class Friend
     {

@@ -2,8 +2,6 @@ namespace MelveLor
 {
     public enum Gender
     {
-        Male,
-        Female,
         Other
     }
 }

@@ -2,7 +2,5 @@ namespace MelveLor
 {
     public enum OAuthTypes
     {
-        Login,
-        Register
     }
 }

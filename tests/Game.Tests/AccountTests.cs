@@ -176,12 +176,14 @@ public class AccountTests
         SdkLogin("alice", "secret1");
         string session = Session();
         Assert.Null(ServerProgress("alice", "secret1"));
-        G.Run(Home, "wait 1");
+        G.Play(Home, "wait 1");
         Assert.True(Active("UI/Menu/StartButton"));
         Assert.False(Active("UI/MapSelect"));
         Assert.Equal("", Session());
         Assert.False(SessionValid(session));
         Assert.Equal(0, ServerProgress("alice", "secret1").star);
+        string s = Str(G.Post("account/login", "username", "alice", "password", "secret1"), "session");
+        Assert.Equal("" + G.Post("game/get-progress", "session", s)["saved_at"], PlayerPrefs.GetString(HTTP.TIME_STAMP + "_alice"));
 
         G.Run(Open);
         Assert.True(Shown("Login"));

@@ -309,6 +309,7 @@ public class BattleTests
         G.Play("click UI/MenuIngame/SoundButton", "wait 1");
         Assert.Equal(timer, Gm.waveTimer);
         Assert.False(Options.options.sound);
+        Assert.False(G.Get<UIToggleButton>("UI/MenuIngame/SoundButton").isActive);
         Engine.ApplicationPause(true);
         Assert.Equal(0, PlayerPrefs.GetInt("sound", 1));
         G.Play("click UI/MenuIngame/ResumeButton", "wait 1");
