@@ -28,8 +28,10 @@ trap 'exit 143' TERM
 # also stops if the script is killed outright.
 mkfifo "$RUN/in"
 exec 3<>"$RUN/in"
-# Port 0: the server takes a free port and prints its URL once it listens.
-dotnet "$SERVER_DLL" --port 0 <"$RUN/in" >"$RUN/server.log" 2>&1 3>&- &
+export GAME_DATA_DIR="${GAME_DATA_DIR:-$HOME/.towerdefence}"
+mkdir -p "$GAME_DATA_DIR"
+# Port 0: the server takes a free port and prints its URL once it listens; its records live beside the saved game.
+dotnet "$SERVER_DLL" --port 0 --data "$GAME_DATA_DIR/server.json" <"$RUN/in" >"$RUN/server.log" 2>&1 3>&- &
 SERVER_PID=$!
 URL=
 for i in $(seq 100); do
@@ -44,7 +46,5 @@ if [ -z "$URL" ]; then
 fi
 
 export BRAROLIN_URL="$URL"
-export GAME_DATA_DIR="${GAME_DATA_DIR:-$HOME/.towerdefence}"
-mkdir -p "$GAME_DATA_DIR"
 echo "server stand-in: $BRAROLIN_URL   saved data: $GAME_DATA_DIR" >&2
 dotnet "$HOST_DLL" "$@" 3>&-

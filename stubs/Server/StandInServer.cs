@@ -1,4 +1,4 @@
-// Stand-in for the game's account/progress/exchange server: in memory, on 127.0.0.1 only.
+// Stand-in for the game's account/progress/exchange server, on 127.0.0.1 only: in memory, or kept in a data file.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -22,28 +22,43 @@ public sealed class StandInServer : IDisposable
 
     sealed class Exchange
     {
-        public User Owner;
-        public string Id, Identifier;
+        public string Owner, Id, Identifier;
         public double Quantity;
         public bool Done;
+    }
+
+    // Everything the server keeps; sessions map to user names.
+    sealed class Records
+    {
+        public Dictionary<string, User> Users = new Dictionary<string, User>(StringComparer.OrdinalIgnoreCase);
+        public Dictionary<string, string> Sessions = new Dictionary<string, string>();
+        public List<Exchange> Exchanges = new List<Exchange>();
+        public long LastSave;
+        public int NextTransaction;
     }
 
     readonly HttpListener listener = new HttpListener();
     readonly Thread thread;
     readonly object gate = new object();
-    readonly Dictionary<string, User> users = new Dictionary<string, User>(StringComparer.OrdinalIgnoreCase);
-    readonly Dictionary<string, User> sessions = new Dictionary<string, User>();
-    readonly List<Exchange> exchanges = new List<Exchange>();
+    readonly Records db = new Records();
+    readonly string dataFile;
+    string written;
     static readonly string[] SessionEndpoints = { "account/profile", "account/logout", "game/save-progress",
         "game/get-progress", "transaction/get-unfulfilled-exchanges", "transaction/fulfill-exchange" };
-    static readonly JsonSerializerOptions Json = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
-    long lastSave;
-    int nextTransaction;
+    static readonly JsonSerializerOptions Json = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping, IncludeFields = true };
 
     public int Port { get; }
 
-    public StandInServer(int port)
+    // With a dataFile the records are loaded from it when it exists and written back after each change.
+    public StandInServer(int port, string dataFile = null)
     {
+        this.dataFile = dataFile;
+        if (dataFile != null && File.Exists(dataFile))
+        {
+            written = File.ReadAllText(dataFile);
+            db = JsonSerializer.Deserialize<Records>(written, Json);
+            db.Users = new Dictionary<string, User>(db.Users, StringComparer.OrdinalIgnoreCase);
+        }
         if (port == 0)
         {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
@@ -82,12 +97,26 @@ public sealed class StandInServer : IDisposable
             string path = ctx.Request.Url.AbsolutePath.Trim('/');
             Dictionary<string, string> form = ReadForm(ctx.Request);
             Dictionary<string, object> reply;
-            lock (gate) reply = path.StartsWith("api/1/") ? Handle(path.Substring(6), form) : null;
+            lock (gate)
+            {
+                reply = path.StartsWith("api/1/") ? Handle(path.Substring(6), form) : null;
+                Write();
+            }
             ctx.Response.StatusCode = reply == null ? 404 : 200;
             ctx.Response.ContentType = "application/json; charset=utf-8";
             ctx.Response.Close(JsonSerializer.SerializeToUtf8Bytes(reply ?? Fail("not found"), Json), false);
         }
         catch (Exception) { try { ctx.Response.Abort(); } catch (Exception) { } }
+    }
+
+    void Write()
+    {
+        if (dataFile == null) return;
+        string json = JsonSerializer.Serialize(db, Json);
+        if (json == written) return;
+        File.WriteAllText(dataFile + ".tmp", json);
+        File.Move(dataFile + ".tmp", dataFile, true);
+        written = json;
     }
 
     static Dictionary<string, string> ReadForm(HttpListenerRequest req)
@@ -134,7 +163,7 @@ public sealed class StandInServer : IDisposable
     string NewSession(User u)
     {
         string s = Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant();
-        sessions[s] = u;
+        db.Sessions[s] = u.Name;
         return s;
     }
 
@@ -157,16 +186,16 @@ public sealed class StandInServer : IDisposable
             case "account/register":
                 string name = Get(f, "username").Trim();
                 if (name.Length == 0 || Get(f, "password").Length == 0) return Fail("username and password are required");
-                if (users.ContainsKey(name)) return Fail("username is already taken");
+                if (db.Users.ContainsKey(name)) return Fail("username is already taken");
                 u = new User
                 {
-                    Id = users.Count + 1, Name = name, Password = Get(f, "password"), Email = Get(f, "email"),
+                    Id = db.Users.Count + 1, Name = name, Password = Get(f, "password"), Email = Get(f, "email"),
                     Nick = Get(f, "nickname", name), Gender = Get(f, "gender"), Country = Get(f, "country_code")
                 };
-                users[name] = u;
+                db.Users[name] = u;
                 return Signed(u, NewSession(u));
             case "account/login":
-                if (!users.TryGetValue(Get(f, "username").Trim(), out u) || u.Password != Get(f, "password"))
+                if (!db.Users.TryGetValue(Get(f, "username").Trim(), out u) || u.Password != Get(f, "password"))
                     return Fail("wrong username or password");
                 return Signed(u, NewSession(u));
             case "game/get-app-info":
@@ -177,32 +206,33 @@ public sealed class StandInServer : IDisposable
                 r["id"] = game;
                 return r;
             case "test/add-exchange":
-                if (!users.TryGetValue(Get(f, "username"), out u)) return Fail("unknown user");
+                if (!db.Users.TryGetValue(Get(f, "username"), out u)) return Fail("unknown user");
                 Exchange added = new Exchange
                 {
-                    Owner = u, Id = Get(f, "transaction_id", "T" + (++nextTransaction)),
+                    Owner = u.Name, Id = Get(f, "transaction_id", "T" + (++db.NextTransaction)),
                     Identifier = Get(f, "exchange_option_identifier"), Quantity = double.Parse(Get(f, "quantity", "1"), CultureInfo.InvariantCulture)
                 };
-                exchanges.Add(added);
+                db.Exchanges.Add(added);
                 r = Ok();
                 r["exchange"] = Describe(added);
                 return r;
         }
         if (Array.IndexOf(SessionEndpoints, endpoint) < 0) return null;
         string session = Get(f, "session");
-        if (!sessions.TryGetValue(session, out u)) return Fail("invalid session");
+        if (!db.Sessions.TryGetValue(session, out string owner)) return Fail("invalid session");
+        u = db.Users[owner];
         switch (endpoint)
         {
             case "account/profile":
                 return Signed(u, session);
             case "account/logout":
-                sessions.Remove(session);
+                db.Sessions.Remove(session);
                 return Ok();
             case "game/save-progress":
                 if (!f.ContainsKey("data")) return Fail("data is required");
-                lastSave = Math.Max(DateTimeOffset.UtcNow.ToUnixTimeSeconds(), lastSave + 1);
+                db.LastSave = Math.Max(DateTimeOffset.UtcNow.ToUnixTimeSeconds(), db.LastSave + 1);
                 u.Data = Get(f, "data");
-                u.SavedAt = lastSave;
+                u.SavedAt = db.LastSave;
                 r = Ok();
                 r["saved_at"] = u.SavedAt;
                 return r;
@@ -213,13 +243,13 @@ public sealed class StandInServer : IDisposable
                 return r;
             case "transaction/get-unfulfilled-exchanges":
                 List<object> open = new List<object>();
-                foreach (Exchange x in exchanges) if (x.Owner == u && !x.Done) open.Add(Describe(x));
+                foreach (Exchange x in db.Exchanges) if (x.Owner == u.Name && !x.Done) open.Add(Describe(x));
                 r = Ok();
                 r["exchanges"] = open;
                 return r;
             case "transaction/fulfill-exchange":
                 string id = Get(f, "transaction_id");
-                Exchange found = exchanges.Find(x => x.Owner == u && x.Id == id && !x.Done);
+                Exchange found = db.Exchanges.Find(x => x.Owner == u.Name && x.Id == id && !x.Done);
                 if (found == null) return Fail("unknown or already fulfilled transaction");
                 found.Done = true;
                 r = Ok();

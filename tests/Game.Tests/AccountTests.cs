@@ -129,9 +129,11 @@ public class AccountTests
     [Fact]
     public void Job04_ResumeSession()
     {
-        G.Start(server: true);
+        G.Start(server: true, serverData: true);
         G.Post("game/save-progress", "session", Register("alice", "secret1"), "data", Progress(3));
-        PlayerPrefs.SetString(HTTP.BRAROLIN, Str(G.Post("account/login", "username", "alice", "password", "secret1"), "session"));
+        SdkLogin("alice", "secret1");
+        G.Run("quit");
+        G.Restart(newServer: true);
         G.Run(Open, "wait 1");
         AtMapSelect("3/75");
         Assert.Empty(Engine.GuiDrawn);

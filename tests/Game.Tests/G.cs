@@ -10,27 +10,36 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // Starts the program as the host does, in this process: a fresh data folder, a fresh engine and the game's
-// statics back to a first start. With server: true the server stand-in runs on a free local port.
+// statics back to a first start. With server: true the server stand-in runs on a free local port; with
+// serverData: true it keeps its records in the data folder, as start.sh runs it.
 public static class G
 {
     public static string DataDir;
     public static StandInServer Server;
+    static string serverData;
 
-    public static void Start(bool server = false)
+    public static void Start(bool server = false, bool serverData = false)
     {
         DataDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "td-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(DataDir);
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
-        if (Server != null) { Server.Dispose(); Server = null; }
-        if (server) Server = new StandInServer(0);
-        // Without a server every request is refused at once by a closed port on this machine.
-        Environment.SetEnvironmentVariable("BRAROLIN_URL", "http://127.0.0.1:" + (server ? Server.Port : 9) + "/api/1/");
+        G.serverData = serverData ? System.IO.Path.Combine(DataDir, "server.json") : null;
+        StartServer(server);
         Restart();
     }
 
-    // The program started again on the same data folder and server.
-    public static void Restart()
+    static void StartServer(bool server)
     {
+        if (Server != null) { Server.Dispose(); Server = null; }
+        if (server) Server = new StandInServer(0, serverData);
+        // Without a server every request is refused at once by a closed port on this machine.
+        Environment.SetEnvironmentVariable("BRAROLIN_URL", "http://127.0.0.1:" + (server ? Server.Port : 9) + "/api/1/");
+    }
+
+    // The program started again on the same data folder; with newServer the server stand-in starts again too.
+    public static void Restart(bool newServer = false)
+    {
+        if (newServer) StartServer(true);
         Engine.Reset();
         SetStatic(typeof(MenuScene), "loadedData", false);
         Options.options = null;
