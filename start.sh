@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# Builds if needed, starts the account/progress server stand-in on 127.0.0.1 and runs the game host (commands on stdin).
+# Builds if needed, starts the account/progress/score server stand-in on 127.0.0.1 and runs the game host (commands on stdin).
 set -eu
 cd "$(dirname "$0")"
 HOST_DLL=example/bin/Debug/net10.0/Example.dll
@@ -46,5 +46,6 @@ if [ -z "$URL" ]; then
 fi
 
 export BRAROLIN_URL="$URL"
+export EG_SERVER_URL="${URL%api/1/}KRC/index.php"
 echo "server stand-in: $BRAROLIN_URL   saved data: $GAME_DATA_DIR" >&2
 dotnet "$HOST_DLL" "$@" 3>&-

@@ -2,6 +2,8 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using Facebook.Unity;
+using LitJson;
 
 
 public class SocialManager : MonoBehaviour {
@@ -144,7 +146,61 @@ public class SocialManager : MonoBehaviour {
 
     // UI stuff
 
+    // Signs in with the friends permission, reads me and my friends, sends my scores to the friends' score
+    // server (the setting EG_SERVER_URL points at another one) and fills the leaderboard from its rows.
     public void OnConnectBtnClick()
     {
+        FB.LogInWithReadPermissions(new List<string> { "public_profile", "user_friends" }, delegate(ILoginResult login) {
+            if (!FB.IsLoggedIn) {
+                return;
+            }
+            FB.API("me", HttpMethod.GET, delegate(IGraphResult me) {
+                FB.API("me/friends", HttpMethod.GET, delegate(IGraphResult friends) {
+                    m_Friends.Clear();
+                    foreach (object o in friends.ResultDictionary["data"] as List<object>) {
+                        Dictionary<string, object> f = o as Dictionary<string, object>;
+                        m_Friends.Add(new Friend { id = (string)f["id"], name = (string)f["name"] });
+                    }
+                    StartCoroutine(SendScores((string)me.ResultDictionary["id"], (string)me.ResultDictionary["name"]));
+                });
+            });
+        });
+    }
+
+    // My score at level*3+mode is the map's campaign, heroic or iron value.
+    IEnumerator SendScores(string myId, string myName)
+    {
+        int[] scores = new int[max_level];
+        for (int level = 0; level < GameData.MAP_COUNT; level++) {
+            MapData map = MapSelect.gameData.maps[level];
+            scores[level*3 + MapSelect.CAMPAIGN] = map.campaign;
+            scores[level*3 + MapSelect.HEROIC] = map.heroic;
+            scores[level*3 + MapSelect.IRON] = map.iron;
+        }
+        List<string> ids = new List<string>();
+        foreach (Friend f in m_Friends) {
+            ids.Add(f.id);
+        }
+
+        WWWForm form = new WWWForm();
+        form.AddField("id", myId);
+        form.AddField("name", myName);
+        form.AddField("scores", string.Join(",", scores));
+        form.AddField("friends", string.Join(",", ids.ToArray()));
+        string url = Environment.GetEnvironmentVariable("EG_SERVER_URL");
+        WWW www = new WWW(string.IsNullOrEmpty(url) ? m_EGServerURL : url, form);
+        yield return www;
+
+        if (www.error != null) {
+            Debug.Log("WWW Error: " + www.error);
+            yield break;
+        }
+        m_PlayFriends.Clear();
+        foreach (PlayFriend f in JsonMapper.ToObject<PlayFriend[]>(www.text)) {
+            f.isMe = f.id == myId;
+            m_PlayFriends.Add(f);
+        }
+        CheckFriendReward();
+        RefreshLeaderBoard();
     }
 }

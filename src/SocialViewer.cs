@@ -18,8 +18,15 @@ public class SocialViewer : MonoBehaviour {
 	
 	}
 
+    // The connect button shows until signed in, then the friends' leaderboard for the board's level and mode.
     public void CheckFBUI()
     {
+        bool loggedIn = Facebook.Unity.FB.IsLoggedIn;
+        NGUITools.SetActive(m_FBConnect.gameObject, !loggedIn);
+        NGUITools.SetActive(m_FriendList, loggedIn);
+        if (loggedIn) {
+            RefreshFriendScore(MapSelect.level, MapSelect.mode);
+        }
     }
 
     void OnEnable()

@@ -1,4 +1,5 @@
-// Stand-in for the game's account/progress/exchange server, on 127.0.0.1 only: in memory, or kept in a data file.
+// Stand-in for the game's account/progress/exchange server and the friends' score server (KRC/index.php),
+// on 127.0.0.1 only: in memory, or kept in a data file.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -27,9 +28,16 @@ public sealed class StandInServer : IDisposable
         public bool Done;
     }
 
-    // Everything the server keeps; sessions map to user names.
+    sealed class Player
+    {
+        public string Name;
+        public int[] Scores;
+    }
+
+    // Everything the server keeps; sessions map to user names, players are the score server's, by id.
     sealed class Records
     {
+        public Dictionary<string, Player> Players = new Dictionary<string, Player>();
         public Dictionary<string, User> Users = new Dictionary<string, User>(StringComparer.OrdinalIgnoreCase);
         public Dictionary<string, string> Sessions = new Dictionary<string, string>();
         public List<Exchange> Exchanges = new List<Exchange>();
@@ -96,10 +104,10 @@ public sealed class StandInServer : IDisposable
         {
             string path = ctx.Request.Url.AbsolutePath.Trim('/');
             Dictionary<string, string> form = ReadForm(ctx.Request);
-            Dictionary<string, object> reply;
+            object reply;
             lock (gate)
             {
-                reply = path.StartsWith("api/1/") ? Handle(path.Substring(6), form) : null;
+                reply = path == "KRC/index.php" ? Scores(form) : path.StartsWith("api/1/") ? Handle(path.Substring(6), form) : null;
                 Write();
             }
             ctx.Response.StatusCode = reply == null ? 404 : 200;
@@ -175,6 +183,22 @@ public sealed class StandInServer : IDisposable
             ["exchange_option_identifier"] = x.Identifier, ["brarolin_value"] = 0.0,
             ["quantity"] = x.Quantity, ["is_free"] = false, ["segregation"] = ""
         };
+    }
+
+    // Keeps the sender's name and scores under its id; answers the rows of the sender and of each listed friend held.
+    List<object> Scores(Dictionary<string, string> f)
+    {
+        string id = Get(f, "id");
+        db.Players[id] = new Player
+        {
+            Name = Get(f, "name"),
+            Scores = Array.ConvertAll(Get(f, "scores").Split(',', StringSplitOptions.RemoveEmptyEntries), int.Parse)
+        };
+        List<object> rows = new List<object>();
+        foreach (string who in (id + "," + Get(f, "friends")).Split(',', StringSplitOptions.RemoveEmptyEntries))
+            if (db.Players.TryGetValue(who, out Player p))
+                rows.Add(new Dictionary<string, object> { ["id"] = who, ["name"] = p.Name, ["scores"] = p.Scores });
+        return rows;
     }
 
     Dictionary<string, object> Handle(string endpoint, Dictionary<string, string> f)

@@ -24,6 +24,8 @@ public static class G
         Directory.CreateDirectory(DataDir);
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
         G.serverData = serverData ? System.IO.Path.Combine(DataDir, "server.json") : null;
+        Environment.SetEnvironmentVariable("FB_USER", null);
+        Environment.SetEnvironmentVariable("FB_FRIENDS", null);
         StartServer(server);
         Restart();
     }
@@ -34,6 +36,7 @@ public static class G
         if (server) Server = new StandInServer(0, serverData);
         // Without a server every request is refused at once by a closed port on this machine.
         Environment.SetEnvironmentVariable("BRAROLIN_URL", "http://127.0.0.1:" + (server ? Server.Port : 9) + "/api/1/");
+        Environment.SetEnvironmentVariable("EG_SERVER_URL", "http://127.0.0.1:" + (server ? Server.Port : 9) + "/KRC/index.php");
     }
 
     // The program started again on the same data folder; with newServer the server stand-in starts again too.
@@ -57,6 +60,7 @@ public static class G
         MelveLor.RegisterBrarolinScr.me = null;
         SetStatic(typeof(MelveLor.SelectLanguagesPopup), "me", null);
         SetStatic(typeof(BraroLinAnalytics), "m_bInSession", false);
+        SetStatic(typeof(Facebook.Unity.FB), "loggedIn", false);
         Host.Setup();
     }
 

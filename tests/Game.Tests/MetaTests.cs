@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Net.Http;
 using Facebook.Unity;
@@ -12,10 +13,10 @@ public class MetaTests
     static string session;
 
     // A registered user with a stored session (and the saved progress given) resumes it from the
-    // title menu's start button: map select opens.
-    static void Login(GameData saved = null, string user = "alice")
+    // title menu's start button: map select opens. With restart the program starts again on the same server.
+    static void Login(GameData saved = null, string user = "alice", bool restart = false)
     {
-        G.Start(server: true);
+        if (restart) G.Restart(); else G.Start(server: true);
         session = (string)G.Post("account/register", "username", user, "password", "secret1")["session"];
         if (saved != null) GameData.Save(saved, user);
         PlayerPrefs.SetString("brarolin", session);
@@ -248,31 +249,40 @@ public class MetaTests
     [Fact]
     public void Job18_Friends()
     {
-        Login();
-        SocialManager sm = SocialManager.instance;
-        foreach (string id in new[] { "f1", "f2", "f3" }) sm.m_Friends.Add(new SocialManager.Friend { id = id, name = "Friend " + id });
-        sm.m_PlayFriends.AddRange(new[] { Player("me", 2, true), Player("Ann", 1), Player("Bo", 3), Player("Cy", 0) });
-        sm.CheckFriendReward();
-        Assert.Equal("3/78", G.Label("UI/MapSelect/Stars"));
+        GameData bob = Progress(3);
+        bob.maps[0].campaign = MapSelect.HARD;
+        Login(bob, "bob");
+        Environment.SetEnvironmentVariable("FB_USER", "11:Bob");
+        Environment.SetEnvironmentVariable("FB_FRIENDS", "10:Ann");
+        G.Play("click UI/MapSelect/Maps/1", "click UI/BattleBoard/Friends/ConnectButton", "wait 1");
 
+        GameData ann = Progress(1);
+        ann.maps[0].campaign = MapSelect.EASY;
+        Environment.SetEnvironmentVariable("FB_USER", "10:Ann");
+        Environment.SetEnvironmentVariable("FB_FRIENDS", "11:Bob");
+        Login(ann, "ann", restart: true);
         G.Play("click UI/MapSelect/Maps/1");
-        G.Get<SocialViewer>("UI/BattleBoard/Friends").RefreshFriendScore(MapSelect.level, MapSelect.mode);
-        G.Play("frames 1");
-        Assert.Equal("Bo", G.Label("UI/BattleBoard/Friends/List/0000_FriendDV/Name"));
+        Assert.True(On("UI/BattleBoard/Friends/ConnectButton"));
+        Assert.False(On("UI/BattleBoard/Friends/List"));
+        G.Play("click UI/BattleBoard/Friends/ConnectButton", "wait 1");
+        Assert.False(On("UI/BattleBoard/Friends/ConnectButton"));
+        Assert.Equal("Bob", G.Label("UI/BattleBoard/Friends/List/0000_FriendDV/Name"));
+        Assert.Equal("3", G.Label("UI/BattleBoard/Friends/List/0000_FriendDV/Score"));
         Assert.Equal("02", G.Label("UI/BattleBoard/Friends/List/0001_FriendDV/Rank"));
-        Assert.Equal("me", G.Label("UI/BattleBoard/Friends/List/0001_FriendDV/Name"));
+        Assert.Equal("Ann", G.Label("UI/BattleBoard/Friends/List/0001_FriendDV/Name"));
+        Assert.Equal("1", G.Label("UI/BattleBoard/Friends/List/0001_FriendDV/Score"));
 
         G.Play("click UI/BattleBoard/Friends/InviteButton");
-        Assert.Equal("3", G.Label("UI/InviteDialog/FriendCount"));
-        Assert.True(On("UI/InviteDialog/Friend3Done"));
-        Assert.False(On("UI/InviteDialog/Friend5Done"));
+        Assert.Equal("1", G.Label("UI/InviteDialog/FriendCount"));
+        Assert.True(On("UI/InviteDialog/Friend1Done"));
         int sent = FB.Requests.Count;
         G.Play("click UI/InviteDialog/InviteButton");   // nobody selected
         Assert.Equal(sent, FB.Requests.Count);
-        G.Play("click UI/InviteDialog/Friends/Grid/f1", "click UI/InviteDialog/Friends/Grid/f3", "click UI/InviteDialog/InviteButton");
+        G.Play("click UI/InviteDialog/Friends/Grid/11", "click UI/InviteDialog/InviteButton");
         Assert.Equal(sent + 1, FB.Requests.Count);
-        Assert.EndsWith("-> f1,f3", FB.Requests[sent]);
-        Assert.False(G.Get<UICheckbox>("UI/InviteDialog/Friends/Grid/f1").isChecked);
+        Assert.EndsWith("-> 11", FB.Requests[sent]);
+        G.Play("click UI/BattleBoard/CloseButton");
+        Assert.Equal("2/76", G.Label("UI/MapSelect/Stars"));
     }
 
     [Fact]
