@@ -92,9 +92,10 @@ public class SocialViewer : MonoBehaviour {
 
             // The row-9 branch reads myFriend and assumes the player is in the list. Once the
             // player's own row has been drawn earlier, lateAdded is set and this substitution is
-            // skipped.
-            if (!lateAdded && friendIdx == 9) { 
+            // skipped; after it, the list ends.
+            else if (!lateAdded && friendIdx == 9) { 
                 dv.Set(friendIdx, (idx+1).ToString("00"), myFriend.name, myFriend.scores[finalLevel].ToString(), true);        
+                break;
             }
             else {
                 dv.Set(friendIdx, (friendIdx+1).ToString("00"), f.name, f.scores[finalLevel].ToString(), f.isMe);    

@@ -426,6 +426,23 @@ public class MetaTests
     }
 
     [Fact]
+    public void FriendBoard_PlayerBelowTopNine_Row8Dots_Row9PlayerWithRank_ThenEnds()
+    {
+        G.Start();
+        SocialManager sm = SocialManager.instance;
+        sm.m_PlayFriends.Clear();
+        for (int f = 0; f < 11; f++) sm.m_PlayFriends.Add(Player("f" + f, f < 6 ? 3 : 2));
+        sm.m_PlayFriends.Add(Player("me", 0, true));
+        G.Get<SocialViewer>("UI/BattleBoard/Friends").RefreshFriendScore(0, 0);
+        const string L = "UI/BattleBoard/Friends/List/";
+        Assert.Equal(10, G.Find("UI/BattleBoard/Friends/List").transform.childCount);
+        Assert.Equal("f7", G.Label(L + "0007_FriendDV/Name"));
+        Assert.Equal("...", G.Label(L + "0008_FriendDV/Rank"));
+        Assert.Equal("12", G.Label(L + "0009_FriendDV/Rank"));
+        Assert.Equal("me", G.Label(L + "0009_FriendDV/Name"));
+    }
+
+    [Fact]
     public void BattleBoard_LongCampaignTextCutAtABreakWithShowMore_PerLanguageLimit()
     {
         GameData g = Progress(0);
