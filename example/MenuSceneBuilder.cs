@@ -380,7 +380,7 @@ public static class MenuSceneBuilder
         a.achievementItems = Go(t, "Items").transform;
         a.pageText = Label(t, "Page", "");
         a.pageButtons = Go(t, "Pages").transform;
-        for (int p = 0; p <= AchievementData.ACHIEVEMENT_COUNT / 10; p++) Button(a.pageButtons, "" + p, a, "OnPageButtonClick", "" + (p + 1));
+        for (int p = 0; p * 10 < AchievementData.ACHIEVEMENT_COUNT; p++) Button(a.pageButtons, "" + p, a, "OnPageButtonClick", "" + (p + 1));
         Button(t, "PrevButton", a, "OnPrevButtonClick", "<");
         Button(t, "NextButton", a, "OnNextButtonClick", ">");
         Button(t, "CloseButton", a, "OnCloseButtonClick", "X");

@@ -76,9 +76,9 @@ public class AchievementsBoard : MonoBehaviour {
             }
         }
 
-        // Plus one adds a page for the remainder. For example, 23 achievements give 23 / 10 + 1 =
-        // 3 pages.
-        pageCount = UnitConfig.achievementValue.Length / (ROWS * COMLUMNS) + 1;
+        // A partly filled last page counts as a page. For example, 23 achievements give 3 pages
+        // and 20 give 2.
+        pageCount = (UnitConfig.achievementValue.Length + ROWS * COMLUMNS - 1) / (ROWS * COMLUMNS);
     }
 
     void UpdatePage()

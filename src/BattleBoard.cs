@@ -24,6 +24,7 @@ public class BattleBoard : MonoBehaviour {
     void Start()
     {
         inited = true;
+        isIpad = Screen.width * 1.0f / Screen.height < 1.5f;
         descriptionX = desctiptionText.transform.localPosition.x;
         if (isIpad)
         {
@@ -36,7 +37,7 @@ public class BattleBoard : MonoBehaviour {
     /// <summary>
     /// Screens narrower than 1.5:1 count as the tablet layout.
     /// </summary>
-    bool isIpad = Screen.width * 1.0f / Screen.height < 1.5f;
+    bool isIpad;
     void Update()
     {
         if (Input.GetKeyDown(KeyCode.Escape))

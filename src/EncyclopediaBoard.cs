@@ -17,10 +17,11 @@ public class EncyclopediaBoard : MonoBehaviour {
 	/// Aspect ratio below 1.5 is treated as a tablet-shaped screen, which shifts the enemies button
 	/// left by 80 units.
 	/// </summary>
-	private bool isIpad = Screen.width*1.0f/Screen.height<1.5f;
+	private bool isIpad;
 	// Use this for initialization
 	void Start () {
 		inited = true;
+		isIpad = Screen.width*1.0f/Screen.height<1.5f;
 		if (isIpad) {
 
 			enemiesButton.transform.localPosition+= new Vector3(-80, 0 ,0);

@@ -22,9 +22,10 @@ public class EnemiesBoard : MonoBehaviour {
 	/// <summary>
 	/// True on wide screens; on narrow screens the button columns are pulled together once.
 	/// </summary>
-	private bool initPosition = Screen.width*1.0f/Screen.height>=1.5f;
+	private bool initPosition;
 	// Use this for initialization
 	void Start () {
+		initPosition = Screen.width*1.0f/Screen.height>=1.5f;
 		totalPage = 4;
 		SetPage (0);
 		inited = true;

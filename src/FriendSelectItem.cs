@@ -22,14 +22,14 @@ public class FriendSelectItem : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The checkbox handler is added on every enable and never removed, so each re-enable adds
-	/// another subscription.
+	/// The checkbox handler is taken off before it is added, so re-enabling keeps one subscription.
 	/// </summary>
 	void OnEnable(){
 		_texture = GetComponentInChildren<UITexture>();
 		_name = GetComponentInChildren<UILabel>();
 		_cb = GetComponent<UICheckbox>();
 		if(_cb != null){
+			_cb.onStateChange -= OnActivateDelegate;
 			_cb.onStateChange += OnActivateDelegate;
 		}
 	}

@@ -28,11 +28,12 @@ public class HeroBoard : MonoBehaviour {
 	private bool inited;
 	public Transform topBoard;
 	public Transform bottomBoard;
-	private bool isIpad = Screen.width*1.0f/Screen.height<1.5f;
+	private bool isIpad;
 	// Use this for initialization
 	void Start () {
 		instance = this;
 		inited = true;
+		isIpad = Screen.width*1.0f/Screen.height<1.5f;
 		if (isIpad) {
 			descriptionText.lineWidth = 290;
 			Vector3 scale = topBoard.localScale;

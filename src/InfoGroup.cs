@@ -25,12 +25,8 @@ public class InfoGroup : MonoBehaviour {
 		sprite.spriteName = "btn_encyc_"+towerNames[type-1]+"_"+level;
 	}
 	
-	/// <summary>
-	/// The name is localized twice, and the localized name is also used as the icon sprite name.
-	/// </summary>
 	public void SetEnemy(int id){
 		string unitName = UnitConfig.GetUnitNameById(id);
-		unitName = GameLocalization.Get(unitName);
 		name.text = GameLocalization.Get(unitName);
 		sprite.spriteName = unitName+"_icon";
 		

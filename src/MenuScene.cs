@@ -87,7 +87,7 @@ public class MenuScene : MonoBehaviour
 		
 		if( techTree.gameObject.activeSelf == true )
 		{
-			mapSelect.UpdateStars();
+			techTree.UpdateData();
 		}
 	}
 	

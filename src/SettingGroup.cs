@@ -18,7 +18,7 @@ public class SettingGroup : MonoBehaviour
 	
 	void OnEnable()
 	{
-        transform.position = START_SETTING_GROUP_POS;
+        transform.localPosition = START_SETTING_GROUP_POS;
         TweenPosition animation = GetComponent<TweenPosition>();
         animation.from = START_SETTING_GROUP_POS;
         animation.to = STOP_SETTING_GROUP_POS;

@@ -85,8 +85,8 @@ public class SocialViewer : MonoBehaviour {
             FriendScoreDV dv = newFriend.GetComponent<FriendScoreDV>();
 
             // When the player ranks below the top nine, row 8 is overwritten to read "..." and row
-            // 9 shows the player with their real rank, idx+1.
-            if (!lateAdded && friendIdx == 8) {
+            // 9 shows the player with their real rank, idx+1; a player ninth keeps row 8.
+            if (!lateAdded && friendIdx == 8 && !f.isMe) {
                 dv.Set(friendIdx, "...", string.Empty, string.Empty, false);
             }
 

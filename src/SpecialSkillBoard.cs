@@ -121,6 +121,7 @@ public class SpecialSkillBoard : MonoBehaviour
 				iconName += "_disable";
 			}
 			iconSprite.spriteName = iconName;
+			buttons[i].name = iconName;
 			
 			iconSprite.MakePixelPerfect();
 			

@@ -191,6 +191,7 @@ public class TechTree : MonoBehaviour {
         }
         UnitConfig.UpdateUpgradeConfig();
         this.UpdateData();
+        this.SetSelectTech(this.selectedButton);
 
     }
 

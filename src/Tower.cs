@@ -173,9 +173,7 @@ public class Tower : Building
 		if (config.ContainsKey("special"))
 		{
 			var skillsConfig = config["special"] as Dictionary<string, object>;
-			// Only two skill names fit this array; a config with more keys would not fit, and
-			// fewer would leave null entries.
-			string[] skills = new string[2];
+			string[] skills = new string[skillsConfig.Count];
 			skillsConfig.Keys.CopyTo(skills, 0);
 			specialSkills = new SpecialSkill[skills.Length];
 			
@@ -299,7 +297,7 @@ public class Tower : Building
 		if (lockTime > 0.0f)
 		{
 			lockTime -= Time.deltaTime;
-			if (lockTime <= 0.0f)
+			if (lockTime <= 0.0f && stunParticle != null)
 			{
 				stunParticle.SetActive(false);
 			}

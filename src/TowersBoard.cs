@@ -21,10 +21,11 @@ public class TowersBoard : MonoBehaviour {
     /// On narrower screens, below 3:2, InitButtons moves each column left once. It then sets this
     /// flag to true so the shift is not applied again.
     /// </summary>
-    bool initPosition = Screen.width * 1f / Screen.height >= 1.5f;
+    bool initPosition;
 
     void Start()
     {
+        this.initPosition = Screen.width * 1f / Screen.height >= 1.5f;
         this.InitButtons();
         this.UpdateTowerBoard();
         this.SetSelectedTower(1, 1);
@@ -63,6 +64,7 @@ public class TowersBoard : MonoBehaviour {
         }
 
         this.UpdateTowerBoard();
+        this.selectedRect.gameObject.SetActive(true);
         this.SetSelectedTower(2, 1);
         this.SetPage(0);
     }

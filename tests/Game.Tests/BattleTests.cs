@@ -518,7 +518,7 @@ public class BattleTests
     [Fact]
     public void Barrack_SoldiersEngage_RespawnAfterDeath_CarryOverOnUpgrade()
     {
-        Battle();
+        Battle(setup: () => MapSelect.gameData.upgrades[UnitConfig.GetTechIdByName("barrack")] = 1);
         Build(3, "BarrackBtn");
         G.Play("wait 2");
         Enemy scout = Put("Scout", new Vector3(-30, 0, 22), 1, false);
@@ -529,6 +529,7 @@ public class BattleTests
         Assert.Equal(340 + 4, Gm.gold);
         List<AllyUnit> soldiers = All<AllyUnit>("Allies", "Guardmen");
         Assert.Equal(3, soldiers.Count);
+        Assert.Equal(UnitConfig.GetUnitHealth("Guardmen") + 20, soldiers[0].maxHealth);
         soldiers[0].Damage(1000, 0, null);
         G.Play("wait 9");
         Assert.Equal(2, All<AllyUnit>("Allies", "Guardmen").Count);

@@ -440,6 +440,15 @@ public class MetaTests
         Assert.Equal("...", G.Label(L + "0008_FriendDV/Rank"));
         Assert.Equal("12", G.Label(L + "0009_FriendDV/Rank"));
         Assert.Equal("me", G.Label(L + "0009_FriendDV/Name"));
+
+        sm.m_PlayFriends.Clear();
+        for (int f = 0; f < 11; f++) sm.m_PlayFriends.Add(Player("f" + f, f < 8 ? 3 : 1));
+        sm.m_PlayFriends.Add(Player("me", 2, true));
+        G.Get<SocialViewer>("UI/BattleBoard/Friends").RefreshFriendScore(0, 0);
+        G.Run("frames 1");
+        Assert.Equal(12, G.Find("UI/BattleBoard/Friends/List").transform.childCount);
+        Assert.Equal("09", G.Label(L + "0008_FriendDV/Rank"));
+        Assert.Equal("me", G.Label(L + "0008_FriendDV/Name"));
     }
 
     [Fact]
