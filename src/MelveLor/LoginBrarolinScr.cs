@@ -108,6 +108,7 @@ namespace MelveLor
             this.isErrorPassword = false;
             this.isShowMesseageSV = false;
             this.SetSize(0, 0, CanvasBraroLin.w, CanvasBraroLin.h);
+            this.InitPosition();
             this.InitTF();
             base.Show();
         }
@@ -195,7 +196,7 @@ namespace MelveLor
                     this.indexLogin = 1;
                     this.isLogin = true;
                 }
-                else if (CanvasBraroLin.IsPoint(this.x + this.w - 34 - 120, this.y + 10, 120f, 40f))
+                else if (CanvasBraroLin.IsPoint(this.x + this.w - 34 - 120, this.y + 10 - this.cmY, 120f, 40f))
                 {
                     CanvasBraroLin.isPointerClick = false;
                     this.isLanguages = true;
@@ -225,7 +226,7 @@ namespace MelveLor
             // only if release comes while still armed.
             if (this.isLanguages)
             {
-                if (CanvasBraroLin.isPointerDown && !CanvasBraroLin.IsPoint(this.x + this.w - 34 - 120, this.y + 10, 120f, 40f))
+                if (CanvasBraroLin.isPointerDown && !CanvasBraroLin.IsPoint(this.x + this.w - 34 - 120, this.y + 10 - this.cmY, 120f, 40f))
                 {
                     this.indexLang = 0;
                 }
@@ -293,6 +294,7 @@ namespace MelveLor
                         this.indexLogin = 0;
                         this.isErrorUserName = false;
                         this.isErrorPassword = false;
+                        this.isShowMesseageSV = false;
                         // Both fields take 3 to 20 characters after trimming, and the username
                         // must also pass CheckNameUser. Only the first failing field is flagged.
                         // The untrimmed text is what gets sent.

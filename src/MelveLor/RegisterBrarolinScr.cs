@@ -164,6 +164,7 @@ namespace MelveLor
 			// Fills the whole canvas and resets the scroll, so the size set in the constructor
 			// only lasts until the first Show.
 			SetSize(0, 0, CanvasBraroLin.w, CanvasBraroLin.h);
+			InitPosition();
 			InitTF();
 			base.Show();
 		}
@@ -234,7 +235,7 @@ namespace MelveLor
 					CanvasBraroLin.isPointerClick = false;
 					LoginBrarolinScr.gI().Show();
 				}
-				else if (CanvasBraroLin.IsPoint(x + w - 34 - 120, y + 10, 120f, 40f))
+				else if (CanvasBraroLin.IsPoint(x + w - 34 - 120, y + 10 - cmY, 120f, 40f))
 				{
 					CanvasBraroLin.isPointerClick = false;
 					// A press only arms the language button; the popup opens on release, and only
@@ -260,7 +261,7 @@ namespace MelveLor
 			}
 			if (isLanguages)
 			{
-				if (CanvasBraroLin.isPointerDown && !CanvasBraroLin.IsPoint(x + w - 34 - 120, y + 10, 120f, 40f))
+				if (CanvasBraroLin.isPointerDown && !CanvasBraroLin.IsPoint(x + w - 34 - 120, y + 10 - cmY, 120f, 40f))
 				{
 					indexLang = 0;
 				}

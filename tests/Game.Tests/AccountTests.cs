@@ -7,7 +7,7 @@ public class AccountTests
 {
     const string Open = "click UI/Menu/StartButton", LoginBtn = "tap 640 585", SignUpLink = "tap 640 675",
         User = "tap 600 330", Pass = "tap 600 410", Confirm = "tap 600 490", SignUpBtn = "tap 640 655",
-        Back = "tap 430 40", LangBox = "tap 790 30", Home = "click UI/MapSelect/Buttons/HomeButton";
+        Back = "tap 40 40", LangBox = "tap 1180 30", Home = "click UI/MapSelect/Buttons/HomeButton";
 
     static string Str(Dictionary<string, object> e, string key) { return e[key].ToString(); }
 
@@ -102,7 +102,7 @@ public class AccountTests
         G.Start(server: true);
         Register("alice", "secret1");
         G.Run(Open, User, "type al", Pass, "type secret1", LoginBtn);
-        Assert.StartsWith("Username: 3-20", Drawn(455, 440));
+        Assert.StartsWith("Username: 3-20", Drawn(65, 440));
         Assert.Equal("", Session());
 
         G.Run(Back);
@@ -117,7 +117,8 @@ public class AccountTests
     {
         G.Start(server: true);
         G.Run(Open, SignUpLink, User, "type bob", Pass, "type pw1", Confirm, "type pw2", SignUpBtn);
-        Assert.Equal("The passwords do not match", Drawn(460, 525));
+        Assert.Equal("The passwords do not match", Drawn(70, 525));
+        Assert.Contains("texture 0,0,1280,720 fill", Engine.GuiDrawn);
         Assert.False(Ok(G.Post("account/login", "username", "bob", "password", "pw1")));
 
         G.Run(Confirm, "key Backspace", "type 1", SignUpBtn, "wait 1");
@@ -282,7 +283,7 @@ public class AccountTests
         foreach (string[] c in cases)
         {
             G.Run(Open, User, "type " + c[0], Pass, "type " + c[1], LoginBtn, "frames 2");
-            Assert.StartsWith(c[2], Drawn(455, 440));
+            Assert.StartsWith(c[2], Drawn(65, 440));
             Assert.Equal("", Session());
             G.Run(Back);
         }
@@ -302,7 +303,7 @@ public class AccountTests
         foreach (string[] c in cases)
         {
             G.Run(Open, SignUpLink, User, "type " + c[0], Pass, "type " + c[1], Confirm, "type " + c[2], SignUpBtn, "frames 2");
-            Assert.StartsWith(c[3], Drawn(460, 525));
+            Assert.StartsWith(c[3], Drawn(70, 525));
             Assert.Equal("", Session());
             G.Run(Back, Back);
         }
@@ -347,19 +348,21 @@ public class AccountTests
         G.Start(server: true);
         Register("alice", "secret1");
         SdkLogin("alice", "wrong1");
-        Assert.Equal("wrong username or password", Drawn(455, 440));
+        Assert.Equal("wrong username or password", Drawn(65, 440));
         Assert.Equal("", Session());
         Assert.False(Active("UI/MapSelect"));
+        G.Run(Pass, "key Backspace", "key Backspace", "key Backspace", "key Backspace", LoginBtn, "frames 2");
+        Assert.StartsWith("Password: 3-20", Drawn(65, 440));
 
         G.Run(SignUpLink, User, "type alice", Pass, "type pw1", Confirm, "type pw1", SignUpBtn, "wait 1");
-        Assert.Equal("username is already taken", Drawn(460, 525));
+        Assert.Equal("username is already taken", Drawn(70, 525));
         Assert.Equal("", Session());
 
         PlayerPrefs.SetString(HTTP.BRAROLIN, "refused");
         G.Restart();
         G.Run(Open, "wait 1", "click UI/AccountBoard/LoginGroup/UserName", "type alice",
               "click UI/AccountBoard/LoginGroup/Password", "type nope1", "click UI/AccountBoard/LoginGroup/OkButton", "frames 2");
-        Assert.Equal("wrong username or password", Drawn(455, 440));
+        Assert.Equal("wrong username or password", Drawn(65, 440));
         Assert.False(Active("UI/MapSelect"));
     }
 }
