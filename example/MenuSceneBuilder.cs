@@ -124,8 +124,7 @@ public static class MenuSceneBuilder
         cam.AddComponent<Camera>();
         cam.AddComponent<RatioFix>();
 
-        GameObject loadingBar = Go(root, "NetworkLoading");
-        Sprite(loadingBar.transform, "Icon", "loading").gameObject.AddComponent<LoadingIcon>();
+        Sprite(Go(root, "NetworkLoading").transform, "Icon", "loading").gameObject.AddComponent<LoadingIcon>();
 
         Menu menu = BuildMenu(root);
         MapSelect mapSelect = Panel<MapSelect>(root, "MapSelect");
@@ -475,14 +474,12 @@ public static class MenuSceneBuilder
         InviteFriendsPanel panel = Panel<InviteFriendsPanel>(d, "Friends", true);
         panel.friendItemPref = friendItemPrefab;
         panel.grid = Go(panel.transform, "Grid").transform;
-        GameObject invite = Button(d, "InviteButton", dialog, "OnInviteBtnClick", "INVITE");
-        invite.AddComponent<InviteButton>().panel = panel;
+        Button(d, "InviteButton", dialog, "OnInviteBtnClick", "INVITE").AddComponent<InviteButton>().panel = panel;
         Button(d, "CloseButton", dialog, "OnCloseBtnClick", "X");
 
         SocialViewer viewer = Panel<SocialViewer>(battleBoard, "Friends", true);
         Transform v = viewer.transform;
-        GameObject connect = Button(v, "ConnectButton", viewer, "OnConnectBtnClick", "CONNECT");
-        viewer.m_FBConnect = connect.AddComponent<UIButton>();
+        viewer.m_FBConnect = Button(v, "ConnectButton", viewer, "OnConnectBtnClick", "CONNECT").AddComponent<UIButton>();
         viewer.friendListRoot = Go(v, "List");
         viewer.m_FriendList = viewer.friendListRoot;
         viewer.friendDVPrefabs = friendScorePrefab;

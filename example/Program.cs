@@ -1,4 +1,4 @@
-// The host: plays Unity's part (scenes, frames, pointer and keys) and runs typed commands (DESIGN.md section 7).
+// The host: plays Unity's part (scenes, frames, pointer and keys) and runs typed commands.
 using System;
 using System.IO;
 using System.Text;

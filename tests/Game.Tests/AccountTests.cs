@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Menu and account jobs (JOBS.md 1-9, 20) and the rules they rest on, driven through the host.
+// The menu and account screens and the rules they rest on, driven through the host.
 public class AccountTests
 {
     const string Open = "click UI/Menu/StartButton", LoginBtn = "tap 640 585", SignUpLink = "tap 640 675",
@@ -73,7 +73,7 @@ public class AccountTests
     }
 
     [Fact]
-    public void Job01_Start()
+    public void Start_ShowsTitleMenu_RestartLoadsSavedOptionsAndProgress()
     {
         G.Start(server: true);
         Assert.True(Active("UI/Menu/StartButton"));
@@ -97,7 +97,7 @@ public class AccountTests
     }
 
     [Fact]
-    public void Job02_Login()
+    public void SdkLogin_ShortNameRefused_ValidAccountOpensMapSelect()
     {
         G.Start(server: true);
         Register("alice", "secret1");
@@ -113,7 +113,7 @@ public class AccountTests
     }
 
     [Fact]
-    public void Job03_Register()
+    public void SdkSignUp_MismatchedPasswordsRefused_MatchingOnesCreateTheAccount()
     {
         G.Start(server: true);
         G.Run(Open, SignUpLink, User, "type bob", Pass, "type pw1", Confirm, "type pw2", SignUpBtn);
@@ -128,7 +128,7 @@ public class AccountTests
     }
 
     [Fact]
-    public void Job04_ResumeSession()
+    public void StoredSession_ResumedAfterRestart_RefusedOneOpensAccountBoardLogin()
     {
         G.Start(server: true, serverData: true);
         G.Post("game/save-progress", "session", Register("alice", "secret1"), "data", Progress(3));
@@ -153,7 +153,7 @@ public class AccountTests
     }
 
     [Fact]
-    public void Job05_SdkLanguage()
+    public void SdkLanguageBox_SwitchesLoginAndSignUpTexts()
     {
         G.Start(server: true);
         G.Run(Open, LangBox);
@@ -172,7 +172,7 @@ public class AccountTests
     }
 
     [Fact]
-    public void Job06_Logout()
+    public void HomeButton_LogsOut_UploadsProgressAndEndsTheSession()
     {
         G.Start(server: true);
         Register("alice", "secret1");
@@ -193,7 +193,7 @@ public class AccountTests
     }
 
     [Fact]
-    public void Job07_CloudProgress()
+    public void CloudProgress_ServerCopyLoadedAtLogin_UpgradesUploadedOnLogout()
     {
         G.Start(server: true);
         G.Post("game/save-progress", "session", Register("carol", "pw1"), "data", Progress(6));
@@ -210,7 +210,7 @@ public class AccountTests
     }
 
     [Fact]
-    public void Job08_Settings()
+    public void SettingsToggles_FlipOptions_SavedOnPauseAndQuit()
     {
         G.Start(server: true);
         Register("alice", "secret1");
@@ -233,7 +233,7 @@ public class AccountTests
     }
 
     [Fact]
-    public void Job09_GameLanguage()
+    public void LanguageButton_SwitchesGameTexts_SavedOnPause()
     {
         G.Start(server: true);
         Register("alice", "secret1");
@@ -250,7 +250,7 @@ public class AccountTests
     }
 
     [Fact]
-    public void Job20_Analytics()
+    public void Analytics_TracksSignUpLoginSessionsPurchasesAndAchievements()
     {
         G.Start(server: true);
         string log = G.Run(Open, SignUpLink, User, "type bob", Pass, "type pw1", Confirm, "type pw1", SignUpBtn, "wait 1");

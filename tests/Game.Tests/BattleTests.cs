@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// The battle (jobs 21-31) driven through the host: the loading scene, world clicks, board buttons.
+// The battle driven through the host: the loading scene, world clicks, board buttons.
 public class BattleTests
 {
     static GameManager Gm { get { return GameManager.instance; } }
@@ -73,10 +73,10 @@ public class BattleTests
         return G.Get<UISprite>(path).spriteName;
     }
 
-    // ---- jobs ----
+    // ---- features ----
 
     [Fact]
-    public void Job21_BattleStart()
+    public void BattleStart_HudShowsGoldLivesAndWaves_FirstWaveArrives()
     {
         Battle(level: 1);
         Assert.Null(G.Find("Loading"));
@@ -95,7 +95,7 @@ public class BattleTests
     }
 
     [Fact]
-    public void Job22_Build()
+    public void Build_FirstClickDescribes_SecondBuilds_TapOpensUpgradeBoard()
     {
         Battle();
         G.Play("mouse Slots/Slot3", "click UI/BuildBoard/TowerBtn");
@@ -107,8 +107,7 @@ public class BattleTests
         Assert.Equal("330", G.Label("UI/HUD/Gold"));
         Assert.False(Active("UI/BuildBoard"));
         Assert.False(Active("Slots/Slot3/Slot"));
-        float fill = G.Get<UISprite>("UI/BuildBar(Clone)/Bar").fillAmount;
-        Assert.InRange(fill, 0.3f, 0.8f);
+        Assert.InRange(G.Get<UISprite>("UI/BuildBar(Clone)/Bar").fillAmount, 0.3f, 0.8f);
         G.Play("wait 1");
         Assert.Null(G.Find("UI/BuildBar(Clone)"));
         // A tap on the built slot reaches the building, not a second build board.
@@ -120,7 +119,7 @@ public class BattleTests
     }
 
     [Fact]
-    public void Job23_Upgrade()
+    public void Upgrade_SecondClickUpgrades_BranchAtTheTopLevel()
     {
         Battle();
         Gm.AddGold(600);
@@ -143,7 +142,7 @@ public class BattleTests
     }
 
     [Fact]
-    public void Job24_SpecialSkill()
+    public void SpecialSkill_SecondClickBuysALevel_RefusedAtMaximum()
     {
         Battle();
         Gm.AddGold(1000);
@@ -170,7 +169,7 @@ public class BattleTests
     }
 
     [Fact]
-    public void Job25_Sell()
+    public void Sell_SecondClickRefundsAndFreesTheSlot_RootBuildingCannotBeSold()
     {
         Battle();
         Build(3, "BarrackBtn");
@@ -195,7 +194,7 @@ public class BattleTests
     }
 
     [Fact]
-    public void Job26_MoveSoldiers()
+    public void MoveSoldiers_TapInRangeMovesThem_OutOfRangeIgnored()
     {
         Battle();
         Build(3, "BarrackBtn");
@@ -215,7 +214,7 @@ public class BattleTests
     }
 
     [Fact]
-    public void Job27_Citadel()
+    public void Citadel_RepairEnablesBuyingUpToFourSoldiers_MoveSendsThem()
     {
         Battle();
         G.Play("mouse Citadel");
@@ -243,7 +242,7 @@ public class BattleTests
     }
 
     [Fact]
-    public void Job28_Fight()
+    public void Fight_TwoTowersHoldTheFirstWaves_KillsPayGold()
     {
         Battle();
         Build(3, "TowerBtn");
@@ -256,7 +255,7 @@ public class BattleTests
     }
 
     [Fact]
-    public void Job29_WinOrLose()
+    public void Victory_SavesStars_OpensNextMap()
     {
         Battle();
         Build(1, "TowerBtn");
@@ -277,7 +276,7 @@ public class BattleTests
     }
 
     [Fact]
-    public void Job30_Camera()
+    public void Camera_ZoomAndPanStayWithinLimits_OpenBoardFollows()
     {
         Battle();
         Transform cam = Camera.main.transform;
@@ -298,7 +297,7 @@ public class BattleTests
     }
 
     [Fact]
-    public void Job31_InGameMenu()
+    public void InGameMenu_PausesTheBattle_RestartCheatAndMenuButtonsWork()
     {
         Battle();
         Build(3, "TowerBtn");

@@ -16,14 +16,14 @@ public static class G
 {
     public static string DataDir;
     public static StandInServer Server;
-    static string serverData;
+    static string serverDataFile;
 
     public static void Start(bool server = false, bool serverData = false)
     {
         DataDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "td-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(DataDir);
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
-        G.serverData = serverData ? System.IO.Path.Combine(DataDir, "server.json") : null;
+        G.serverDataFile = serverData ? System.IO.Path.Combine(DataDir, "server.json") : null;
         Environment.SetEnvironmentVariable("FB_USER", null);
         Environment.SetEnvironmentVariable("FB_FRIENDS", null);
         StartServer(server);
@@ -33,7 +33,7 @@ public static class G
     static void StartServer(bool server)
     {
         if (Server != null) { Server.Dispose(); Server = null; }
-        if (server) Server = new StandInServer(0, serverData);
+        if (server) Server = new StandInServer(0, serverDataFile);
         // Without a server every request is refused at once by a closed port on this machine.
         Environment.SetEnvironmentVariable("BRAROLIN_URL", "http://127.0.0.1:" + (server ? Server.Port : 9) + "/api/1/");
         Environment.SetEnvironmentVariable("EG_SERVER_URL", "http://127.0.0.1:" + (server ? Server.Port : 9) + "/KRC/index.php");

@@ -6,8 +6,8 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-// Jobs 10-19 (map select, battle board, tech tree, heroes, achievements, encyclopedia, local progress, store,
-// friends, achievement popups) and the rules they rest on.
+// Map select, battle board, tech tree, heroes, achievements, encyclopedia, local progress, store,
+// friends and achievement popups, and the rules they rest on.
 public class MetaTests
 {
     static string session;
@@ -19,7 +19,7 @@ public class MetaTests
         if (restart) G.Restart(); else G.Start(server: true);
         session = (string)G.Post("account/register", "username", user, "password", "secret1")["session"];
         if (saved != null) GameData.Save(saved, user);
-        PlayerPrefs.SetString("brarolin", session);
+        PlayerPrefs.SetString(HTTP.BRAROLIN, session);
         G.Play("click UI/Menu/StartButton", "wait 1");
         Assert.True(On("UI/MapSelect"));
     }
@@ -50,7 +50,7 @@ public class MetaTests
     }
 
     [Fact]
-    public void Job10_MapSelect()
+    public void MapSelect_ShowsStarsAndOpenMaps_MapClickOpensItsBattleBoard()
     {
         GameData g = Progress(4);
         g.maps[0].star = 3;
@@ -70,7 +70,7 @@ public class MetaTests
     }
 
     [Fact]
-    public void Job11_BattleBoard()
+    public void BattleBoard_HeroicNeedsAStar_DifficultyToggles_BattleLoadsTheDefenceScene()
     {
         GameData g = Progress(3);
         g.maps[0].star = 3;
@@ -103,7 +103,7 @@ public class MetaTests
     }
 
     [Fact]
-    public void Job12_TechTree()
+    public void TechTree_LevelNeedsTheOneBelowAndEnoughStars_ResetRefunds()
     {
         Login(Progress(10));
         G.Play("click UI/MapSelect/Buttons/UpgradeButton");
@@ -130,7 +130,7 @@ public class MetaTests
     }
 
     [Fact]
-    public void Job13_Heroes()
+    public void HeroBoard_SelectToggles_EarnedHeroLocked_DeclinedPurchaseKeepsPaidHeroLocked()
     {
         Login();
         G.Play("click UI/MapSelect/Buttons/HeroButton");
@@ -155,7 +155,7 @@ public class MetaTests
     }
 
     [Fact]
-    public void Job14_AchievementsBoard()
+    public void AchievementsBoard_CompletedIconsLit_PagesWrapAround()
     {
         GameData g = Progress(0);
         g.achievement.completed[0] = true;
@@ -180,7 +180,7 @@ public class MetaTests
     }
 
     [Fact]
-    public void Job15_Encyclopedia()
+    public void Encyclopedia_OnlyDiscoveredEntriesOpen_PagesWrapAround()
     {
         GameData g = Progress(0);
         g.encyclopedia.towers[1] = 2;
@@ -213,25 +213,24 @@ public class MetaTests
     }
 
     [Fact]
-    public void Job16_LocalProgress()
+    public void LocalProgress_CorruptSaveStartsFresh_SavedEncryptedOnPause()
     {
         G.Start(server: true);
         session = (string)G.Post("account/register", "username", "alice", "password", "secret1")["session"];
         PlayerPrefs.SetString("data_alice", "corrupt{");
-        PlayerPrefs.SetString("brarolin", session);
+        PlayerPrefs.SetString(HTTP.BRAROLIN, session);
         G.Play("click UI/Menu/StartButton", "wait 1");
         Assert.Equal("0/75", G.Label("UI/MapSelect/Stars"));
         Assert.False(On("UI/MapSelect/Maps/2"));
 
         G.Play("click UI/MapSelect/Maps/1", "click UI/BattleBoard/DifficultButton");
         Engine.ApplicationPause(true);
-        string saved = PlayerPrefs.GetString("data_alice");
-        Assert.DoesNotContain("difficult", saved);
+        Assert.DoesNotContain("difficult", PlayerPrefs.GetString("data_alice"));
         Assert.Equal(MapSelect.HARD, GameData.Load("alice").difficult);
     }
 
     [Fact]
-    public void Job17_StoreAndRestore()
+    public void RestoreButton_FulfilsExchanges_AcceptedPurchaseUnlocksPaidHero()
     {
         Login();
         G.Post("test/add-exchange", "username", "alice", "exchange_option_identifier", MyStoreKitGUIManager.SKILL_1, "quantity", "1");
@@ -247,7 +246,7 @@ public class MetaTests
     }
 
     [Fact]
-    public void Job18_Friends()
+    public void Friends_ConnectShowsRankedScores_InviteSendsToTheSelected_RewardAddsAStar()
     {
         GameData bob = Progress(3);
         bob.maps[0].campaign = MapSelect.HARD;
@@ -286,7 +285,7 @@ public class MetaTests
     }
 
     [Fact]
-    public void Job19_AchievementPopups()
+    public void AchievementPopups_QueuedOneAfterAnother_ThenHidden()
     {
         Login(Progress(30));
         G.Play("click UI/MapSelect/Buttons/UpgradeButton", "click UI/TechTree/Techs/ranged/1");
@@ -493,7 +492,7 @@ public class MetaTests
         session = (string)G.Post("account/register", "username", "alice", "password", "secret1")["session"];
         G.Post("test/add-exchange", "username", "alice", "exchange_option_identifier", MyStoreKitGUIManager.HERO_1);
         G.Post("test/add-exchange", "username", "alice", "exchange_option_identifier", "coins");
-        PlayerPrefs.SetString("brarolin", session);
+        PlayerPrefs.SetString(HTTP.BRAROLIN, session);
         G.Play("click UI/Menu/StartButton", "wait 1");
         Assert.True(Data.enabledHeroes[3]);
         List<object> open = Exchanges();
