@@ -87,8 +87,7 @@ public class GameData{
 
 	public static string DataToString(GameData gameData){
 		string text = MiniJSON.Json.Serialize(gameData.ToDictionary());
-		string encryptedText = Encrypt(text);
-		return encryptedText;
+		return Encrypt(text);
 	}
 
 	public static GameData Load(){
@@ -264,8 +263,7 @@ public class GameData{
 			// Buying level l costs GetUpgradeStar(kind, l-1); for example, level 3 adds up the
 			// costs at indices 0, 1 and 2.
 			for (int l = 1; l <= gameData.upgrades[i]; l++) {
-				int sc = UnitConfig.GetUpgradeStar (kind, l - 1);
-				star -= sc;
+				star -= UnitConfig.GetUpgradeStar (kind, l - 1);
 			}
 		}
 		return star;
@@ -293,8 +291,7 @@ public class GameData{
 		for (int i = 0; i < TECH_COUNT; i++) {
 			string kind = UnitConfig.TECH_TREES [i];
 			for (int l = 1; l <= this.upgrades[i]; l++) {
-				int sc = UnitConfig.GetUpgradeStar (kind, l - 1);
-				star -= sc;
+				star -= UnitConfig.GetUpgradeStar (kind, l - 1);
 			}
 		}
 		return star;

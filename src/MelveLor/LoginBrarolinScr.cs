@@ -93,12 +93,12 @@ namespace MelveLor
             return result;
         }
 
-        public void ShowMesseage(string ss)
+        public void ShowMesseage(string message)
         {
             this.isShowMesseageSV = true;
             this.isErrorUserName = false;
             this.isErrorPassword = false;
-            this.messeageShow = ss;
+            this.messeageShow = message;
             base.Show();
         }
 
@@ -125,7 +125,7 @@ namespace MelveLor
             this.sizeW = w;
             this.sizeH = h;
             this.cmY = (this.cmtoY = 0f);
-            this.cmYLim = ((600 - h <= 0) ? 0f : ((float)(600 - h)));
+            this.cmYLim = ((600 - h <= 0) ? 0f : (600 - h));
         }
 
         /// <summary>
@@ -188,7 +188,7 @@ namespace MelveLor
         {
             if (CanvasBraroLin.isPointerClick)
             {
-                if (CanvasBraroLin.IsPoint(this.x + this.w / 2 - ResGame.imgButton.w / 2, this.y + 310 + 90 + this.hLogo - 15 - ResGame.imgButton.h / 2 - this.cmY, (float)ResGame.imgButton.w, (float)ResGame.imgButton.h))
+                if (CanvasBraroLin.IsPoint(this.x + this.w / 2 - ResGame.imgButton.w / 2, this.y + 310 + 90 + this.hLogo - 15 - ResGame.imgButton.h / 2 - this.cmY, ResGame.imgButton.w, ResGame.imgButton.h))
                 {
                     CanvasBraroLin.isPointerClick = false;
                     // Only arms the button; login runs on release, and only if the pointer stayed
@@ -250,26 +250,26 @@ namespace MelveLor
             }
             if (this.isTrans)
             {
-                // Drag delta per frame: moving the pointer up gives a positive num, which scrolls
+                // Drag delta per frame: moving the pointer up gives a positive dragDelta, which scrolls
                 // the content down.
-                int num = CanvasBraroLin.pyL - CanvasBraroLin.py;
+                int dragDelta = CanvasBraroLin.pyL - CanvasBraroLin.py;
                 CanvasBraroLin.pyL = CanvasBraroLin.py;
-                this.vY += (float)num;
+                this.vY += dragDelta;
                 // Damps vY by one sixth each frame.
                 this.vY -= this.vY / 6f;
                 if (CanvasBraroLin.isPointerDown)
                 {
-                    this.cmtoY += (float)num;
+                    this.cmtoY += dragDelta;
                     // While dragging, lets the target overshoot by a quarter of the height on both
                     // sides, for example 180 for h = 720. moveCamera pulls it back into 0..cmYLim
                     // once released.
-                    if (this.cmtoY < (float)(-this.h / 4))
+                    if (this.cmtoY < -this.h / 4)
                     {
-                        this.cmtoY = (float)(-this.h / 4);
+                        this.cmtoY = -this.h / 4;
                     }
-                    if (this.cmtoY > this.cmYLim + (float)(this.h / 4))
+                    if (this.cmtoY > this.cmYLim + this.h / 4)
                     {
-                        this.cmtoY = this.cmYLim + (float)(this.h / 4);
+                        this.cmtoY = this.cmYLim + this.h / 4;
                     }
                 }
                 if (CanvasBraroLin.isPointerRelease)
@@ -281,7 +281,7 @@ namespace MelveLor
             }
             if (this.isLogin)
             {
-                if (CanvasBraroLin.isPointerDown && !CanvasBraroLin.IsPoint(this.x + this.w / 2 - ResGame.imgButton.w / 2, this.y + 310 + 90 + this.hLogo - 15 - ResGame.imgButton.h / 2 - this.cmY, (float)ResGame.imgButton.w, (float)ResGame.imgButton.h))
+                if (CanvasBraroLin.isPointerDown && !CanvasBraroLin.IsPoint(this.x + this.w / 2 - ResGame.imgButton.w / 2, this.y + 310 + 90 + this.hLogo - 15 - ResGame.imgButton.h / 2 - this.cmY, ResGame.imgButton.w, ResGame.imgButton.h))
                 {
                     this.indexLogin = 0;
                 }
@@ -323,12 +323,12 @@ namespace MelveLor
             ResGame.paintBackGroundRoom(g, this.x, this.y, this.w, this.h);
             g.drawScaleHigherImg(ResGame.closeButton, this.x + 10, this.y + 10, 60f, 60f, 0);
             g.setClip(this.x, this.y, this.w, this.h);
-            g.translate(0f, (float)(-(float)this.cmY));
+            g.translate(0f, -this.cmY);
             if (this.isPaintLang)
             {
                 g.setColor(ResGame.LineColorGT);
                 g.drawRect(this.x + this.w - 34 - 120, this.y + 10, 120f, 40f);
-                g.drawImage(ResGame.imgButtonArrow, (float)(this.x + this.w - ResGame.imgButtonArrow.w - 44), (float)(this.y + 26), 0);
+                g.drawImage(ResGame.imgButtonArrow, this.x + this.w - ResGame.imgButtonArrow.w - 44, this.y + 26, 0);
                 CanvasBraroLin.fontBook16.DrawString(g, MyLanguage.currentLang.code.ToUpper(), this.x + this.w - 34 - 75, this.y + 20, 2, ResGame.LineColorGT, ResGame.LineColorGT, 0);
             }
             g.drawScaleHigherImg(ResGame.logo, this.x + this.w / 2 - 80, this.y + 50 + 40, 160f, 160f, 0);
@@ -352,12 +352,12 @@ namespace MelveLor
                 text = this.messeageShow;
             }
             // Wraps the message to the panel width less 120, one line every 30 pixels.
-            string[] array = CanvasBraroLin.fontBold17.splitFontBStrInLine(text, this.w - 120);
-            for (int i = 0; i < array.Length; i++)
+            string[] lines = CanvasBraroLin.fontBold17.splitFontBStrInLine(text, this.w - 120);
+            for (int i = 0; i < lines.Length; i++)
             {
-                CanvasBraroLin.fontBold17.DrawString(g, array[i], this.x + 65, this.y + 250 + 40 + this.hLogo - 50 + i * 30, 0, ResGame.Brarolin, ResGame.Brarolin, 0);
+                CanvasBraroLin.fontBold17.DrawString(g, lines[i], this.x + 65, this.y + 250 + 40 + this.hLogo - 50 + i * 30, 0, ResGame.Brarolin, ResGame.Brarolin, 0);
             }
-            g.drawImage(ResGame.imgButton, (float)(this.x + this.w / 2), (float)(this.y + 310 + 90 + this.hLogo - 15), 3);
+            g.drawImage(ResGame.imgButton, this.x + this.w / 2, this.y + 310 + 90 + this.hLogo - 15, 3);
             if (this.indexLogin == 0)
             {
                 CanvasBraroLin.fontBook17.DrawString(g, MyLanguage.currentLang.login, this.x + this.w / 2, this.y + 310 + 90 + this.hLogo - 30, 2, ResGame.Black, ResGame.Black, 1);
@@ -380,7 +380,7 @@ namespace MelveLor
         {
             CanvasBraroLin.ResetTrans(g);
             g.setClip(tf.x, this.y, tf.width, this.h);
-            g.translate(0f, (float)(-(float)this.cmY));
+            g.translate(0f, -this.cmY);
             // Shows the placeholder while the field holds only whitespace.
             if (tf.paintedText.Trim().Length == 0)
             {
@@ -399,7 +399,7 @@ namespace MelveLor
                     // Caret x is the width of the text up to caretPos. Measuring with an extra "a"
                     // and then subtracting the width of "a" keeps trailing spaces in the measured
                     // width.
-                    g.fillRect((float)(TField.TEXT_GAP_X + tf.offsetX + tf.x + CanvasBraroLin.fontBook17.getWidth(tf.paintedText.Substring(0, tf.caretPos) + "a") - CanvasBraroLin.fontBook17.getWidth("a") - 1 + 1), (float)(tf.y + 14 + 2), 3f, (float)(tf.height - 28));
+                    g.fillRect(TField.TEXT_GAP_X + tf.offsetX + tf.x + CanvasBraroLin.fontBook17.getWidth(tf.paintedText.Substring(0, tf.caretPos) + "a") - CanvasBraroLin.fontBook17.getWidth("a") - 1 + 1, tf.y + 14 + 2, 3f, tf.height - 28);
                     return;
                 }
                 if (this.time_Show <= 0f)
@@ -433,7 +433,7 @@ namespace MelveLor
                 this.onOffScroll = false;
                 if (this.cmtoY > this.cmYLim)
                 {
-                    this.cmtoY = (float)((int)this.cmYLim);
+                    this.cmtoY = (int)this.cmYLim;
                 }
                 if (this.cmtoY < 0f)
                 {
@@ -445,10 +445,10 @@ namespace MelveLor
                 // Fixed-point easing: each frame moves cmY by (distance * 4) / 16, so about a
                 // quarter of the distance. The low 4 bits carry over in cmdY. Example: distance
                 // 100 gives 400, a step of 25 and a remainder of 0.
-                this.cmvY = (float)((int)(this.cmtoY - this.cmY) << 2);
+                this.cmvY = (int)(this.cmtoY - this.cmY) << 2;
                 this.cmdY += this.cmvY;
-                this.cmY += (float)((int)this.cmdY >> 4);
-                this.cmdY = (float)((int)this.cmdY & 15);
+                this.cmY += (int)this.cmdY >> 4;
+                this.cmdY = (int)this.cmdY & 15;
             }
         }
 

@@ -132,13 +132,13 @@ namespace MelveLor
 			y = posY;
 		}
 
-		public void ShowMesseage(string ss)
+		public void ShowMesseage(string message)
 		{
 			isShowMesseageSV = true;
 			isErrorUserName = false;
 			isErrorPass = false;
 			isInCorrectPass = false;
-			messeageShow = ss;
+			messeageShow = message;
 			base.Show();
 		}
 
@@ -326,16 +326,16 @@ namespace MelveLor
 			if (isTrans)
 			{
 				// The pointer moving up gives a positive delta, which scrolls the content down.
-				int a = CanvasBraroLin.pyL - CanvasBraroLin.py;
+				int dragDelta = CanvasBraroLin.pyL - CanvasBraroLin.py;
 				CanvasBraroLin.pyL = CanvasBraroLin.py;
-				vY += a;
+				vY += dragDelta;
 				vY -= vY / 6f;
 				if (CanvasBraroLin.isPointerDown)
 				{
-					cmtoY += a;
+					cmtoY += dragDelta;
 					// While dragging, the content may overshoot by a quarter screen past either
 					// end. moveCamera pulls it back into 0..cmYLim after release.
-					if (cmtoY < (float)(-h / 4))
+					if (cmtoY < -h / 4)
 					{
 						cmtoY = -h / 4;
 					}
@@ -373,7 +373,7 @@ namespace MelveLor
 					g.setColor(33768);
 					// Measuring the text before the caret plus "a", then taking away the width of
 					// "a", keeps trailing spaces in the width.
-					g.fillRect((float)(TField.TEXT_GAP_X + tf.offsetX + tf.x + CanvasBraroLin.fontBook17.getWidth(tf.paintedText.Substring(0, tf.caretPos) + "a") - CanvasBraroLin.fontBook17.getWidth("a") - 1 + 1), tf.y + 14 + 2, 3f, tf.height - 28);
+					g.fillRect(TField.TEXT_GAP_X + tf.offsetX + tf.x + CanvasBraroLin.fontBook17.getWidth(tf.paintedText.Substring(0, tf.caretPos) + "a") - CanvasBraroLin.fontBook17.getWidth("a") - 1 + 1, tf.y + 14 + 2, 3f, tf.height - 28);
 				}
 				else if (time_Show <= 0f)
 				{
@@ -422,10 +422,10 @@ namespace MelveLor
 			{
 				text = messeageShow;
 			}
-			string[] array = CanvasBraroLin.fontBold17.splitFontBStrInLine(text, w - 120);
-			for (int i = 0; i < array.Length; i++)
+			string[] lines = CanvasBraroLin.fontBold17.splitFontBStrInLine(text, w - 120);
+			for (int i = 0; i < lines.Length; i++)
 			{
-				CanvasBraroLin.fontBold17.DrawString(g, array[i], x + 60 + 10, y + 390 + 10 - 75 + hlogo + i * 30, 0, ResGame.Brarolin, ResGame.Brarolin);
+				CanvasBraroLin.fontBold17.DrawString(g, lines[i], x + 60 + 10, y + 390 + 10 - 75 + hlogo + i * 30, 0, ResGame.Brarolin, ResGame.Brarolin);
 			}
 			g.drawImage(ResGame.imgButton, x + w / 2, y + 390 + 65 + hlogo, 3);
 			if (indexSignUp == 0)
