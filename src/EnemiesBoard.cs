@@ -45,9 +45,8 @@ public class EnemiesBoard : MonoBehaviour {
 	{
 		int i;
 		UIImageButton first = null;
-		// 12 equals ROWS*COLUMNS; button children are named by column, then by row, both counted
-		// from 1.
-		for (i=0; i<12; i++){
+		// Button children are named by column, then by row, both counted from 1.
+		for (i=0; i<ROWS*COLUMNS; i++){
 			// Example: page 2, slot 5 gives index 2*12+5 = 29, which sits at row 2, column 2.
 			int index = page*ROWS*COLUMNS+i;
 		    int row = i/COLUMNS+1;
@@ -63,7 +62,7 @@ public class EnemiesBoard : MonoBehaviour {
 				first = button;
 			}
 			// Only ids 0..40 exist, so the last page shows just 5 buttons.
-			button.gameObject.SetActive(index<41);
+			button.gameObject.SetActive(index<EncyclopediaData.UNIT_COUNT);
 			if (button.gameObject.activeSelf){
 				// Enemy 0 is always shown; every other enemy appears only once the encyclopedia
 				// has recorded it.

@@ -185,8 +185,7 @@ public class HeroBoard : MonoBehaviour {
 		for (int i=0; i<GameData.TECH_COUNT/2; i++){
 			int star = (int)(long)stars[i];
 			for (int j=0; j<powerGroups[i].childCount; j++){
-				Transform t = powerGroups[i].GetChild(j);
-				UISprite sprite = t.GetComponent<UISprite>();
+				UISprite sprite = powerGroups[i].GetChild(j).GetComponent<UISprite>();
 				// Filled stars are drawn white and empty ones near black (20/255).
 				float gray = j<star?1:20/255f;
 				sprite.color = new Color(gray, gray, gray, 1);
@@ -244,9 +243,8 @@ public class HeroBoard : MonoBehaviour {
 	}
 	
 	
-	public void OnHeroButtonClick(GameObject gameObject){
-		int index = 0;
-		SetSelectHero(gameObject.name);
+	public void OnHeroButtonClick(GameObject button){
+		SetSelectHero(button.name);
 	}
 	
 }

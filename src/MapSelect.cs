@@ -78,10 +78,10 @@ public class MapSelect : MonoBehaviour
 		if (inited)
 		{
 			TweenPosition[] ani = GetComponentsInChildren <TweenPosition>();
-			foreach (TweenPosition i in ani)
+			foreach (TweenPosition tweener in ani)
 			{
-				i.Reset ();
-				i.Play(true);
+				tweener.Reset ();
+				tweener.Play(true);
 			}
 		}
 		
@@ -198,9 +198,7 @@ public class MapSelect : MonoBehaviour
 	{
 		GameObject clone = GameObject.Instantiate(mapGroupPref) as GameObject;
 		
-		MapGroup mapGroup = clone.GetComponent<MapGroup>();
-		
-		return mapGroup;
+		return clone.GetComponent<MapGroup>();
 	}
 
 	void ShowTechTree()
@@ -314,11 +312,11 @@ public class MapSelect : MonoBehaviour
 
 	public void UpdateUseStarAchievement()
 	{
-		int stars = gameData.GetUnusedStar();
+		int unusedStars = gameData.GetUnusedStar();
 		AchievementData achievements = gameData.achievement;
 		if (!achievements.completed[AchievementData.STARRY])
 		{
-			if (gameData.star - stars >= UnitConfig.achievementValue[AchievementData.STARRY])
+			if (gameData.star - unusedStars >= UnitConfig.achievementValue[AchievementData.STARRY])
 			{
 				achievements.completed[AchievementData.STARRY] = true;
 				achievement.Show(AchievementData.STARRY);
@@ -328,7 +326,7 @@ public class MapSelect : MonoBehaviour
 		
 		if (!achievements.completed[AchievementData.SUPPER_MARIO])
 		{
-			if (gameData.star - stars >= UnitConfig.achievementValue[AchievementData.SUPPER_MARIO])
+			if (gameData.star - unusedStars >= UnitConfig.achievementValue[AchievementData.SUPPER_MARIO])
 			{
 				achievements.completed[AchievementData.SUPPER_MARIO] = true;
 				achievement.Show(AchievementData.SUPPER_MARIO);
@@ -338,7 +336,7 @@ public class MapSelect : MonoBehaviour
 		
 		if (!achievements.completed[AchievementData.SUPER_STAR])
 		{
-			if (gameData.star - stars >= UnitConfig.achievementValue[AchievementData.SUPER_STAR])
+			if (gameData.star - unusedStars >= UnitConfig.achievementValue[AchievementData.SUPER_STAR])
 			{
 				achievements.completed[AchievementData.SUPER_STAR] = true;
 				achievement.Show(AchievementData.SUPER_STAR);

@@ -50,10 +50,10 @@ public class Menu : MonoBehaviour
 		{
 			logo.SetActive(false);
 			TweenPosition[] ani = GetComponentsInChildren <TweenPosition>();
-			foreach (TweenPosition i in ani)
+			foreach (TweenPosition tweener in ani)
 			{
-				i.Reset ();
-				i.Play(true);
+				tweener.Reset ();
+				tweener.Play(true);
 			}			
 		}
 	}

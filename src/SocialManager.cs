@@ -21,8 +21,7 @@ public class SocialManager : MonoBehaviour {
 
         public string GetString()
         {
-            string output = string.Format("[{0}, {1}, {2} ]", this.id, this.name, this.avatar);
-            return output;
+            return string.Format("[{0}, {1}, {2} ]", this.id, this.name, this.avatar);
         }
     }
 
@@ -43,8 +42,7 @@ public class SocialManager : MonoBehaviour {
 
         public string GetString()
         {
-            string output = string.Format("[{0}, {1}, {2} ]", this.id, this.name, this.avatar);
-            return output;
+            return string.Format("[{0}, {1}, {2} ]", this.id, this.name, this.avatar);
         }
     }
 
@@ -97,9 +95,9 @@ public class SocialManager : MonoBehaviour {
         {
             if (mInst == null)
             {
-                GameObject obj1 = new GameObject("__EGSocialManager");
-                DontDestroyOnLoad(obj1);
-                mInst = obj1.AddComponent<SocialManager>();
+                GameObject managerObject = new GameObject("__EGSocialManager");
+                DontDestroyOnLoad(managerObject);
+                mInst = managerObject.AddComponent<SocialManager>();
             }        
             return mInst;
         }

@@ -77,10 +77,8 @@ public class SocialViewer : MonoBehaviour {
         {
             Debug.Log("Start Create DV for : " + f.GetString());
             GameObject newFriend = Instantiate(friendDVPrefabs) as GameObject;
-            Transform newFriendTransform = newFriend.transform;
-            newFriendTransform.parent = this.friendListRoot.transform;
-            string name = string.Format("{0:D4}_FriendDV", friendIdx);
-            newFriend.name = name;
+            newFriend.transform.parent = this.friendListRoot.transform;
+            newFriend.name = string.Format("{0:D4}_FriendDV", friendIdx);
 
             FriendScoreDV dv = newFriend.GetComponent<FriendScoreDV>();
 

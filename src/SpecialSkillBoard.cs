@@ -172,11 +172,11 @@ public class SpecialSkillBoard : MonoBehaviour
 		var skillArray = upgrade["skill"] as List<object>;
 		var skill = skillArray[index] as Dictionary<string, object>;
 		
-		TowerDescription tw = gameManager.towerDescription;
-		tw.name.text = GameLocalization.Get(skill["name"] as string);
-		tw.desctiption.text = GameLocalization.Get(skill["description"] as string);
-		tw.info.text = string.Empty;
-		tw.Show(this.transform.localPosition);
+		TowerDescription towerDescription = gameManager.towerDescription;
+		towerDescription.name.text = GameLocalization.Get(skill["name"] as string);
+		towerDescription.desctiption.text = GameLocalization.Get(skill["description"] as string);
+		towerDescription.info.text = string.Empty;
+		towerDescription.Show(this.transform.localPosition);
 	}
 	
 	/// <summary>

@@ -90,7 +90,7 @@ public class TechTree : MonoBehaviour {
         float widthRatio = Screen.width * 1f / Screen.height;
         // Narrower screens, below a 3:2 width-to-height ratio, pull each column left by 18 units
         // per column index, and the icons move with them.
-        bool isHDRatio = widthRatio < 1.5f;
+        bool isIpad = widthRatio < 1.5f;
         for (int i = 0; i < 6; i ++)
         {
             string techTreeName = UnitConfig.TECH_TREES[i];
@@ -100,15 +100,14 @@ public class TechTree : MonoBehaviour {
                 buttons[j-1].SetLeveL(j);
                 buttons[j-1].SetTechName(techTreeName);
                 buttons[j-1].techTree = this;
-                int s = UnitConfig.GetUpgradeStar(techTreeName, j-1);
-                buttons[j-1].SetStar(s);
+                buttons[j-1].SetStar(UnitConfig.GetUpgradeStar(techTreeName, j-1));
 
-                if (isHDRatio)
+                if (isIpad)
                 {
                     buttons[j-1].transform.localPosition = buttons[j-1].transform.localPosition + new Vector3(-18*i, 0, 0);
                 }
             }
-            if (isHDRatio)
+            if (isIpad)
             {
                 this.rootIcons.FindChild("" + i).localPosition = this.rootIcons.FindChild("" + i).localPosition + new Vector3(-18*i, 0, 0);
             }
@@ -125,8 +124,8 @@ public class TechTree : MonoBehaviour {
         this.selectedIcon.position = techButton.transform.position;
         string techName = techButton.GetTechName();
         int level = techButton.GetLevel();
-        int s = UnitConfig.GetUpgradeStar(techName, level-1);
-        this.costText.text = "" + s;
+        int starCost = UnitConfig.GetUpgradeStar(techName, level-1);
+        this.costText.text = "" + starCost;
         this.nameText.text = GameLocalization.Get(UnitConfig.GetUpgradeNameByLevel(techName, level-1));
         this.descriptionText.text = GameLocalization.Get(UnitConfig.GetUpgradeDescriptionByLevel(techName, level-1));
         this.markIcon.gameObject.SetActive(techButton.IsUpgraded());
@@ -134,7 +133,7 @@ public class TechTree : MonoBehaviour {
         selectedButton = techButton;
         // Upgrading is allowed only when this node is not yet bought, is unlocked, and costs no
         // more than the stars not yet spent.
-        this.upgradeButton.SetEnabled(!techButton.IsUpgraded() && !techButton.IsLocked() && !(s > GameData.GetUnusedStar(MapSelect.slot)));
+        this.upgradeButton.SetEnabled(!techButton.IsUpgraded() && !techButton.IsLocked() && !(starCost > GameData.GetUnusedStar(MapSelect.slot)));
     }
 
     public void OnTechButtonClick(GameObject button)
@@ -158,7 +157,6 @@ public class TechTree : MonoBehaviour {
         string name = selectedButton.GetTechName();
         if (!selectedButton.IsUpgraded())
         {
-            int stara = UnitConfig.GetUpgradeStar(name, level-1);
             for (int i = 0; i < 6; i++)
             {
                 if (UnitConfig.TECH_TREES[i] == name)
@@ -167,12 +165,12 @@ public class TechTree : MonoBehaviour {
                     this.UpdateData();
                     this.mapSelect.UpdateUseStarAchievement();
                     this.upgradeButton.SetEnabled(false);
-                    // After a purchase the next level gets selected. The value is capped at 5
-                    // because GetTechButton has no higher button to return.
+                    // After a purchase the next level gets selected. The value is capped at
+                    // TECH_LEVEL_MAX because GetTechButton has no higher button to return.
                     int newLevel = MapSelect.gameData.upgrades[i] + 1;
-                    if (newLevel > 5)
+                    if (newLevel > GameData.TECH_LEVEL_MAX)
                     {
-                        newLevel = 5;
+                        newLevel = GameData.TECH_LEVEL_MAX;
                     }
                     this.SetSelectTech(this.GetTechButton(name, newLevel));
                     break;
