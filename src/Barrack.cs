@@ -125,18 +125,18 @@ public class Barrack:Building {
     }
 
 	private void UpdateTechTree(){
-		string name = "barrack";
+		string techName = "barrack";
         // Without saved game data no tech upgrades apply, and the bonuses keep their defaults.
         if (MapSelect.gameData == null)
         {
             return;
         }
 		int[] savedUpgrades = MapSelect.gameData.upgrades;
-        List<object> upgradeConfig = UnitConfig.GetUpgradeConfig(name);  
+        List<object> upgradeConfig = UnitConfig.GetUpgradeConfig(techName);  
 		// Levels are applied in order up to the saved level. Later levels overwrite health, armor
 		// and rof, while respawn reductions accumulate and are clamped at zero.
 		for(int i = 0; i<TechTree.MAX_LEVEL; i++){
-            bool affected = i < savedUpgrades[UnitConfig.GetTechIdByName(name)];
+            bool affected = i < savedUpgrades[UnitConfig.GetTechIdByName(techName)];
 			if(!affected){
 				break;
 			}

@@ -36,7 +36,7 @@ public class BuildBar:MonoBehaviour {
         Vector3 pos = Camera.main.WorldToScreenPoint(worldPos);
 		// Converts screen pixels to NGUI units using manualHeight. With a height of 720 on a
 		// 1080-pixel screen, pixel y 540 becomes 360, and the bar is drawn 10 units higher.
-		transform.localPosition = new Vector3(pos.x * height *1f/ Screen.height, pos.y * height * 1f/ Screen.height + 10f, 0);
+		transform.localPosition = new Vector3(pos.x * height / Screen.height, pos.y * height / Screen.height + 10f, 0);
 	}
 
 	public void SetPercent(float percent){

@@ -11,9 +11,9 @@ public class BuildBoard : MonoBehaviour
     public UILabel energyCostText;
     public UILabel artilleryCostText;
 
-    private bool isMaxLevel = false;
+    private bool isLocked = false;
 
-    private string[] buildingNames = {
+    private string[] buildIconNames = {
         "build_barrack_icon",
         "build_ranged_icon",
         "build_arttilery_icon",
@@ -39,7 +39,7 @@ public class BuildBoard : MonoBehaviour
 
         // Slot i maps to building type i + 1, so the button order must follow BUILDING_BARRACK,
         // BUILDING_RANGED, BUILDING_ARTILLERY, BUILDING_ENERGY, and the same order holds in
-        // buildingNames.
+        // buildIconNames.
         for (int i = 0; i < 4; i++)
         {
             UIImageButton button = buttons[i];
@@ -52,32 +52,31 @@ public class BuildBoard : MonoBehaviour
             costText.text = string.Empty + buildingCost;
 
             int upgradeLevel = levelConfig.GetUpgradeLevels()[i];
-            // An upgrade level of 0 means the slot is locked for this level, not that it is maxed;
-            // the field name does not match this use.
-            isMaxLevel = upgradeLevel == 0;
+            // An upgrade level of 0 means the slot is locked for this level, not that it is maxed.
+            isLocked = upgradeLevel == 0;
 
             // A button is clickable only when it is unlocked and affordable; gold equal to the
             // cost is enough.
-            button.enabled = buildingCost <= gold && !isMaxLevel;
+            button.enabled = buildingCost <= gold && !isLocked;
             string iconName = string.Empty;
-            if (isMaxLevel)
+            if (isLocked)
             {
                 iconName = "lock_icon";
             }
             else if (buildingCost <= gold)
             {
-                iconName = buildingNames[i];
+                iconName = buildIconNames[i];
             }
             else
             {
-                iconName = buildingNames[i] + "_disable";
+                iconName = buildIconNames[i] + "_disable";
             }
 
             UISprite sprite = button.transform.FindChild("Icon").GetComponent<UISprite>();
             sprite.spriteName = iconName;
             sprite.MakePixelPerfect();
             
-            costText.gameObject.SetActive(!isMaxLevel);
+            costText.gameObject.SetActive(!isLocked);
             TweenPosition tp = button.GetComponent<TweenPosition>();
             // Reset before Play so the slide-in runs from its start each time the board opens.
             tp.Reset();
@@ -119,11 +118,11 @@ public class BuildBoard : MonoBehaviour
             }
             else if (buildingCost <= gold)
             {
-                iconName = buildingNames[i];
+                iconName = buildIconNames[i];
             }
             else
             {
-                iconName = buildingNames[i] + "_disable";
+                iconName = buildIconNames[i] + "_disable";
             }
 
             UISprite sprite = button.transform.FindChild("Icon").GetComponent<UISprite>();
@@ -143,10 +142,10 @@ public class BuildBoard : MonoBehaviour
             UIImageButton button = buttons[i];
 
             int upgradeLevel = levelConfig.GetUpgradeLevels()[i];
-            isMaxLevel = upgradeLevel == 0;
+            isLocked = upgradeLevel == 0;
 
-            button.transform.FindChild("cost").gameObject.SetActive(!isMaxLevel);
-            button.transform.FindChild("CostBg").gameObject.SetActive(!isMaxLevel);
+            button.transform.FindChild("cost").gameObject.SetActive(!isLocked);
+            button.transform.FindChild("CostBg").gameObject.SetActive(!isLocked);
         }
     }
 
@@ -160,7 +159,7 @@ public class BuildBoard : MonoBehaviour
         {
             if (button == buttons[i].gameObject)
             {
-                return buildingNames[i];
+                return buildIconNames[i];
             }
         }
 
@@ -182,9 +181,9 @@ public class BuildBoard : MonoBehaviour
 
         markButton = button;
 
-        UISprite sprite2 = markButton.transform.FindChild("Icon").GetComponent<UISprite>();
-        sprite2.spriteName = "mark_selected";
-        sprite2.MakePixelPerfect();
+        UISprite markSprite = markButton.transform.FindChild("Icon").GetComponent<UISprite>();
+        markSprite.spriteName = "mark_selected";
+        markSprite.MakePixelPerfect();
     }
 
     /// <summary>

@@ -10,8 +10,8 @@ public class CameraController : MonoBehaviour
     private float minimumY = 120f;
     private float maximumY = 220f;
 
-    private float max1 = 215f;
-    private float max2 = 183f;
+    private float maximumYAt3x2 = 215f;
+    private float maximumYAt16x9 = 183f;
     private float zoomZ = 4;
 
     private float speed = 20f;
@@ -32,7 +32,7 @@ public class CameraController : MonoBehaviour
 
         // Wider screens get a lower zoom-out limit; this can fall below minimumY on very wide
         // ratios.
-        maximumY = (max1 - (screenRatio - 1.5f) / 0.275f * (max1 - max2));
+        maximumY = (maximumYAt3x2 - (screenRatio - 1.5f) / 0.275f * (maximumYAt3x2 - maximumYAt16x9));
 
 
         Vector3 pos = Camera.main.transform.position;
@@ -69,14 +69,14 @@ public class CameraController : MonoBehaviour
             {
                 if (Input.GetTouch(1).phase == TouchPhase.Moved)
                 {
-                    Vector2 touch0 = Input.GetTouch(0).position - Input.GetTouch(1).position;
+                    Vector2 fingerGap = Input.GetTouch(0).position - Input.GetTouch(1).position;
                     // Distance between the two fingers in the previous frame, rebuilt by
                     // subtracting each finger's delta.
-                    Vector2 touch1 = (Input.GetTouch(0).position - Input.GetTouch(0).deltaPosition) - (Input.GetTouch(1).position - Input.GetTouch(1).deltaPosition);
+                    Vector2 lastFingerGap = (Input.GetTouch(0).position - Input.GetTouch(0).deltaPosition) - (Input.GetTouch(1).position - Input.GetTouch(1).deltaPosition);
 
                     // Fingers moving apart give a positive value, which lowers the camera (zooms
                     // in) by half the pixel change.
-                    float zoomSpeed = touch0.magnitude - touch1.magnitude;
+                    float zoomSpeed = fingerGap.magnitude - lastFingerGap.magnitude;
 
                     Vector3 v = Camera.main.transform.position + new Vector3(0, -zoomSpeed / 2, 0);
                     if (v.y > maximumY)

@@ -31,8 +31,8 @@ public class Citadel : Building
             // Integer i / 2 and i % 2 lay the four units on a 2x2 grid at plus and minus DELTA_POS
             // around the spawn point.
             float x = (i / 2 - 0.5f) * Barrack.DELTA_POS * 2;
-            float y = (i % 2 - 0.5f) * Barrack.DELTA_POS * 2;
-            deltaPos[i] = new Vector3(x, 0, y);
+            float z = (i % 2 - 0.5f) * Barrack.DELTA_POS * 2;
+            deltaPos[i] = new Vector3(x, 0, z);
         }
 
         // Units gather at the closest point on the path to the citadel, not at the citadel itself.

@@ -20,8 +20,8 @@ public class InfoGroup : MonoBehaviour {
 	}
 	
 	public void SetTower(int type, int level){
-		string unitName = Building.GetBuildingName(type, level-1);
-		name.text = GameLocalization.Get(unitName);
+		string buildingName = Building.GetBuildingName(type, level-1);
+		name.text = GameLocalization.Get(buildingName);
 		sprite.spriteName = "btn_encyc_"+towerNames[type-1]+"_"+level;
 	}
 	

@@ -4,36 +4,36 @@ public class RatioFix : MonoBehaviour {
 
     void Awake()
     {
-        Do();
+        FitCameras();
     }
 
-    void Do()
+    void FitCameras()
     {
-        float wi = Screen.width;
-        float he = Screen.height;
+        float screenWidth = Screen.width;
+        float screenHeight = Screen.height;
 
-        float t = wi * 9 / (he * 16);
+        float ratio = screenWidth * 9 / (screenHeight * 16);
 
         foreach (Camera cam in Camera.allCameras)
         {
             if(cam.name != "CameraBakGrou")
             {
-                if (t < 1)
+                if (ratio < 1)
                 {
                     Rect rect = cam.rect;
                     rect.width = 1;
-                    rect.height = t;
+                    rect.height = ratio;
                     rect.x = 0;
-                    rect.y = (1 - t) / 2;
+                    rect.y = (1 - ratio) / 2;
                     cam.rect = rect;
                 }
                 else
                 {
-                    float wi2 = 1 / t;
+                    float viewWidth = 1 / ratio;
                     Rect rect = cam.rect;
-                    rect.width = wi2;
+                    rect.width = viewWidth;
                     rect.height = 1;
-                    rect.x = (1 - wi2) / 2;
+                    rect.x = (1 - viewWidth) / 2;
                     rect.y = 0;
                     cam.rect = rect;
                 }

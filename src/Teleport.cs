@@ -138,8 +138,7 @@ public class Teleport : SpecialSkill
 				float d = Vector3.Distance(originPoint, nextPoint);
 				if (totalDistance + d > distance)
 				{
-					Vector3 point = originPoint + (nextPoint - originPoint).normalized * (distance-totalDistance);
-					originPoint = point;
+					originPoint = originPoint + (nextPoint - originPoint).normalized * (distance-totalDistance);
 					break;
 				}
 				

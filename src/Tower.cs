@@ -212,11 +212,11 @@ public class Tower : Building
 	
 	void UpdateUpgradeConfig()
 	{
-		string type = GetTechName();
+		string techName = GetTechName();
 		if(MapSelect.gameData == null)
 			return;
 		int[] upgrades = MapSelect.gameData.upgrades;
-		List<object> config = UnitConfig.GetUpgradeConfig(type);
+		List<object> upgradeConfig = UnitConfig.GetUpgradeConfig(techName);
 		{
 			
 			// Applies every tech level the player has unlocked, in order. Range bonuses add up,
@@ -224,11 +224,11 @@ public class Tower : Building
 			for (int i = 0; i < TechTree.MAX_LEVEL; i ++)
 			{
 				// The stored upgrade count for this tech sets how many levels apply.
-				bool enabled = i < upgrades[UnitConfig.GetTechIdByName(type)];
-				if (!enabled)
+				bool learned = i < upgrades[UnitConfig.GetTechIdByName(techName)];
+				if (!learned)
 					break;
 				
-				var levelConfig = config[ i ] as Dictionary<string, object>;
+				var levelConfig = upgradeConfig[ i ] as Dictionary<string, object>;
 				if (levelConfig.ContainsKey("gold"))
 				{
 					bonusGold = (int)(long)levelConfig["gold"];
@@ -257,13 +257,13 @@ public class Tower : Building
 				if (levelConfig.ContainsKey("buildcost"))
 				{
 					buildCost = (int)(long)levelConfig["buildcost"];
-					UnitConfig.buildCost[type] = buildCost;
+					UnitConfig.buildCost[techName] = buildCost;
 				}
 				
 				if (levelConfig.ContainsKey("specialcost"))
 				{
 					specialCost = (int)(long)levelConfig["specialcost"];
-					UnitConfig.specialCost[type] = specialCost;
+					UnitConfig.specialCost[techName] = specialCost;
 				}
 				
 				if (levelConfig.ContainsKey("stun"))
@@ -381,16 +381,16 @@ public class Tower : Building
 		}
 	}
 	
-	void CreateParticle(Vector3 pos1, Vector3 pos2)
+	void CreateParticle(Vector3 startPos, Vector3 endPos)
 	{
 		GameObject effectObj = GameObject.Instantiate(GameManager.GetParticlePrefabs("SkillOvercharge")) as GameObject;
-		effectObj.transform.position = pos1;
+		effectObj.transform.position = startPos;
 		ParticleSystem effect = effectObj.GetComponent<ParticleSystem>();
 		ParticleSystemRenderer effectPsr = effect.GetComponent<ParticleSystem>().GetComponent<Renderer>() as ParticleSystemRenderer;
-		effectObj.transform.LookAt(pos2);
+		effectObj.transform.LookAt(endPos);
 		effectObj.transform.Rotate(new Vector3(180, 0, 0));
 		// Stretches the beam so its length matches the distance between the two points.
-		effectPsr.lengthScale = Vector3.Distance(pos1, pos2) / effect.startSize;
+		effectPsr.lengthScale = Vector3.Distance(startPos, endPos) / effect.startSize;
 		Destroy(effectObj, 0.5f);
 	}
 	
@@ -403,12 +403,12 @@ public class Tower : Building
 				if (bulletType == 1)
 				{
 					BoxCollider collider = target.GetBoxCollider();
-					Vector3 pos1 = target.transform.position + collider.center + new Vector3(0, collider.size.y/2, 0);
+					Vector3 aimPoint = target.transform.position + collider.center + new Vector3(0, collider.size.y/2, 0);
 					
 					ParticleSystemRenderer psr = particle.GetComponent<ParticleSystem>().GetComponent<Renderer>() as ParticleSystemRenderer;
-					particle.transform.LookAt(pos1);
+					particle.transform.LookAt(aimPoint);
 					particle.transform.Rotate(new Vector3(180, 0, 0));
-					psr.lengthScale = Vector3.Distance(transform.position, pos1) / particle.startSize;
+					psr.lengthScale = Vector3.Distance(transform.position, aimPoint) / particle.startSize;
 				}
 				
 				particle.Simulate(0);

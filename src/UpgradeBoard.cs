@@ -32,7 +32,7 @@ public class UpgradeBoard : MonoBehaviour
 
         UISprite iconSprite;
 
-        if (level < 2)
+        if (level < Building.SPECIAL_LEVEL)
         {
             UILabel upgradeLabel = upgradeButton.transform.FindChild("cost").GetComponent<UILabel>();
             UISprite bg = upgradeButton.transform.FindChild("Background").GetComponent<UISprite>();
@@ -70,7 +70,7 @@ public class UpgradeBoard : MonoBehaviour
             upgradeLabel.gameObject.SetActive(newLevel <= maxLevel);
             upgradeLabel.text = "" + cost;
         }
-        else if (level == 2)
+        else if (level == Building.SPECIAL_LEVEL)
         {
             for (int i = 0; i < 2; i++)
             {
@@ -109,10 +109,10 @@ public class UpgradeBoard : MonoBehaviour
             }
             
         }
-        upgradeButton.SetActive(level < 2);
+        upgradeButton.SetActive(level < Building.SPECIAL_LEVEL);
         foreach (GameObject specialButton in highButtons)
         {
-            specialButton.SetActive(level == 2);
+            specialButton.SetActive(level == Building.SPECIAL_LEVEL);
         }
         bool showMove = false;
         // Only barracks can be moved.
@@ -150,7 +150,7 @@ public class UpgradeBoard : MonoBehaviour
 
         UISprite iconSprite;
         string iconName = "";
-        if (level < 2)
+        if (level < Building.SPECIAL_LEVEL)
         {
             if (upgradeButton == markButton)
             {
@@ -456,8 +456,8 @@ public class UpgradeBoard : MonoBehaviour
             Building building = gameManager.selectedObject.GetComponent<Building>();
             // The refund is the building's cost times the sell rate, cut down to a whole number.
             // For example, a cost of 100 with a rate of 0.6 gives 60.
-            float cost = building.GetCost() * UnitConfig.GetSellRate();
-            gameManager.towerDescription.ShowSellDescription((int)cost, gameObject.transform.localPosition);
+            float refund = building.GetCost() * UnitConfig.GetSellRate();
+            gameManager.towerDescription.ShowSellDescription((int)refund, gameObject.transform.localPosition);
         }
     }
     public void OnMoveBtnClick(GameObject button)
